@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ELRENOR
+{
+    /// <summary>
+    /// Marker attribute with no members; it only tags a field for property drawing.
+    /// </summary>
+    public class BaseWindowOptionAttribute : PropertyAttribute {}
+}

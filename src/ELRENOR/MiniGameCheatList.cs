@@ -1,0 +1,6 @@
+namespace ELRENOR {
+    public class MiniGameCheatList : ScriptableObjectSingleton<MiniGameCheatList>
+    {
+        public MiniGame[] games;
+    }
+}

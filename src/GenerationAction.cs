@@ -1,0 +1,9 @@
+/// <summary>
+/// None leaves generation order as is; other values restrict gesture placement.
+/// </summary>
+public enum GenerationAction
+{
+    None,
+    MoveToLast,
+    CantBeFirst
+}

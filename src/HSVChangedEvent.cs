@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+/// <summary>
+/// Without [Serializable], Unity does not serialize this event as a field.
+/// </summary>
+public class HSVChangedEvent : UnityEvent<float, float, float> { }

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+///	<summary> How to play submenu. </summary>
+public class HowToPlayUI : SubMenuBaseWindow {}

@@ -1,0 +1,9 @@
+using ELRENOR;
+using UnityEngine;
+
+/// <summary>
+/// No settings beyond the base preset.
+/// </summary>
+public class OptionalArtifactDocumentationMinigamePreset : MiniGamePreset
+{
+}

@@ -1,0 +1,33 @@
+using System;
+using MiveRix;
+using ELRENOR;
+
+[Serializable]
+public class OptionalFoundTreatment : Treatment
+{
+    /// <summary>
+    /// NonSerialized, so this flag resets on load and each run re-initializes.
+    /// </summary>
+    [NonSerialized]
+    private bool _isInitialized;
+
+    public bool IsInitialized
+    {
+        get { return _isInitialized; }
+        set { _isInitialized = value; }
+    }
+
+    public void InitResultGame(Customer customer)
+    {
+        var nextFoundOptional = Singleton<ScoreSystem>.Instance.GetNextFoundOptional(customer);
+
+        // When no optional is found, the resultGame prefab is left unchanged.
+        if (nextFoundOptional != null)
+        {
+            var reactionMinigame = nextFoundOptional.ReactionMinigame;
+            resultGame.gamePrefab = ScriptableSingleton<OptionalsSetup>.Instance.MinigameMapping[reactionMinigame];
+        }
+
+        _isInitialized = true;
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class RicePlantPart : MonoBehaviour
+{
+    /// <summary>
+    /// Empty Unity message; it does nothing.
+    /// </summary>
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+///	<summary> Settings submenu. </summary>
+public class SettingsUI : SubMenuBaseWindow {}

@@ -1,0 +1,41 @@
+using ELRENOR;
+using UnityEngine;
+
+namespace Tips
+{
+    /// <summary>
+    /// Points at a product just added to the tray.
+    /// </summary>
+    public class RemoveItemFromTray : TipDefinition
+    {
+        protected override bool InternalInit(EventHolder events)
+        {
+            events.productArrivedInInventory.AddListener(OnProductAdded);
+            return true;
+        }
+
+        private void OnProductAdded(TrayItemUI trayItemUI)
+        {
+            var slot = trayItemUI.InventorySlot;
+            // Despite the name, the helper returns true only when no active customer wants the
+            // product.
+            if (!AnotherCustomerIsAskingFor(slot.product)) return;
+            var r = trayItemUI.productImage.GetComponent<RectTransform>();
+            var corners = new Vector3[4];
+            r.GetWorldCorners(corners);
+            // Unregister first so further arrivals cannot queue the hint again.
+            GameEventSystem.UnregisterFromAllEvents(this);
+            RequestOpen(corners);
+        }
+
+        private static bool AnotherCustomerIsAskingFor(Product product)
+        {
+            foreach (var customer in Singleton<CustomerSpawner>.Instance.activeCustomers)
+            {
+                if (customer.IsAskingFor(product)) return false;
+            }
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using ELRENOR;
+using UnityEngine;
+
+//Normal proper service
+
+public class Treatment : HeroService
+{
+
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.Assertions;
+
+namespace UnityEngine.UI.Extensions
+{
+    internal interface IScrollSnap
+    {
+        /// <summary>
+        /// Pages are addressed by an integer index.
+        /// </summary>
+        void ChangePage(int page);
+        void SetLerp(bool value);
+        int CurrentPage();
+        void StartScreenChange();
+    }
+}
