@@ -1,7 +1,6 @@
 using System.Collections;
 using JetBrains.Annotations;
 using ELRENOR;
-using ELRENOR.UI;
 using Sirenix.OdinInspector;
 using SylaZo.Scripts.UI.MainMenu.Achievements;
 using Unity.IL2CPP.CompilerServices;

@@ -23,7 +23,7 @@ public class ApplicationParameters : ScriptableObjectSingleton<ApplicationParame
             {
                 // Read on every access, so the chosen bar follows the current location's time
                 // period.
-                return Location.GetCurrentLocation().timePeriod == TimePeriod.Present ? barPrefabPresent : barPrefabPast;
+                return Location.GetCurrentLocation().timePeriod == LevelTimePeriod.Present ? barPrefabPresent : barPrefabPast;
             }
         }
     }

@@ -491,7 +491,7 @@ public class AppsflyerManager : MonoBehaviour
     static string ParamToString(LevelTimePeriod timePeriod)
     {
         // Every time period other than present is reported as "past".
-        return timePeriod == LevelTimePeriod.present ? "present" : "past";
+        return timePeriod == LevelTimePeriod.Present ? "present" : "past";
     }
 
 

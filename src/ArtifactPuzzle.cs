@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using ELRENOR;
-using ELRENOR.UI;
 using Sirenix.OdinInspector;
 using MiveRix;
 using Unity.IL2CPP.CompilerServices;

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using ELRENOR;
-using ELRENOR.UI;
 using Sirenix.OdinInspector;
 using MiveRix;
 using Unity.IL2CPP.CompilerServices;

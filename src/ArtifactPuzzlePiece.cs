@@ -1,5 +1,4 @@
 using ELRENOR;
-using ELRENOR.UI;
 using Sirenix.OdinInspector;
 using MiveRix;
 using Unity.IL2CPP.CompilerServices;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ELRENOR;
-using ELRENOR.GameData;
 using MiveRix;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -3,7 +3,6 @@ using ELRENOR;
 using UnityEngine.Events;
 using MiveRix;
 using UnityEngine;
-using Common;
 using System.Collections.Generic;
 
 

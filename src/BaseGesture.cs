@@ -191,7 +191,7 @@ public abstract class BaseGesture : PopupBaseWindow
 				cursorDragged = value;
 				// Input is blocked for the minigame while the cursor is being dragged or hovered,
 				// so other clicks don't pass through to the game behind it.
-				PointerManager.Instance.SetBlockTo(PointerManager.BlockContext.MiniGame, value || pointerOnCursor);
+				PointerManager.Instance.SetBlockTo((int)PointerManager.eBlockedBy.BaseGesture, value || pointerOnCursor);
 				if (autoFinishWhenStuck)
 				{
 					if (cursorDragged) 
@@ -231,18 +231,18 @@ public abstract class BaseGesture : PopupBaseWindow
 		{
 			CursorDraged = false;
 			transitionState = false;
-			PointerManager.Instance.SetBlockTo(PointerManager.BlockContext.MiniGame, pointerOnCursor);
+			PointerManager.Instance.SetBlockTo((int)PointerManager.eBlockedBy.BaseGesture, pointerOnCursor);
 		}
 
 		public void OnPointerExit(PointerEventData eventData)
 		{
 			pointerOnCursor = false;
-			PointerManager.Instance.SetBlockTo(PointerManager.BlockContext.MiniGame, CursorDraged);
+			PointerManager.Instance.SetBlockTo((int)PointerManager.eBlockedBy.BaseGesture, CursorDraged);
 		}
 
 		public void OnPointerEnter(PointerEventData eventData)
 		{
-			PointerManager.Instance.SetBlockTo(PointerManager.BlockContext.MiniGame, true);
+			PointerManager.Instance.SetBlockTo((int)PointerManager.eBlockedBy.BaseGesture, true);
 			pointerOnCursor = true;
 		}
 
@@ -551,7 +551,7 @@ public abstract class BaseGesture : PopupBaseWindow
 		{
 			// The block is always released so a disabled gesture cannot leave pointer input
 			// locked.
-			pointerManager.SetBlockTo(PointerManager.BlockContext.MiniGame, false);
+			pointerManager.SetBlockTo((int)PointerManager.eBlockedBy.BaseGesture, false);
 		}
 	}
 

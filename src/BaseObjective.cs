@@ -1,7 +1,6 @@
 using System.Collections;
 using ELRENOR;
 using ELRENOR.Core;
-using ELRENOR.Extensions;
 using MiveRix;
 using TMPro;
 using UnityEngine;

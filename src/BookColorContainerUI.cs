@@ -1,5 +1,5 @@
 using ELRENOR;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 using UnityEngine;
 
 /// <summary>

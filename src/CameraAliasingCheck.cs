@@ -43,7 +43,7 @@ public class CameraAliasingCheck : MonoBehaviour {
         if (ppBehaviour) {
             // Anti-aliasing is on only at quality Hight or above, judged by the enum's integer
             // order.
-            ppBehaviour.profile.antialiasing.enabled = (int)quality >= (int)PerformanceManager.Quality.Hight;
+            ppBehaviour.profile.antialiasing.enabled = (int)quality >= (int)PerformanceManager.Quality.High;
         }
     }
 }

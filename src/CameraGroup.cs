@@ -1,5 +1,5 @@
 using ELRENOR;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -38,7 +38,7 @@ public class CameraGroup : ELRENORMono
 
     private void OnDisable()
     {
-        ELRENOR.GameEventSystem.GameEventSystem.UnregisterFromAllEvents(this);
+        ELRENOR.GameEventSystem.UnregisterFromAllEvents(this);
     }
 
     private void OnStartOfShift(LevelComposition arg0)

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using ELRENOR;
+using ELRENOR.Core;
 using UnityEngine;
 using UnityEngine.Events;
 

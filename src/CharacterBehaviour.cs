@@ -4,7 +4,7 @@ using System.Diagnostics;
 
 using ELRENOR;
 using ELRENOR.Core;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 
 using Sirenix.OdinInspector;
 

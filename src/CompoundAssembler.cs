@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Recipe;
 using ELRENOR;
 using ELRENOR.Core;
 using ELRENOR.Attributes.THUDev.Types;

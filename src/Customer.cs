@@ -1,10 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
-using Fastscape;
 using Prime31.StateKit;
 using ELRENOR;
 using ELRENOR.Core;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 using UnityEngine;
 
 [CharacterWizard("", "Customer")]
@@ -324,7 +323,7 @@ public class Customer : CharacterBehaviour
         customers.Remove(this);
         // Drops the event listeners added in OnEnable so a disabled customer reacts to no further
         // events.
-        GameEventSystem.GameEventSystem.UnregisterFromAllEvents(this);
+        GameEventSystem.UnregisterFromAllEvents(this);
     }
 
     public void LinkParameters()

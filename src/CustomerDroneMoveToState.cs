@@ -31,7 +31,7 @@ public class CustomerDroneMoveToState : CustomerMoveToState {
     public override void update(float deltaTime) {
         // Arrival waits while a cinematic plays and completes on the first frame after it ends.
         if (delayedArrived) {
-            if (Singleton<LevelScheduler>.Instance.IsPlayingCinematic())
+            if (ELRENOR.Singleton<LevelScheduler>.Instance.IsPlayingCinematic())
                 return;
             
             Arrived();

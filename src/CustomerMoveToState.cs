@@ -26,7 +26,7 @@ public class CustomerMoveToState : MoveToState
 
         // Luggage and the waiting animation are set straight away, but the station is notified and
         // the action finished only once the cinematic is over.
-        if (Singleton<LevelScheduler>.Instance.IsPlayingCinematic())
+        if (ELRENOR.Singleton<LevelScheduler>.Instance.IsPlayingCinematic())
         {
             delayedArrived = true;
             return;
@@ -66,7 +66,7 @@ public class CustomerMoveToState : MoveToState
     {
         if (delayedArrived)
         {
-            if (Singleton<LevelScheduler>.Instance.IsPlayingCinematic())
+            if (ELRENOR.Singleton<LevelScheduler>.Instance.IsPlayingCinematic())
                 return;
             Arrived();
             delayedArrived = false;

@@ -72,7 +72,7 @@ public class CustomerData
     }
 }
 
-public class CustomerSpawner : Singleton<CustomerSpawner>
+public class CustomerSpawner : ELRENOR.Singleton<CustomerSpawner>
 {
     [SerializeField] private CustomerData[] customers;
 

@@ -1,10 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using ExtraLinq;
 using ELRENOR;
 using ELRENOR.Core;
-using ELRENOR.Core.Database;
-using ELRENOR.Entities;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;

@@ -83,7 +83,7 @@ public class DigHoleGround : MonoBehaviour
     void MoveDown()
     {
         // Uses the same formula as on load, with the live count.
-        var newHeight = 1f - ((float)Singleton<ScoreSystem>.Instance.ArtifactPiecesFound / (float)(Singleton<LevelScheduler>.Instance.CurrentLevel.digFindConfig.ArtifactPiecesToFind - 1));
+        var newHeight = 1f - ((float)ELRENOR.Singleton<ScoreSystem>.Instance.ArtifactPiecesFound / (float)(ELRENOR.Singleton<LevelScheduler>.Instance.CurrentLevel.digFindConfig.ArtifactPiecesToFind - 1));
         TweenToNewHeight(newHeight);
     }
 

@@ -1,3 +1,4 @@
+using ELRENOR;
 using UI;
 using UnityEngine;
 

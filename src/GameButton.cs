@@ -1,4 +1,3 @@
-using Seb.UI;
 using Sirenix.OdinInspector;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,8 +5,7 @@ using System.Linq;
 using JetBrains.Annotations;
 using ELRENOR;
 using ELRENOR.Core;
-using ELRENOR.Databases;
-using ELRENOR.PlayerData;
+using static ELRENOR.PlayerData;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Serialization;

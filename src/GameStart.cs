@@ -103,7 +103,7 @@ public class GameStart : AutoSingleton<GameStart> {
     }
 
     void OnLoadingScreenOpenedForSkip() {
-        Singleton<PointerManager>.Instance.SetBlockTo(PointerManager.eState.System, false);
+        Singleton<PointerManager>.Instance.SetBlockTo((int)TakeOffPointerManager.eTakeOffBlockedBy.Cinematic, false);
         LevelsManifest.LoadWorldMap();
     }
 

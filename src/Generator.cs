@@ -228,7 +228,7 @@ public class Generator : GameButton
 
     void Update()
     {
-        if (Singleton<LevelScheduler>.Instance == null || !Singleton<LevelScheduler>.Instance.gameStarted)
+        if (ELRENOR.Singleton<LevelScheduler>.Instance == null || !ELRENOR.Singleton<LevelScheduler>.Instance.gameStarted)
         {
             return;
         }
@@ -268,7 +268,7 @@ public class Generator : GameButton
     {
         if (_balloon == null && !_heroWorking)
         {
-            _balloon = Singleton<BalloonManager>.Instance.CreateGeneratorBalloon(balloonPoint.WorldPosition, _neededProduct, this);
+            _balloon = ELRENOR.Singleton<BalloonManager>.Instance.CreateGeneratorBalloon(balloonPoint.WorldPosition, _neededProduct, this);
         }
     }
 

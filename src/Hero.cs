@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using org.mariuszgromada.math.mxparser;
 using ELRENOR;
 using ELRENOR.Core;
 using UnityEngine;
@@ -13,14 +12,10 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Scripting;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
-using Text = Excel.Text;
 using TMPro;
 using Debug = UnityEngine.Debug;
-using slotMarket;
 using MiveRix;
 using Sirenix.OdinInspector;
-using Firebase.Analytics;
-using LevelComposition = ELRENOR.LevelComposition;
 
 [CharacterWizard("Character_", "Hero")]
 public class Hero : CharacterBehaviour

@@ -1,5 +1,4 @@
 using ELRENOR;
-using Databases;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -1,6 +1,5 @@
 using ELRENOR;
 using ELRENOR.Core;
-using ELRENOR.Utilities;
 using UnityEngine;
 using UnityEngine.Audio;
 using static ELRENOR.GameEventSystem;

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ELRENOR;
-using ELRENOR.Input;
-using RTLTMPro;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -320,10 +318,10 @@ public class LevelScheduler : Singleton<LevelScheduler>
     {
         // Set a 1 frame delay before starting something IF we need to set Blocking
         if (value == true)
-            Singleton<PointerManager>.Instance.SetBlockTo(PointerManager.Block.Global, true);        
+            Singleton<PointerManager>.Instance.SetBlockTo((int)TakeOffPointerManager.eTakeOffBlockedBy.Cinematic, true);        
         else
             // If not, we want to set noBlocking first, so we always set immediatly       
-            Singleton<PointerManager>.Instance.SetBlockTo(PointerManager.Block.Global, false);
+            Singleton<PointerManager>.Instance.SetBlockTo((int)TakeOffPointerManager.eTakeOffBlockedBy.Cinematic, false);
 
         // The flag that ShouldUpdate reads changes one frame late in both directions.
         yield return new WaitForEndOfFrame();

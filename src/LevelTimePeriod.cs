@@ -6,5 +6,6 @@ using UnityEngine;
 public enum LevelTimePeriod
 {
     Present,
-    Past
+    Past,
+    ARTEFACT_INFO
 }

@@ -6,7 +6,6 @@ using ELRENOR.Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Assertions;
-using UnityEngine.U2D;
 
 using Object = UnityEngine.Object;
 using Debug = UnityEngine.Debug;

@@ -11,7 +11,6 @@ using UnityEngine.Serialization;
 using Object = UnityEngine.Object;
 using Debug = UnityEngine.Debug;
 using Vector3 = UnityEngine.Vector3;
-using Music = ELRENOR.Music;
 
 
 /// <summary>
@@ -57,7 +56,7 @@ public class Location : ScriptableObject
         // during the day, an already played level other than the tutorial doesn't show a cinematic
         CineDirectorController.eCinematicToPlay cinematicToPlay = CineDirectorController.GetCinematicToPlayAtStart();
         // Because of the tutorial exception, the tutorial can still replay its cinematic.
-        if (timePeriod == LevelTimePeriod.Day && ScoreSystem.GetLevelResult(level.balancing) != null && level.balancing != ScriptableObjectSingleton<GameParameters>.Instance.TutorialLevel)
+        if (timePeriod == LevelTimePeriod.Present && ScoreSystem.GetLevelResult(level.balancing) != null && level.balancing != ScriptableObjectSingleton<GameParameters>.Instance.TutorialLevel)
             cinematicToPlay = CineDirectorController.eCinematicToPlay.none;
 
         Composition composition = levels[index].GetScenesComposition(commonScenes, cinematicToPlay);

@@ -79,13 +79,13 @@ public class MainMenuManager : Singleton<MainMenuManager>
     {
         // HACK: we need to take care of the camera blur in general and cover it. See "BlurTransitionHandler" note for more information.
         _blurTransitionHandler = gameObject.AddComponent<BlurTransitionHandler>();
-        _blurTransitionHandler.DoBlur(_uiCamera, blurIn: false, showCanvas: false, duration: 1, onCameraBlurred: () =>
+        _blurTransitionHandler.DoBlur(_uiCamera, onlyFirstCamera: false, doZoomIn: false, onBlurStarted: () =>
         {
             // make canvas disappear for blur effect
             _canvas.enabled = false;
         });
         // yeah, we use default camera parameeters for now.
-        return PopupManager.PopWindow(prefabPopup, layerIndependent: false, _popupCanvas);
+        return PopupManager.PopWindow(prefabPopup, strictTypeReuse: false, _popupCanvas);
     }
 
     public void HideOthers(IMainMenuPage except)

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cheetah;
 using PellaNo;
-using MyBox;
 using ELRENOR;
 using UnityEngine;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using ELRENOR;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 
 /// <summary>
 /// Singleton that drives every Catmull-Rom move from one Update loop; callers only enqueue moves

@@ -33,9 +33,9 @@ public abstract class OptionalArtifactMinigameBase<T> : THMinigame<T> where T : 
     {
         // A pending currency optional takes priority over the next found optional for this
         // customer.
-        _optional = Singleton<ScoreSystem>.Instance.CurrentCurrencyOptional != null
-            ? Singleton<ScoreSystem>.Instance.CurrentCurrencyOptional
-            : Singleton<ScoreSystem>.Instance.GetNextFoundOptional(customer);
+        _optional = ELRENOR.Singleton<ScoreSystem>.Instance.CurrentCurrencyOptional != null
+            ? ELRENOR.Singleton<ScoreSystem>.Instance.CurrentCurrencyOptional
+            : ELRENOR.Singleton<ScoreSystem>.Instance.GetNextFoundOptional(customer);
 
 
         if (_optional == null)
@@ -60,7 +60,7 @@ public abstract class OptionalArtifactMinigameBase<T> : THMinigame<T> where T : 
         // Box and movement wait for the delay; the find sound below plays at once.
         this.DelayExec(_showBoxDelay, () =>
         {
-            Singleton<ScoreSystem>.Instance.CurrentCurrencyOptional = null;
+            ELRENOR.Singleton<ScoreSystem>.Instance.CurrentCurrencyOptional = null;
             var box = Instantiate(_artifactBoxPrefab, this.transform);
 
             box.ShowSuccess(DoWinInternal,
@@ -104,7 +104,7 @@ public abstract class OptionalArtifactMinigameBase<T> : THMinigame<T> where T : 
         }
         else
         {
-            GameEventSystem.Events.digObjectFound.Invoke(new DigFindEventData(_optional.IsCurrencyOptional ? LevelBalancing.DigFindType.Crown : LevelBalancing.DigFindType.Treasure, _optional.CurrencyValue));
+            GameEventSystem.Events.digObjectFound.Invoke(new DigFindEventData(_optional.IsCurrencyOptional ? LevelBalancing.DigFindType.Currency : LevelBalancing.DigFindType.Optional, _optional.CurrencyValue));
         }
         
         // The base win runs only after the box callback, once the find events have fired.

@@ -19,7 +19,7 @@ public class OptionalFoundTreatment : Treatment
 
     public void InitResultGame(Customer customer)
     {
-        var nextFoundOptional = Singleton<ScoreSystem>.Instance.GetNextFoundOptional(customer);
+        var nextFoundOptional = ELRENOR.Singleton<ScoreSystem>.Instance.GetNextFoundOptional(customer);
 
         // When no optional is found, the resultGame prefab is left unchanged.
         if (nextFoundOptional != null)

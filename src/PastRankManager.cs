@@ -8,7 +8,7 @@ using ELRENOR;
 /// Rank queries compare tickets (stars plus diamonds, optionally plus temporary stars) against the
 /// ascending RequiredTickets thresholds.
 /// </summary>
-public class PastRankManager : Singleton<PastRankManager>
+public class PastRankManager : ELRENOR.Singleton<PastRankManager>
 {
     public static GameObject[] GetAllOutfits()
     {
@@ -151,7 +151,7 @@ public class PastRankManager : Singleton<PastRankManager>
     private void OnEndOfShift()
     {
         // Artifact-info periods are skipped so they neither trigger nor update the stored rank.
-        if (Location.GetCurrentLocation().timePeriod == TimePeriodType.ARTEFACT_INFO)
+        if (Location.GetCurrentLocation().timePeriod == LevelTimePeriod.ARTEFACT_INFO)
         {
             return;
         }
@@ -168,7 +168,7 @@ public class PastRankManager : Singleton<PastRankManager>
 
     private void InitActiveRankBonuses()
     {
-        if (Location.GetCurrentLocation().timePeriod == TimePeriodType.ARTEFACT_INFO)
+        if (Location.GetCurrentLocation().timePeriod == LevelTimePeriod.ARTEFACT_INFO)
         {
             return;
         }

@@ -1,4 +1,5 @@
 using Sirenix.OdinInspector;
+using ELRENOR;
 using MiveRix;
 using UnityEngine;
 

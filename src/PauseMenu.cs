@@ -118,7 +118,7 @@ public class PauseMenu : PopupBaseWindow {
 		// handlers return early so opening the menu does not write settings back.
 		initializing = true;
 		versionText.text = ApplicationParameters.GetVersionNumber();
-		var am = Singleton<AudioManager>.Instance;
+		var am = ELRENOR.Singleton<AudioManager>.Instance;
 		if (am) {
 			SetSlider(musicSlider, am.GetGlobalMusicVolume());
 			SetSlider(soundSlider, am.GetGlobalSFXVolume());
@@ -170,11 +170,11 @@ public class PauseMenu : PopupBaseWindow {
 
 	public override void OnOpening() {
 		PauseManager.IsPaused = true;
-		if (Singleton<PointerManager>.Instance) Singleton<PointerManager>.Instance.SetBlockTo(PointerBlockReason.Paused, true);
+		if (ELRENOR.Singleton<PointerManager>.Instance) ELRENOR.Singleton<PointerManager>.Instance.SetBlockTo((int)PointerManager.eBlockedBy.Pause_Menu, true);
 
 		// Music is low-passed while paused only inside a level; OnClosing restores it to 22000
 		// regardless.
-		if (Singleton<LevelScheduler>.Instance) Singleton<MusicManager>.Instance.LowPassMusic(2000);
+		if (ELRENOR.Singleton<LevelScheduler>.Instance) ELRENOR.Singleton<MusicManager>.Instance.LowPassMusic(2000);
 		restoreButton.SetActive(false);
 		supportButton.SetActive(false);
 		facebookButton.SetActive(!(PersistentSingleton<Config>.Instance.isDisableExternalLinks));
@@ -194,14 +194,14 @@ public class PauseMenu : PopupBaseWindow {
 
 	public override void OnClosing() {
 		PlayOnClosedSFX();
-		Singleton<MusicManager>.Instance.LowPassMusic(22000);
+		ELRENOR.Singleton<MusicManager>.Instance.LowPassMusic(22000);
 		GameEventSystem.UnregisterFromAllEvents(this);
 
 	}
 
 	public override void OnClosed() {
 		PauseManager.IsPaused = false;
-		if(Singleton<PointerManager>.Instance) Singleton<PointerManager>.Instance.SetBlockTo(PointerBlockReason.Paused,false);
+		if(ELRENOR.Singleton<PointerManager>.Instance) ELRENOR.Singleton<PointerManager>.Instance.SetBlockTo((int)PointerManager.eBlockedBy.Pause_Menu,false);
 		base.OnClosed();
 	}
 
@@ -273,12 +273,12 @@ public class PauseMenu : PopupBaseWindow {
 	public void OnMusicVolumeChanged(float f) {
 		if (initializing) return;
 		// Inverse of SetSlider: slider 0.25 becomes -60 dB.
-		if (Singleton<AudioManager>.Instance) Singleton<AudioManager>.Instance.ChangeGlobalMusicVolume(Mathf.Lerp(minVolume, maxVolume, f));
+		if (ELRENOR.Singleton<AudioManager>.Instance) ELRENOR.Singleton<AudioManager>.Instance.ChangeGlobalMusicVolume(Mathf.Lerp(minVolume, maxVolume, f));
 	}
 
 	public void OnSoundVolumeChanged(float f) {
 		if (initializing) return;
-		if (Singleton<AudioManager>.Instance) Singleton<AudioManager>.Instance.ChangeGlobalSFXVolume(Mathf.Lerp(minVolume, maxVolume, f));
+		if (ELRENOR.Singleton<AudioManager>.Instance) ELRENOR.Singleton<AudioManager>.Instance.ChangeGlobalSFXVolume(Mathf.Lerp(minVolume, maxVolume, f));
 	}
 
 	public void OnShowHintsToggle(bool value) {

@@ -1,4 +1,3 @@
-using Common;
 using ELRENOR;
 using MiveRix;
 using UnityEngine;

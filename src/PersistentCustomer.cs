@@ -193,7 +193,7 @@ public class PersistentCustomer : Customer
             MakeAvailable();
         }
 
-        Singleton<PersistentCustomerManager>.Instance.RegisterCustomer(SpawnStation, this);
+        ELRENOR.Singleton<PersistentCustomerManager>.Instance.RegisterCustomer(SpawnStation, this);
     }
 
     protected override void OnDisable()

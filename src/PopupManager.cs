@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ELRENOR.Core;
 using UI;
-using UI.Screens.Common;
+using ELRENOR;
 using UnityEngine;
 using UnityEngine.Events;
 using Object = UnityEngine.Object;

@@ -1,4 +1,3 @@
-using UIEventDelegate = global::UIEventDelegate;
 
 /// <summary>
 /// Marked serializable so Unity can save the list inside its owner.

@@ -108,7 +108,7 @@ public class ResultScreenPopup : PopupBaseWindow
 
 	public virtual void Initialize()
 	{
-		LevelScheduler levelScheduler = Singleton<LevelScheduler>.Instance;
+		LevelScheduler levelScheduler = ELRENOR.Singleton<LevelScheduler>.Instance;
 
 		if (!levelScheduler)
 			return;
@@ -121,7 +121,7 @@ public class ResultScreenPopup : PopupBaseWindow
 			Destroy(customer.gameObject);
 		}
 
-		_currentScore = Singleton<ScoreSystem>.Instance;
+		_currentScore = ELRENOR.Singleton<ScoreSystem>.Instance;
 		playerScore = _currentScore.GetScore();
 		currentBalancing = levelScheduler.CurrentLevel;
 		ScoreBar.InitWithBalancing(currentBalancing, true);
@@ -136,17 +136,17 @@ public class ResultScreenPopup : PopupBaseWindow
 				}
 			}
 			if (starsObtained > 0) {
-				Singleton<MusicManager>.Instance.Play(ScriptableObjectSingleton<GameParameters>.Instance.dayEndSuccessMusic, true);
+				ELRENOR.Singleton<MusicManager>.Instance.Play(ScriptableObjectSingleton<GameParameters>.Instance.dayEndSuccessMusic, true);
 				// First-completion event fires only when no star was held before, and only on this
 				// path.
 				if (bestPreviousStars == 0) {
 					GameEventSystem.Events.levelCompletedForTheFirstTime.Invoke(currentBalancing);
 				}
 			} else {
-				Singleton<MusicManager>.Instance.Play(ScriptableObjectSingleton<GameParameters>.Instance.dayEndFailedMusic, true);
+				ELRENOR.Singleton<MusicManager>.Instance.Play(ScriptableObjectSingleton<GameParameters>.Instance.dayEndFailedMusic, true);
 			}
 		} else {
-			Singleton<MusicManager>.Instance.Play(ScriptableObjectSingleton<GameParameters>.Instance.dayEndSuccessMusic, true);
+			ELRENOR.Singleton<MusicManager>.Instance.Play(ScriptableObjectSingleton<GameParameters>.Instance.dayEndSuccessMusic, true);
 		}
 
 		// A fresh result is used when none has been saved; previous results go to the score bar
@@ -181,10 +181,10 @@ public class ResultScreenPopup : PopupBaseWindow
 	public virtual void OnContinueButtonPressed()
 	{
 		ELRENOR.SFXSingletonPlayer.Instance.StopAll();
-		Singleton<ELRENOR.MusicManager>.Instance.Stop(true);
+		ELRENOR.Singleton<ELRENOR.MusicManager>.Instance.Stop(true);
 		// Continue with no stars goes to the outro instead of the end-of-shift flow; the chosen
 		// event runs in OnClosed.
-		if (Singleton<ScoreSystem>.Instance.GetStarsReached() > 0)
+		if (ELRENOR.Singleton<ScoreSystem>.Instance.GetStarsReached() > 0)
 		{
 			extraStuffOnClosed += () =>{GameEventSystem.Events.endOfShiftContinuePressed.Invoke();};
 		}
@@ -229,11 +229,11 @@ public class ResultScreenPopup : PopupBaseWindow
 
 		// The reward animation and sound play only when the mouse was found this time and not
 		// before.
-		if (Singleton<ScoreSystem>.Instance.HasFoundMouse && !_mouseFoundBefore)
+		if (ELRENOR.Singleton<ScoreSystem>.Instance.HasFoundMouse && !_mouseFoundBefore)
 		{
 			if (animator)
 			{
-				animator.enabled = Singleton<ScoreSystem>.Instance.HasFoundMouse;
+				animator.enabled = ELRENOR.Singleton<ScoreSystem>.Instance.HasFoundMouse;
 			}
 			ELRENOR.SFXSingletonPlayer.StaticPlay(ScriptableObjectSingleton<GameParameters>.Instance.mousePopsSFX, ScriptableObjectSingleton<GameParameters>.Instance.resultScreenAMG);
 			

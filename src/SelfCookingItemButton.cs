@@ -1,6 +1,5 @@
 using ELRENOR;
 using ELRENOR.Core;
-using ELRENOR.Utils;
 using System;
 using System.Collections;
 using System.Linq;

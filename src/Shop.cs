@@ -137,7 +137,7 @@ public class Shop : ELRENORMono
 
 	public void InitShop()
 	{
-		PointerManager.Instance.SetBlockTo(PointerBlocker.Shop, block: true);
+		PointerManager.Instance.SetBlockTo((int)TakeOffPointerManager.eTakeOffBlockedBy.Shop, value: true);
 		MusicManager.Instance.Play(ScriptableObjectSingleton<GameParameters>.Instance.enteringShopMusic, loop: true);
 		// Assigns the field directly to skip saving and refreshing before buttons exist.
 		_currentPlayerMoney = PlayerData.LoadInt("PlayerMoney", 0);
@@ -253,7 +253,7 @@ public class Shop : ELRENORMono
 			Destroy(shopButtons[num2].gameObject);
 		}
 		shopButtons.Clear();
-		PointerManager.Instance.SetBlockTo(PointerBlocker.Shop, block: false);
+		PointerManager.Instance.SetBlockTo((int)TakeOffPointerManager.eTakeOffBlockedBy.Shop, value: false);
 		GameEventSystem.Events.shoppingFinished.Invoke();
 	}
 

@@ -1,4 +1,5 @@
 using ELRENOR;
+using ELRENOR.Core;
 using Prime31.StateKit;
 using System;
 using System.Collections;

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 
 /// <summary>
 /// Sticker card whose background and controls show one of four states.
@@ -40,7 +40,7 @@ public class StickerUI : MonoBehaviour {
     }
 
     private void OnDisable() {
-        GameEventSystem.UnregisterFromAllEvents(this);
+        ELRENOR.GameEventSystem.UnregisterFromAllEvents(this);
     }
 
     private void OnStickerDataChanged(StickerData arg0) {

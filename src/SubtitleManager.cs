@@ -1,5 +1,5 @@
 using UnityEngine;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 using TMPro;
 
 public class SubtitleManager : ELRENOR.Singleton<SubtitleManager>

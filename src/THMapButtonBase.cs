@@ -1,5 +1,4 @@
 using System.Linq;
-using MyBox;
 using ELRENOR;
 using Sirenix.OdinInspector;
 using MiveRix;

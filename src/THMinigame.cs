@@ -58,7 +58,7 @@ public abstract class THMinigame<T> : MonoBehaviour, ITHMinigame where T : MiniG
 		Camera.enabled = false;
 
 		// Pointer input for slot 8 stays blocked until CloseMinigame unblocks it.
-		Singleton<PointerManager>.Instance.BlockFor(8);
+		ELRENOR.Singleton<PointerManager>.Instance.BlockFor(8);
 		_blurTransitionHandler = gameObject.AddComponent<BlurTransitionHandler>();
 	    _blurTransitionHandler.DoBlur(Camera, true, true, 1, null);
 		
@@ -248,7 +248,7 @@ public abstract class THMinigame<T> : MonoBehaviour, ITHMinigame where T : MiniG
 
 	private void CloseMinigame()
 	{
-		Singleton<PointerManager>.Instance.UnblockFor(8);
+		ELRENOR.Singleton<PointerManager>.Instance.UnblockFor(8);
 		StopAllCoroutines();
 		HandleScore();
 		Destroy(gameObject);

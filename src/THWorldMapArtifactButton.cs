@@ -1,6 +1,5 @@
 using System.Linq;
 using PellaNo;
-using MyBox;
 using ELRENOR;
 using Sirenix.OdinInspector;
 using MiveRix;

@@ -1,5 +1,4 @@
 using System.Collections;
-using MyBox;
 using UnityEngine;
 
 [RequireComponent(typeof(CanvasGroup), typeof(RectTransform))]

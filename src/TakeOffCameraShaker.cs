@@ -4,7 +4,7 @@ using UnityEngine;
 
 using ELRENOR;
 
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 
 public class TakeOffCameraShaker : CameraShaker
 {

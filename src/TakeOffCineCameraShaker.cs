@@ -1,6 +1,6 @@
 using UnityEngine;
 using ELRENOR;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 
 public class TakeOffCineCameraShaker : CameraShaker
 {

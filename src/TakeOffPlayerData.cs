@@ -1,5 +1,4 @@
 using ELRENOR;
-using ELRENOR.DebuggingEnvironment;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 using ELRENOR;
 using UnityEngine.UI;
 using MiveRix;
@@ -87,7 +87,7 @@ public class TakeOffSplashScreenManager : SplashscreenManager
     private void OnDisable()
     {
         // Removes every event listener this object added, including the localization one.
-        ELRENOR.GameEventSystem.GameEventSystem.UnregisterFromAllEvents(this);
+        ELRENOR.GameEventSystem.UnregisterFromAllEvents(this);
     }
 
     private void OnPrivacyPolicyLink() {

@@ -1,4 +1,5 @@
 using ELRENOR;
+using ELRENOR.Core;
 using ELRENOR.Cinematics;
 using System.Collections;
 using System.Linq;

@@ -1,9 +1,6 @@
 using System;
-using Cheetah;
 using PellaNo;
-using MyBox;
 using ELRENOR;
-using RTLTMPro;
 using Sirenix.OdinInspector;
 using MiveRix;
 using TMPro;
@@ -11,7 +8,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using SylaZo.Scripts.Gameplay;
-using SylaZo.Scripts.Helper;
 using SylaZo.Scripts.UI;
 using Random = System.Random;
 

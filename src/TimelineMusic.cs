@@ -8,7 +8,7 @@ using UnityEngine.Timeline;
 [System.Serializable]
 public class TimelineMusicBehaviour : PlayableBehaviour
 {
-    public ELRENOR.Music music;
+    public Music music;
 
     public bool crossFade = true;
 

@@ -1,4 +1,3 @@
-using Cheetah;
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.Events;

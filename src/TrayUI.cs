@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ELRENOR;
-using RTLTMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

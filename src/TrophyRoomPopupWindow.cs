@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using ELRENOR;
-using ELRENOR.Web;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Serialization;

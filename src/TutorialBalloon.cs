@@ -1,4 +1,4 @@
-using ELRENOR.GameEventSystem;
+using static ELRENOR.GameEventSystem;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;

@@ -1,5 +1,4 @@
 using ELRENOR;
-using ELRENOR.Utils;
 using UnityEngine;
 using UnityEngine.Audio;
 

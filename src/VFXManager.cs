@@ -340,7 +340,7 @@ public class VFXManager : Singleton<VFXManager>
     /// </summary>
     void OnQualitySet(PerformanceManager.Quality quality)
     {
-        VFXEnabled = quality != PerformanceManager.Quality.LOW;
+        VFXEnabled = quality != PerformanceManager.Quality.Low;
     }
 
     private void ShowEndMessage(BaseObjective objective) {

@@ -1,7 +1,6 @@
 using ELRENOR;
 using TMPro;
 using UI.ResultScreen;
-using Unity.TouchFramework;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

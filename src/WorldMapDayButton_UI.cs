@@ -362,7 +362,7 @@ public class WorldMapDayButton_UI : ELRENOR.ELRENORMono
         }
         if (unlockPopupPrefab)
         {
-            ELRENOR.PopupManager.PopWindow(unlockPopupPrefab).Init(unlockedTitle, unlockedMessage, unlockedSecondMessage, unlockedShowUnlocked, unlockedSprite, PLayUnlockAnimation);
+            PopupManager.PopWindow(unlockPopupPrefab).Init(unlockedTitle, unlockedMessage, unlockedSecondMessage, unlockedShowUnlocked, unlockedSprite, PLayUnlockAnimation);
         }
         else
         {
@@ -481,11 +481,11 @@ public class WorldMapDayButton_UI : ELRENOR.ELRENORMono
             WorldMapLevelPopup popup;
             if (balancing.isChallenge)
             {
-                popup = (WorldMapLevelPopup) ELRENOR.PopupManager.PopWindow(ELRENOR.PopupManager.popupList.worldMapChallengePopup);
+                popup = (WorldMapLevelPopup) PopupManager.PopWindow(PopupManager.popupList.worldMapChallengePopup);
             }
             else
             {
-                popup = ELRENOR.PopupManager.PopWindow(ELRENOR.PopupManager.popupList.worldMapLevelPopup);
+                popup = PopupManager.PopWindow(PopupManager.popupList.worldMapLevelPopup);
             }
 
             popup.InitWithBalancing(balancing, levelResult);

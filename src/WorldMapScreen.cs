@@ -6,7 +6,6 @@ using ELRENOR;
 using MiveRix;
 using TMPro;
 using UI.ResultScreen;
-using Unity.TouchFramework;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using PellaNo;
 using ELRENOR;
-using RTLTMPro;
 using SylaZo.Scripts.UI.MapSplines;
 using UnityEngine;
 

@@ -14,7 +14,7 @@ namespace ELRENOR
     [RequireComponent(typeof(Animator))]
     [RequireComponent(typeof(Canvas))]
     [RequireComponent(typeof(GraphicRaycaster))]
-    public abstract class BaseWindow : MonoBehaviour
+    public abstract class BaseWindow : ELRENORMono
     {
         public event Action OnWindowOpenend;
         public event Action OnWindowClosed;

@@ -1,11 +1,7 @@
-using THNotificationSystem.Services;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Cheats;
 using ELRENOR;
-using THCheats;
-using TransformExtensionMethods;
 
 namespace ELRENOR
 {

@@ -1,7 +1,5 @@
 namespace ELRENOR {
 	using UnityEngine;
-	using ELRENOR.ScreenManagement;
-	using ELRENOR.MiniGame;
 	using SylaZo.Scripts.UI.PastRankUI;
     using SylaZo.Scripts.UI.MainMenu.Achievements;
     using SylaZo.Scripts.UI.WorldMap;

@@ -85,8 +85,8 @@ namespace ELRENOR
 
         public string Text
         {
-            get => field.text;
-            set => field.text = value;
+            get => this.field.text;
+            set => this.field.text = value;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections;
 using ELRENOR;
-using ELRENOR.Shared;
 using UnityEngine;
 
 namespace Tips
@@ -74,8 +73,8 @@ namespace Tips
         protected override Tip DoOpen(Vector3[] corners)
         {
             var popup = PopupManager.PopWindow(this.popup,
-                canvas: Object.FindObjectOfType<Shop>().GetComponent<Canvas>());
-            PointerManager.Block(PointerManager.PointerBlocker.PopupTutoriel, true);
+                wantedCanvas: Object.FindObjectOfType<Shop>().GetComponent<Canvas>());
+            PointerManager.Block((int)TakeOffPointerManager.eTakeOffBlockedBy.Tips, true);
             popup.Init(title, GetMessage(), secondMessage, false, sprite, () =>
             {
                 Seen();
@@ -86,7 +85,7 @@ namespace Tips
                 // Unblocking is delayed 0.1 s so the dismissing click does not reach the game
                 // underneath.
                 Singleton<PointerManager>.Instance.DelayExec(0.1f,
-                    () => PointerManager.Block(PointerManager.PointerBlocker.PopupTutoriel, false));
+                    () => PointerManager.Block((int)TakeOffPointerManager.eTakeOffBlockedBy.Tips, false));
             });
             return null;
         }

@@ -210,7 +210,7 @@ namespace Tips
         {
             if (block)
             {
-                PointerManager.Block(PointerManager.PointerBlocker.PopupTutoriel);
+                PointerManager.Block((int)TakeOffPointerManager.eTakeOffBlockedBy.Tips, true);
             }
 
             base.OnOpening();
@@ -249,7 +249,7 @@ namespace Tips
             {
                 // Unblock waits 0.1 s so the closing click is not passed to the game.
                 Singleton<PointerManager>.Instance.DelayExec(0.1f,
-                    () => PointerManager.Block(PointerManager.PointerBlocker.PopupTutoriel, false));
+                    () => PointerManager.Block((int)TakeOffPointerManager.eTakeOffBlockedBy.Tips, false));
             }
         }
 

@@ -1,12 +1,10 @@
 using System;
 using System.Collections;
 using DG.Tweening;
-using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using ELRENOR;
-using Unity.TouchFramework;
 using UnityEngine.Serialization;
 using SylaZo.Scripts.UI.PastRankUI;
 

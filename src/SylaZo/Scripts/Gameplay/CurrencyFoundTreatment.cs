@@ -27,9 +27,9 @@ namespace SylaZo.Scripts.Gameplay
         /// </summary>
         public bool InitResultGame(Customer customer)
         {
-            var currentResult = Singleton<ScoreSystem>.Instance;
+            var currentResult = ELRENOR.Singleton<ScoreSystem>.Instance;
             
-            if (Singleton<ScoreSystem>.Instance.AllOptionalsFound)
+            if (ELRENOR.Singleton<ScoreSystem>.Instance.AllOptionalsFound)
             {
                 return false;
             }
@@ -50,7 +50,7 @@ namespace SylaZo.Scripts.Gameplay
 
         public override bool HasGame()
         { // Hides reaction minigame if all optionals are found
-            if (Singleton<ScoreSystem>.Instance.AllOptionalsFound)
+            if (ELRENOR.Singleton<ScoreSystem>.Instance.AllOptionalsFound)
             {
                 return false;
             }
@@ -60,7 +60,7 @@ namespace SylaZo.Scripts.Gameplay
 
         public override Sprite GetBalloonSprite()
         { // Returns special balloon sprite if all optionals are found
-            if (Singleton<ScoreSystem>.Instance.AllOptionalsFound)
+            if (ELRENOR.Singleton<ScoreSystem>.Instance.AllOptionalsFound)
             {
                 return _allOptionalsFoundAltSprite;
             }

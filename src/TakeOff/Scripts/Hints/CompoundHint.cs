@@ -57,7 +57,7 @@ namespace TakeOff.Scripts.Hints
             _ingredientButtonToHintAt.DelayExec(ScriptableObjectSingleton<GameParameters>.Instance.showCompoundHintDuration / 1000f, () =>
             {
                 _ingredientButtonToHintAt = null;
-                Singleton<HintManager>.Instance.RequestHideHint(this);
+                ELRENOR.Singleton<HintManager>.Instance.RequestHideHint(this);
             });
         }
 
@@ -67,7 +67,7 @@ namespace TakeOff.Scripts.Hints
                 return;
 
             _ingredientButtonToHintAt = null;
-            Singleton<HintManager>.Instance.RequestHideHint(this);
+            ELRENOR.Singleton<HintManager>.Instance.RequestHideHint(this);
         }
         
         public override bool WantToShowHint()

@@ -58,7 +58,7 @@ namespace TakeOff.Scripts.Hints
             _hintAtGameButton.DelayExec(ScriptableObjectSingleton<GameParameters>.Instance.productMissingHintDuration / 1000f, () =>
             {
                 _hintAtGameButton = null;
-                Singleton<HintManager>.Instance.RequestHideHint(this);
+                ELRENOR.Singleton<HintManager>.Instance.RequestHideHint(this);
             });
         }
         

@@ -6,11 +6,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using SylaZo.Scripts.Settings;
 using SylaZo.Scripts.UI.PastRankUI;
-using SylaZo.Scripts.UI.ResultScreen;
-using SylaZo.Scripts.Utils;
-using SylaZo.Scripts.Utils.Extensions;
 
 namespace SylaZo.Scripts.UI.GamebarUI
 {

@@ -8,10 +8,6 @@ using UnityEngine.Events;
 using UnityEngine.Serialization;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
-using SylaZo.Scripts.Localization;
-using SylaZo.Scripts.Settings;
-using SylaZo.Scripts.UI.ResultScreen;
-using SylaZo.Scripts.Utils.Extensions;
 
 namespace SylaZo.Scripts.UI.GamebarUI
 {

@@ -1,0 +1,24 @@
+// Game class (was missing from the tree): the hero, arrived at the stock position with the parcel,
+// plays the stock animation, and the delivery counts as a success.
+using System.Collections;
+using ELRENOR;
+
+namespace DeliveryStates
+{
+    public class StockDeliveryState : DeliveryState
+    {
+        public override void begin()
+        {
+            base.begin();
+            StartCoroutine(Stock());
+        }
+
+        private IEnumerator Stock()
+        {
+            Delivery current = delivery;
+            yield return current.stockAnimation.PlayOn(_context.Character);
+            GameEventSystem.Events.deliverySuccess.Invoke(current);
+            _context.OnActionFinished();
+        }
+    }
+}

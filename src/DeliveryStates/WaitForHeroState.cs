@@ -1,0 +1,37 @@
+// Game class (was missing from the tree): the delivery man, once clicked, waits at the delivery
+// point until the hero starts working on the delivery objective, then does the exchange.
+using ELRENOR;
+
+namespace DeliveryStates
+{
+    public class WaitForHeroParam : DeliveryStateParam<WaitForHeroState>
+    {
+        public WaitForHeroParam(Delivery delivery) : base(delivery)
+        {
+        }
+    }
+
+    public class WaitForHeroState : DeliveryState
+    {
+        public override void begin()
+        {
+            base.begin();
+            GameEventSystem.Events.workStarting.AddListener(OnWorkStarting, this);
+        }
+
+        public override void end()
+        {
+            GameEventSystem.UnregisterFromAllEvents(this);
+            base.end();
+        }
+
+        private void OnWorkStarting(GameButton button)
+        {
+            if (delivery != null && button == delivery.owner)
+            {
+                GameEventSystem.UnregisterFromAllEvents(this);
+                GotoState(new DoExchangeParam(delivery));
+            }
+        }
+    }
+}

@@ -1,0 +1,27 @@
+// Game class (was missing from the tree): owns a PlayableDirector and binds its timeline's tracks
+// to the scene objects named like the track groups.
+using UnityEngine;
+using UnityEngine.Playables;
+
+[RequireComponent(typeof(PlayableDirector))]
+public class DirectorController : MonoBehaviour
+{
+    private PlayableDirector _director;
+
+    public PlayableDirector Director
+    {
+        get
+        {
+            if (!_director)
+            {
+                _director = GetComponent<PlayableDirector>();
+            }
+            return _director;
+        }
+    }
+
+    public void RebindTracks()
+    {
+        Director.RebindTracks();
+    }
+}

@@ -1,0 +1,60 @@
+// Game class (was missing from the tree): the balloon over a generator showing the product it
+// needs; clicking it raises generatorBalloonClicked.
+using System.Collections;
+using ELRENOR;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GeneratorBalloon : Balloon
+{
+    [SerializeField]
+    private Image productImage;
+
+    public Generator Generator { get; private set; }
+    public Product Product { get; private set; }
+
+    public void InitWithProduct(Product product, Generator generator)
+    {
+        Product = product;
+        Generator = generator;
+        ChangeBalloonDisplayedSprite(product ? product.sprite : null);
+        if (pointable && parentCanvas)
+        {
+            pointable.ActivateUIPointable(parentCanvas.transform.position, true);
+        }
+    }
+
+    public override void ChangeBalloonDisplayedSprite(Sprite newSprite)
+    {
+        if (productImage)
+        {
+            productImage.sprite = newSprite;
+        }
+    }
+
+    public void OnClicked()
+    {
+        if (Generator)
+        {
+            GameEventSystem.Events.generatorBalloonClicked.Invoke(Generator);
+        }
+    }
+
+    public override IEnumerator Init()
+    {
+        yield return base.Init();
+        if (!BalloonAnimator.runtimeAnimatorController)
+        {
+            OnOpened();
+        }
+    }
+
+    public override void Close()
+    {
+        base.Close();
+        if (!BalloonAnimator || !BalloonAnimator.runtimeAnimatorController)
+        {
+            DestroyBalloonAndCanvas();
+        }
+    }
+}

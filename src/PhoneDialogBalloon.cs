@@ -1,0 +1,29 @@
+// Game class (was missing from the tree): a dialog balloon styled as a phone message, showing the
+// caller's picture, name and the message time.
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PhoneDialogBalloon : DialogBalloon
+{
+    [SerializeField] private Image characterImage;
+    [SerializeField] private TextMeshProUGUI characterNameText;
+    [SerializeField] private TextMeshProUGUI timeText;
+
+    public void SetPhoneInfo(Sprite characterSprite, string characterName, string phoneTime)
+    {
+        if (characterImage)
+        {
+            characterImage.sprite = characterSprite;
+            characterImage.gameObject.SetActive(characterSprite != null);
+        }
+        if (characterNameText)
+        {
+            characterNameText.SetText(characterName ?? "");
+        }
+        if (timeText)
+        {
+            timeText.SetText(phoneTime ?? "");
+        }
+    }
+}
