@@ -112,7 +112,7 @@ public class AppsflyerManager : MonoBehaviour
         // "cost" reads the needed treasure count at index gateNumber-1, so gate 3 reports the
         // requirement stored at index 2.
         var dict = StrDict("lock", gateNumber.ToString(),
-            "cost", MiveRix.Singleton<MapUnlockManager>.Instance.GetTreasuresCurrentAndNeededForGate(gateNumber-1).needed.ToString(),
+            "cost", MiveRix.Singleton<MapUnlockManager>.Instance.GetTreasuresCurrentAndNeededForGate(gateNumber-1).Item2.ToString(),
             "currency", "treasures"
             );
         AppsFlyer.trackRichEvent("lock_removed", dict);

@@ -53,7 +53,7 @@ public class ArtifactMap : MonoBehaviour
         if (nextButtonIndex >= 0)
         {
             ArtifactMapManager.Instance.FocusOnButton(ArtifactMapButtons[nextButtonIndex],
-                true, GameParameters.Instance.ArtifactMapRotationCurve);
+                true, GameParameters.Instance.ArtifactMapRotationCurve, null);
         }
     }
 

@@ -154,7 +154,7 @@ public class ArtifactPieceFoundMinigame : THMinigame<ArtifactPieceFoundMinigameP
             // offset by the preassembled pieces, e.g. 1 found + 2 preassembled of 3 to find reads
             // "4/5".
             _pieceCountText.text = $"{ScoreSystem.Instance.ArtifactPiecesFound + 1 + artifact.PreassembledArtifactPieces}/{LevelScheduler.Instance.CurrentLevel.digFindConfig.ArtifactPiecesToFind + artifact.PreassembledArtifactPieces}";
-            GameEventSystem.Events.digObjectFound.Invoke(new DigFindEventData(LevelBalancing.DigFindType.Artifact));
+            GameEventSystem.Events.digObjectFound.Invoke(new DigFindEventData(LevelBalancing.DigFindType.Artifact, 0));
         }
 		
 		

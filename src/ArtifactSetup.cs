@@ -104,7 +104,7 @@ public class ArtifactSetup : ScriptableObject, IMuseumObject
         float scale = 1 / Mathf.Max(meshBounds.size.z, meshBounds.size.x, meshBounds.size.y);
         obj.transform.localScale = Vector3.one * scale;
         obj.transform.localPosition -= meshBounds.center * scale;
-        obj.SetLayer(layerName);
+        obj.SetLayer(layerName, true);
         return parrent;
     }
 

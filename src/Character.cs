@@ -824,7 +824,7 @@ public class Character : ELRENORMono
 
     public void PlaySFX(SFX sfx)
     {
-        SFXSingletonPlayer.StaticPlay(sfx, mixerGroup: audioMixerGroup);
+        SFXSingletonPlayer.StaticPlay(sfx, audioMixerGroup: audioMixerGroup);
     }
 
     /// <summary>

@@ -57,7 +57,7 @@ public class CineSimpleGameMixerBehaviour : PlayableBehaviour
 					// Places the gesture at the anchor's screen position, seen through the main
 					// camera.
 					currentGesture.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, input.anchorPoint.Get().transform.position);
-					currentGesture.InitWithParams(input.gestureParameters);
+					currentGesture.InitWithParams(input.gestureParameters, null);
 					currentGesture.onGestureComplete += OnGestureComplete;
 					input.hasBeenPlayed = true;
 				}

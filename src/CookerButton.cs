@@ -86,7 +86,7 @@ public class CookerButton : ItemButtonWithResult
         // station is unavailable or busy.
         if(Hero.Instance.Inventory.IsFull())
         {
-            Events.inventoryFull.Invoke();
+            Events.inventoryFull.Invoke(cookingItem.product);
             return false;
         }
         if(!available)

@@ -245,7 +245,7 @@ public class Customer : CharacterBehaviour
             waitingRoom.AddCustomerToQueue(this);
             firstStationToTry = null;
             MoveToParam paramMoveTo = new MoveToParam(new NavmeshPoint(
-                CustomerSpawner.GetFarthestExitPoint(this),
+                CustomerSpawner.GetFarthestExitPoint(this, false),
                 NavmeshPoint.SpaceParam.WorldSpace));
             var paramWaitForWaitingRoom = new WaitForWaitingRoomParams(Singleton<WaitingRoom>.Instance.extraClientWaitTime);
 
@@ -253,7 +253,7 @@ public class Customer : CharacterBehaviour
             // farthest exit point if no seat frees up.
             EnqueueStateParams(paramWaitForWaitingRoom, paramMoveTo);
 
-            var anchorPoint = waitingRoom.extraCustomerPoint as AnchorPoint;
+            var anchorPoint = (AnchorPoint)waitingRoom.extraCustomerPoint;
             // Falls back to the waiting room's own position when the extra point is not an anchor
             // point.
             MoveToParam paramMoveToPoint = anchorPoint != null ?  new MoveToParam(anchorPoint) :
@@ -538,7 +538,7 @@ public class Customer : CharacterBehaviour
 
         ClearStateQueue();
         MoveToParam paramMoveTo = new MoveToParam(new NavmeshPoint(
-            CustomerSpawner.GetFarthestExitPoint(this),
+            CustomerSpawner.GetFarthestExitPoint(this, true),
             NavmeshPoint.SpaceParam.WorldSpace));
         _machine.changeState(paramMoveTo);
     }

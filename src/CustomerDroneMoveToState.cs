@@ -21,7 +21,7 @@ public class CustomerDroneMoveToState : CustomerMoveToState {
         lookAtDirectionAtEnd =
             approachPoint == null ? new Vector3(0, 0, -1) : approachPoint.WorldDirection;
 
-        _context.SetLookAt(endPosition, instant: false);
+        _context.SetLookAt(endPosition, instantLookAt: false);
         
         if (sPos == endPosition) {
             Finished();

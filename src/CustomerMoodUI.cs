@@ -337,7 +337,7 @@ public class CustomerMoodUI : ELRENORMono
             // matching heart arrives.
             if (i < currentNbFullHearts)
             {
-                hearts[i].Fill();
+                hearts[i].Fill(1f);
             }
             else if (i == currentNbFullHearts)
             {

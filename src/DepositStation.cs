@@ -89,7 +89,7 @@ public class DepositStation : ELRENORMono
                 // anchors uses anchor 1.
                 var anchorIndex = settingIndex % respawnPosition.Length;
                 Vector3 depositPosition = respawnPosition[anchorIndex].WorldPosition;
-                var pickupIndex = settingIndex % pickupPosition.Length;
+                var pickupIndex = settingIndex % this.pickupPosition.Length;
                 Vector3 pickupPosition = this.pickupPosition[pickupIndex].WorldPosition;
                 StartCoroutine(MoveFromDespositToPickup(setting, deposit, depositPosition, pickupPosition));
             }

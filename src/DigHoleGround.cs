@@ -98,7 +98,7 @@ public class DigHoleGround : MonoBehaviour
         _currentHeight = height;
 
         // _topPosition sets x and y. The current z is kept.
-        transform.position = _topPosition.WithZ(transform.position.z);
+        transform.position = ((Vector3)_topPosition).WithZ(transform.position.z);
         transform.position += Vector3.down * _maxDepth * (1f - _currentHeight);
 
         if (Application.isPlaying)

@@ -201,7 +201,7 @@ public class Generator : GameButton
 
         SFXSingletonPlayer.StaticPlay(_startSFX, ScriptableObjectSingleton<GameParameters>.Instance.generatorAMG);
 
-        this.DelayExec(_startSFX.GetAudioClip().length, () =>
+        this.DelayExec(_startSFX.GetAudioClip(0).length, () =>
         {
             SFXSingletonPlayer.StaticPlay(workSFX, ScriptableObjectSingleton<GameParameters>.Instance.generatorAMG);
         });

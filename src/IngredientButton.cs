@@ -47,7 +47,7 @@ public class IngredientButton : ItemButton
         if (!IsAvailable()) return false;
 
         var            inventory        = hero.Inventory;
-        LootObject[]   possibleProducts = parentAssembler.GetLootProductsOf(parentButton: this);
+        var            possibleProducts = parentAssembler.GetLootProductsOf(this);
         bool           canStillBring    = inventory.ContainsReservationFor(possibleProducts);
         // Refuses when the inventory is full and nothing is reserved for this ingredient's
         // products, or when every slot is filled even though one is reserved.

@@ -760,7 +760,7 @@ public class LevelScheduler : Singleton<LevelScheduler>
         // game is paused.
         PauseManager.IsPaused = false;
         GameEventSystem.Events.onClearLevel.Invoke();
-        Singleton<MusicManager>.Instance.Stop(withFadeOut:true);
+        Singleton<MusicManager>.Instance.Stop(fadeOut:true);
         GameEventSystem.Events.levelLeft.Invoke();        
     }
 

@@ -35,7 +35,7 @@ public class MainMenuManager : Singleton<MainMenuManager>
     {
         // Lighting is applied for time 0 without animation, so the menu opens in its starting
         // light state.
-        LightingSettings.ApplyLightSetting(_lighting.EvaluateForTime(0), animate: false);
+        LightingSettings.ApplyLightSetting(_lighting.EvaluateForTime(0));
         LightingSettings.ApplyAreaLightValues(_areaLampLighting.EvaluateForTime(0));
 
         // Reading the instance forces the GameParameters asset to load; the bool itself is unused.

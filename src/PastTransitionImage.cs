@@ -2,5 +2,5 @@
 /// Registers with the pipeline for the past-level transition pass.
 /// </summary>
 public class PastTransitionImage : SpecialRenderPassObject {
-    public override RenderPassType RequiredType => RenderPassType.PastLevelTransition;
+    public override SylaZo.Scripts.SRP.RenderPassType RequiredType => SylaZo.Scripts.SRP.RenderPassType.PastLevelTransition;
 }

@@ -187,7 +187,7 @@ public class PauseMenu : PopupBaseWindow {
 		base.OnOpened();
 		// Listeners added here are removed in OnClosing through UnregisterFromAllEvents.
 		using (var context = GameEventSystem.Context(this)) {
-			context.creditsClicked.AddListener(Close);
+			((EventHolder)context).creditsClicked.AddListener(Close);
 		}
 
 	}

@@ -136,7 +136,7 @@ public class ProductAskedHint : ProductButtonHint
         GetCustomersAskingForProduct();
         if (customersAskingForProduct.Count < 1)
         {
-            helpedCustomer = null;
+            this.helpedCustomer = null;
             ingredientsForAskedProduct = null;
             return null;
         }
@@ -224,7 +224,7 @@ public class ProductAskedHint : ProductButtonHint
         GetCustomersAskingForProduct();
         if (customersAskingForProduct.Count < 1)
         {
-            helpedCustomer = null;
+            this.helpedCustomer = null;
             ingredientsForAskedProduct = null;
             return false;
         }

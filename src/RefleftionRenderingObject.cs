@@ -6,5 +6,5 @@ using UnityEngine;
 [RequireComponent(typeof(Renderer))]
 public abstract class RefleftionRenderingObject : SpecialRenderPassObject {
     public abstract Matrix4x4 GetReflectionMatrix();
-    public override RenderPassType RequiredType => RenderPassType.Reflections;
+    public override SylaZo.Scripts.SRP.RenderPassType RequiredType => SylaZo.Scripts.SRP.RenderPassType.Reflections;
 }

@@ -14,10 +14,10 @@ public class RestockHint : GameHint
     {
         restockButtons.Clear();
         // Restockers are collected once per shift, so restockers spawned later are never matched.
-        restockButtons.AddRange(FindObjectsOfType<RestockButton>()); //FIND OBJECT OF TYPE = SLOW
+        restockButtons.AddRange(UnityEngine.Object.FindObjectsOfType<RestockButton>()); //FIND OBJECT OF TYPE = SLOW
 
         restockCookers.Clear();
-        restockCookers.AddRange(FindObjectsOfType<SelfCookingItemButton>());
+        restockCookers.AddRange(UnityEngine.Object.FindObjectsOfType<SelfCookingItemButton>());
 
         futureHints.Clear();
     }
@@ -88,7 +88,7 @@ public class RestockHint : GameHint
 
         foreach (var restock in restockCookers)
         {
-            if (restock.resultType != SelfCookingItemButton.ResultType.Restock) continue;
+            if (restock.resultType != SelfCookingItemButton.eCookingResult.restock) continue;
 
             if (restock.cookingToRestockItems.Any(o => o.restock.itemButtons.Contains(itemButton)))
             {

@@ -138,7 +138,7 @@ public class Shop : ELRENORMono
 	public void InitShop()
 	{
 		PointerManager.Instance.SetBlockTo((int)TakeOffPointerManager.eTakeOffBlockedBy.Shop, value: true);
-		MusicManager.Instance.Play(ScriptableObjectSingleton<GameParameters>.Instance.enteringShopMusic, loop: true);
+		MusicManager.Instance.Play(ScriptableObjectSingleton<GameParameters>.Instance.enteringShopMusic);
 		// Assigns the field directly to skip saving and refreshing before buttons exist.
 		_currentPlayerMoney = PlayerData.LoadInt("PlayerMoney", 0);
 		FindPurchasableUpgradables();

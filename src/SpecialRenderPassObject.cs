@@ -6,7 +6,7 @@ using SylaZo.Scripts.SRP;
 /// </summary>
 [ExecuteInEditMode]
 public abstract class SpecialRenderPassObject : MonoBehaviour {
-    public abstract RenderPassType RequiredType { get; }
+    public abstract SylaZo.Scripts.SRP.RenderPassType RequiredType { get; }
 
     /// <summary>
     /// Overrides must call base or the object never registers with, or unregisters from, the

@@ -248,7 +248,7 @@ public class StayAlertObjective : BaseObjective
             // running away.
             using (var context = GameEventSystem.Context(this))
             {
-                context.objectiveClicked.AddListener(ObjectiveClicked);
+                ((EventHolder)context).objectiveClicked.AddListener(ObjectiveClicked);
             }
         }
 

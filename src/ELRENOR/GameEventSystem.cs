@@ -10,13 +10,12 @@ namespace ELRENOR
     {
         public class RegisteringContext : IDisposable
         {
-            private readonly object owner;
-            private bool disposed;
+            internal readonly object owner;
 
             internal RegisteringContext(object owner)
             {
                 this.owner = owner;
-                contextOwners.Push(owner);
+                openContexts.Add(this);
             }
 
             public EventHolder ToEventHolder()
@@ -31,15 +30,7 @@ namespace ELRENOR
 
             public void Dispose()
             {
-                if (disposed)
-                {
-                    return;
-                }
-                disposed = true;
-                if (contextOwners.Count > 0 && ReferenceEquals(contextOwners.Peek(), owner))
-                {
-                    contextOwners.Pop();
-                }
+                openContexts.Remove(this);
             }
         }
 
@@ -52,7 +43,7 @@ namespace ELRENOR
 
         private static readonly GameEventSystem instance = new GameEventSystem();
         private static readonly EventHolder events = new EventHolder();
-        private static readonly Stack<object> contextOwners = new Stack<object>();
+        private static readonly List<RegisteringContext> openContexts = new List<RegisteringContext>();
         private readonly Dictionary<object, List<Registration>> registrations = new Dictionary<object, List<Registration>>(ReferenceEqualityComparer.Instance);
 
         private GameEventSystem()
@@ -116,11 +107,11 @@ namespace ELRENOR
         // Listeners added outside any context are not owned by anyone and stay until removed one by one.
         private void Record(object gameEvent, Delegate action, Action remove)
         {
-            if (contextOwners.Count == 0)
+            if (openContexts.Count == 0)
             {
                 return;
             }
-            object owner = contextOwners.Peek();
+            object owner = openContexts[openContexts.Count - 1].owner;
             if (owner == null)
             {
                 return;

@@ -182,7 +182,7 @@ namespace ELRENOR
             Written(key);
         }
 
-        public static int LoadInt(string key, int defaultValue)
+        public static int LoadInt(string key, int defaultValue = 0)
         {
             string fullKey = ProfileKey(key);
             return PlayerPrefs.HasKey(fullKey) ? PlayerPrefs.GetInt(fullKey) : defaultValue;
@@ -194,7 +194,7 @@ namespace ELRENOR
             Written(key);
         }
 
-        public static float LoadFloat(string key, float defaultValue)
+        public static float LoadFloat(string key, float defaultValue = 0f)
         {
             string fullKey = ProfileKey(key);
             return PlayerPrefs.HasKey(fullKey) ? PlayerPrefs.GetFloat(fullKey) : defaultValue;
@@ -206,7 +206,7 @@ namespace ELRENOR
             Written(key);
         }
 
-        public static string LoadString(string key, string defaultValue)
+        public static string LoadString(string key, string defaultValue = "")
         {
             string fullKey = ProfileKey(key);
             return PlayerPrefs.HasKey(fullKey) ? PlayerPrefs.GetString(fullKey, defaultValue) : defaultValue;

@@ -158,18 +158,19 @@ namespace ELRENOR
                 _blockInput = value;
                 if (value)
                 {
-                    // Starts by name, so the coroutine must be stopped by the same name; setting
-                    // true again starts a second timer without stopping the first.
-                    SingletonAutoInstance<MonoBehaviourExtensions.DelayExecInstance>.Instance.StartCoroutine(
-                        nameof(ResetBlockInput));
+                    // Setting true again starts a second timer without stopping the first.
+                    _resetBlockInput = SingletonAutoInstance<MonoBehaviourExtensions.DelayExecInstance>.Instance.StartCoroutine(
+                        ResetBlockInput());
                 }
-                else
+                else if (_resetBlockInput != null)
                 {
                     SingletonAutoInstance<MonoBehaviourExtensions.DelayExecInstance>.Instance.StopCoroutine(
-                        nameof(ResetBlockInput));
+                        _resetBlockInput);
                 }
             }
         }
+
+        static Coroutine _resetBlockInput;
 
         static IEnumerator ResetBlockInput()
         {

@@ -9,10 +9,5 @@ namespace ELRENOR
             : base(key, defaultValue, (k, v) => PlayerPrefs.SetInt(k, v ? 1 : 0), (k, d) => PlayerPrefs.HasKey(k) ? PlayerPrefs.GetInt(k) != 0 : d)
         {
         }
-
-        public static implicit operator bool(SavedBool saved)
-        {
-            return saved != null && saved.Value;
-        }
     }
 }

@@ -40,5 +40,10 @@ namespace ELRENOR
                 UnityEngine.PlayerPrefs.Save();
             }
         }
+
+        public static implicit operator T(SavedPlayerData<T> saved)
+        {
+            return saved == null ? default(T) : saved.Value;
+        }
     }
 }

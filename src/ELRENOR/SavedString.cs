@@ -9,10 +9,5 @@ namespace ELRENOR
             : base(key, defaultValue, (k, v) => PlayerPrefs.SetString(k, v ?? ""), (k, d) => PlayerPrefs.HasKey(k) ? PlayerPrefs.GetString(k, d) : d)
         {
         }
-
-        public static implicit operator string(SavedString saved)
-        {
-            return saved == null ? null : saved.Value;
-        }
     }
 }

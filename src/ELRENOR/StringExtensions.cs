@@ -1,10 +1,16 @@
-// Rich-text helpers for log and cheat messages: <color>/<b> tags around a string.
+// String helpers: localization by id, and rich-text <color>/<b> tags for log and cheat messages.
 using UnityEngine;
 
 namespace ELRENOR
 {
     public static class StringExtensions
     {
+        // The text of this localization id in the current language.
+        public static string Localize(this string id)
+        {
+            return Localization.Localize(id);
+        }
+
         public static string InColor(this string text, Color color)
         {
             return "<color=#" + ToHex(color.r) + ToHex(color.g) + ToHex(color.b) + ToHex(color.a) + ">" + text + "</color>";

@@ -23,15 +23,36 @@ namespace ELRENOR
             }
         }
 
-        // "Root/Parent/Name" of the component's object in its scene hierarchy.
-        public static string HierarchyPath(this Component component)
+        // "Root/Parent/Name" of the component's object in its scene hierarchy, after "Scene:" on request.
+        public static string HierarchyPath(this Component component, bool includeScene = false)
         {
             string path = component.name;
             for (Transform t = component.transform.parent; t != null; t = t.parent)
             {
                 path = t.name + "/" + path;
             }
-            return path;
+            return includeScene ? component.gameObject.scene.name + ":" + path : path;
+        }
+
+        // First descendant (depth first) with that name, or null.
+        public static Transform FindRecursive(this Transform transform, string name)
+        {
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                Transform child = transform.GetChild(i);
+                if (child.name == name) return child;
+                Transform found = child.FindRecursive(name);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        // Back to the parent's origin: no local offset, rotation or scale.
+        public static void Reset(this Transform transform)
+        {
+            transform.localPosition = Vector3.zero;
+            transform.localRotation = Quaternion.identity;
+            transform.localScale = Vector3.one;
         }
     }
 }

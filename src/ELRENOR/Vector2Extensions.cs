@@ -25,5 +25,10 @@ namespace ELRENOR
             intersection = p1 + r * ratio;
             return ratio >= 0f && ratio <= 1f && otherRatio >= 0f && otherRatio <= 1f;
         }
+
+        public static Vector3 ToXY(this Vector2 vector, float z)
+        {
+            return new Vector3(vector.x, vector.y, z);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Linq;
+using ghsdk;
 using obrario;
 using ELRENOR;
 using Sirenix.OdinInspector;

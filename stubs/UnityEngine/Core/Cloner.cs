@@ -109,7 +109,7 @@ namespace UnityEngine
                 if (c.m_Destroyed || c is Transform) continue;
                 Component nc = (Component)map[c];
                 if (c is Behaviour b) ((Behaviour)nc).m_Enabled = b.m_Enabled;
-                CopyFields(c, nc, map, 0);
+                CopySerialized(c, nc, map);
             }
             foreach (Transform child in src.m_Transform.m_Children)
             {
@@ -131,11 +131,19 @@ namespace UnityEngine
                     ? (Object)Activator.CreateInstance(type, true)
                     : (Object)RuntimeHelpers.GetUninitializedObject(type);
             }
+            if (copy.m_InstanceID == 0) copy.AssignNewId();
             copy.m_Name = original.m_Name + "(Clone)";
             copy.m_HideFlags = original.m_HideFlags;
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance) { [original] = copy };
-            CopyFields(original, copy, map, 0);
+            CopySerialized(original, copy, map);
             return copy;
+        }
+
+        static void CopySerialized(object src, object dst, Dictionary<object, object> map)
+        {
+            if (src is ISerializationCallbackReceiver before) before.OnBeforeSerialize();
+            CopyFields(src, dst, map, 0);
+            if (dst is ISerializationCallbackReceiver after) after.OnAfterDeserialize();
         }
 
         static FieldInfo[] FieldsOf(Type type)

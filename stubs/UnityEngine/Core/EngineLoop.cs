@@ -123,6 +123,12 @@ namespace UnityEngine
             PlayerPrefs.Unload();
         }
 
+        // Sends OnApplicationPause(paused) to every live MonoBehaviour, as when the player window loses or regains focus.
+        public static void SetApplicationPaused(bool paused)
+        {
+            Broadcast("OnApplicationPause", paused);
+        }
+
         // Builds objects the way a loaded scene holds them: Awake/OnEnable of everything created inside
         // build run after build returns, so the builder can wire serialized fields first.
         public static void Build(Action build)

@@ -42,6 +42,11 @@ namespace UnityEngine.Events
             if (i >= 0) m_Listeners.RemoveAt(i);
         }
 
+        protected void Invoke(object[] parameters)
+        {
+            foreach (Delegate d in Snapshot()) d.DynamicInvoke(parameters);
+        }
+
         internal Delegate[] Snapshot()
         {
             if (m_Listeners == null) m_Listeners = new List<Delegate>();

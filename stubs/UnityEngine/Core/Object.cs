@@ -19,6 +19,12 @@ namespace UnityEngine
             m_InstanceID = ++s_NextId;
         }
 
+        // For objects made without running a constructor (clones of types without a parameterless one).
+        internal void AssignNewId()
+        {
+            m_InstanceID = ++s_NextId;
+        }
+
         public string name
         {
             get { return this is Component c && c.m_GameObject != null ? c.m_GameObject.m_Name : m_Name; }

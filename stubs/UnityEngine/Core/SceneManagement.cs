@@ -135,6 +135,9 @@ namespace UnityEngine.SceneManagement
             s_Pending.Clear();
             s_Building = null;
             s_DontDestroy = null;
+            sceneLoaded = null;
+            sceneUnloaded = null;
+            activeSceneChanged = null;
             s_Active = new SceneData { Name = "Untitled", Path = "", IsLoaded = true };
             s_Loaded.Add(s_Active);
         }

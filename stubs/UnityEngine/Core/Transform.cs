@@ -78,6 +78,12 @@ namespace UnityEngine
             set { rotation = Quaternion.LookRotation(value); }
         }
 
+        public Vector3 up
+        {
+            get { return rotation * Vector3.up; }
+            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
+        }
+
         internal Matrix4x4 LocalMatrix => Matrix4x4.TRS(GetLocalPosition(), m_LocalRotation, m_LocalScale);
 
         internal Matrix4x4 LocalInverseMatrix

@@ -210,6 +210,7 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
+        public bool updateWhenOffscreen;
         Mesh m_Mesh;
         Bounds? m_LocalBounds;
         readonly Dictionary<int, float> m_Weights = new Dictionary<int, float>();

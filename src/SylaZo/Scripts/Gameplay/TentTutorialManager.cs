@@ -65,7 +65,7 @@ public class TentTutorialManager : MiveRix.Singleton<TentTutorialManager>
 		CameraGroup.ResetBaseOrthographicSizeAndZoom();
 		CameraGroup.SetMaskColor(Color.clear);
 		// Saving this key makes StartTutorial exit at once on later runs.
-		PlayerData.SaveObject(nameof(TentTutorialPlayed), true);
+		PlayerData.SaveObject(TakeOffPlayerData.TentTutorialPlayedKey, true);
 		TentScreen.Instance.ShowTutorialMap();
 	}
 
@@ -74,13 +74,13 @@ public class TentTutorialManager : MiveRix.Singleton<TentTutorialManager>
 	{
 		WorldMap_UI.lastSelectedlevel = GameParameters.Instance.TutorialLevel;
 		// Clearing the key lets the cutscene replay from the inspector.
-		PlayerData.Delete(nameof(TentTutorialPlayed));
+		PlayerData.Delete(TakeOffPlayerData.TentTutorialPlayedKey);
 		StartCoroutine(StartTutorial());
 	}
 
 	public IEnumerator StartTutorial()
 	{
-		if (PlayerData.HasKey(nameof(TentTutorialPlayed)))
+		if (PlayerData.HasKey(TakeOffPlayerData.TentTutorialPlayedKey))
 		{
 			yield break;
 		}

@@ -23,8 +23,8 @@ namespace TakeOff.Scripts.Hints
         {
             _productButtons.Clear();
             _compoundAssemblers.Clear();
-            _productButtons.AddRange(FindObjectsOfType<ProductButton>());
-            _compoundAssemblers.AddRange(FindObjectsOfType<CompoundAssembler>());
+            _productButtons.AddRange(UnityEngine.Object.FindObjectsOfType<ProductButton>());
+            _compoundAssemblers.AddRange(UnityEngine.Object.FindObjectsOfType<CompoundAssembler>());
         }
 
         protected GameButton GetButtonForProduct(Product requestedProduct)

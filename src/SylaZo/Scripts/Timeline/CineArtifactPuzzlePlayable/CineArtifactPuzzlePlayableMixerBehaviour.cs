@@ -28,7 +28,7 @@ namespace SylaZo.Scripts.Timeline.CineArtifactPuzzlePlayable
                 if (inputPlayable.GetPlayState() == PlayState.Playing)
                 {
                     PlayerData.Delete("ArtifactPuzzleDone_" + input.ArtifactSetupToPuzzle.name);
-                    ArtifactMapManager.Instance.ShowArtifactMap(input.ArtifactSetupToPuzzle);
+                    ArtifactMapManager.Instance.ShowArtifactMap(input.ArtifactSetupToPuzzle, new System.Collections.Generic.List<LevelBalancing>(), null);
                     input.Director.Pause();
                     _isDone = true;
                 }
