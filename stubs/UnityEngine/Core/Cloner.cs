@@ -171,6 +171,29 @@ namespace UnityEngine
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
 
+        // As Unity's serializer does for a new script: serialized strings, arrays, lists and fields of [Serializable]
+        // class types that the constructor left null get an empty value (nested ones too).
+        internal static void FillSerializedDefaults(object obj, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (FieldInfo f in FieldsOf(obj.GetType()))
+            {
+                if (f.DeclaringType.Assembly == s_StubsAssembly || f.GetValue(obj) != null) continue;
+                Type t = f.FieldType;
+                object v = null;
+                if (t == typeof(string)) v = "";
+                else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
+                else if (t.IsClass && !t.IsAbstract && IsPlainSerializable(t) && !typeof(Object).IsAssignableFrom(t)
+                         && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                {
+                    v = Activator.CreateInstance(t, true);
+                    FillSerializedDefaults(v, depth + 1);
+                }
+                if (v != null) f.SetValue(obj, v);
+            }
+        }
+
         static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
         {
             foreach (FieldInfo f in FieldsOf(src.GetType()))

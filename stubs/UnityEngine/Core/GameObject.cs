@@ -140,6 +140,7 @@ namespace UnityEngine
                 }
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            if (c is MonoBehaviour) Cloner.FillSerializedDefaults(c);
             AttachComponent(c);
             if (!m_Asset && activeInHierarchy) EngineLoop.ActivateComponent(c);
             return c;

@@ -20,6 +20,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Cloner.FillSerializedDefaults(so);
             so.Awaken();
             return so;
         }
