@@ -24,7 +24,6 @@ public static class GameData
 
     public static void Register()
     {
-        assets.Clear();
         Mixer = new AudioMixer { name = "Master" };
 
         Dig = Asset<Treatment>("Dig");
@@ -115,11 +114,6 @@ public static class GameData
         Fields.Set(popups, "endOfShiftPopupPresent", results);
         Resources.Register("Parameters/PopupList", popups);
         Resources.Register("Popups/EndOfShiftPresentPopup", results.gameObject);
-
-        foreach (ScriptableObject asset in assets)
-        {
-            Serialized.Defaults(asset, 0);
-        }
     }
 
     // A balloon prefab: an image, and the pointable its clicks come through (a small box above the anchor).
@@ -135,7 +129,6 @@ public static class GameData
             Fields.Set(pointable, "hitboxes", new List<Rect> { new Rect(-0.4f, 0f, 0.8f, 0.8f) });
             T balloon = go.AddComponent<T>();
             Fields.Set(balloon, "pointable", pointable);
-            Serialized.Defaults(go);
             return balloon;
         });
     }
@@ -151,13 +144,10 @@ public static class GameData
         };
     }
 
-    static readonly List<ScriptableObject> assets = new List<ScriptableObject>();
-
     static T Asset<T>(string name) where T : ScriptableObject
     {
         T asset = ScriptableObject.CreateInstance<T>();
         asset.name = name;
-        assets.Add(asset);
         return asset;
     }
 }

@@ -135,7 +135,6 @@ public static class LevelScene
             particles.AddComponent<ParticleSystem>();
             particles.AddComponent<ParticleSystemRenderer>();
             var heart = Parts.Fill(go.AddComponent<SpinningHeart_UI>());
-            Serialized.Defaults(go);
             return heart;
         });
     }
@@ -156,7 +155,6 @@ public static class LevelScene
                 particles.AddComponent<ParticleSystemRenderer>();
             }
             T component = Parts.Fill(go.AddComponent<T>());
-            Serialized.Defaults(go);
             return component;
         });
     }
@@ -247,7 +245,6 @@ public static class LevelScene
             moodUI.heartUIPrefab = UIPrefab<HeartUI>("HeartUI").transform;
             moodUI.glowVFXPrefab = EngineLoop.BuildAsset(() => new GameObject("MoodGlow", typeof(RectTransform), typeof(Animator)).transform);
             moodUI.spacingForHearts = new AnimationCurve(new Keyframe(0f, 0.3f), new Keyframe(10f, 0.3f));
-            Serialized.Defaults(go);
             return go;
         });
     }

@@ -19,10 +19,10 @@ public static class PlayerRun
 
         GameData.Register();
 
-        RegisterScene("Assets/Scenes/Splash.unity", StartScenes.BuildSplash);
-        RegisterScene("Assets/Scenes/Start.unity", StartScenes.BuildStart);
-        RegisterScene("Assets/Scenes/WorldMap.unity", StartScenes.BuildWorldMap);
-        RegisterScene("Assets/Scenes/Digsite.unity", LevelScene.Build);
+        SceneManager.RegisterScene("Assets/Scenes/Splash.unity", StartScenes.BuildSplash);
+        SceneManager.RegisterScene("Assets/Scenes/Start.unity", StartScenes.BuildStart);
+        SceneManager.RegisterScene("Assets/Scenes/WorldMap.unity", StartScenes.BuildWorldMap);
+        SceneManager.RegisterScene("Assets/Scenes/Digsite.unity", LevelScene.Build);
 
         worldMapShown = false;
         worldMapLoaded = false;
@@ -33,19 +33,6 @@ public static class PlayerRun
         events.loadingScreenClosed.AddListener(OnLoadingScreenClosed, Context);
 
         SceneManager.LoadScene(0);
-    }
-
-    // A scene's objects come out of the builder as from a loaded scene file, serialized fields defaulted.
-    static void RegisterScene(string path, Action<Scene> builder)
-    {
-        SceneManager.RegisterScene(path, scene =>
-        {
-            builder(scene);
-            foreach (GameObject root in scene.GetRootGameObjects())
-            {
-                Serialized.Defaults(root);
-            }
-        });
     }
 
     // Like the player log, an exception is followed by its stack trace.

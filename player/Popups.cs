@@ -30,7 +30,6 @@ public static class Popups
             Fields.Set(popup, "_mouseRelatedObjects", new[] { mouse });
             Fields.Set(popup, "_hideMouseStuffIn", new LevelBalancing[0]);
             Fields.Set(popup, "closeButtons", new Button[0]);
-            Serialized.Defaults(go);
             return popup;
         });
     }

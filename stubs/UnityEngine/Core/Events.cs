@@ -2,6 +2,7 @@
 // (no persistent listeners are serialized here, so the persistent count is 0).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -47,10 +48,11 @@ namespace UnityEngine.Events
             foreach (Delegate d in Snapshot()) d.DynamicInvoke(parameters);
         }
 
+        // Listeners whose target object has been destroyed are not called, as in Unity.
         internal Delegate[] Snapshot()
         {
             if (m_Listeners == null) m_Listeners = new List<Delegate>();
-            return m_Listeners.ToArray();
+            return m_Listeners.Where(d => !(d.Target is Object o) || o != null).ToArray();
         }
 
     }

@@ -1,0 +1,84 @@
+using ELRENOR;
+using UnityEngine;
+using Xunit;
+
+// Tests of the hero's item economy (J9): product buttons, the hero's tray (inventory) and its events, on the
+// player's level "Shift1" (tray of 3) loaded the way the game starts it.
+public class EconomyTests : EngineTest
+{
+    readonly TB.Recorder rec = new TB.Recorder();
+
+    public override void Dispose()
+    {
+        rec.Dispose();
+        base.Dispose();
+    }
+
+    // A product button next to the hero: tea, in stock (2 of 3), half a second of work.
+    static ProductButton TeaButton(Product tea)
+    {
+        ProductButton button = null;
+        EngineLoop.Build(() =>
+        {
+            var go = new GameObject("TeaButton");
+            go.transform.position = new Vector3(2f, 1.5f, 0f);
+            go.AddComponent<SpriteRenderer>();
+            var material = go.AddComponent<SimpleInstancedMaterialControl>();
+            button = go.AddComponent<ProductButton>();
+            Fields.Set(button, "materialControler", material);
+            button.pointable = go.AddComponent<Pointable>();
+            Fields.Set(button.pointable, "hitboxes", new System.Collections.Generic.List<Rect> { new Rect(-0.5f, -0.5f, 1f, 1f) });
+            button.heroPoints = TB.Anchor(button, "heroPoints", new Vector2(0f, -0.8f));
+            button.simpleGamePoint = new AnchorReference("simpleGamePoint");
+            button.workAnimation = new TimedAnimation { duration = 500 };
+            button.loot = new LootObject(tea);
+            button.hasStock = true;
+            button.initialQuantity = 2;
+            button.maxQuantity = 3;
+        });
+        return button;
+    }
+
+    // J9: a click on a product sends the hero to it; after the work the product is looted into the tray
+    // (loot, productAddedToInventory) and the stock goes down; once the stock is out the button refuses the
+    // hero (heroMistake); a full tray refuses the loot (inventoryFull).
+    [Fact]
+    public void ProductClick_HeroLootsIntoTray_OutOfStockAndFullTrayRefused()
+    {
+        var events = GameEventSystem.Events;
+        TB.BootLevel();
+        Assert.True(EngineLoop.RunUntil(() => rec.Lines.Contains("#LS# Waiting for customer 1000"), 30 * 60));
+        var tea = TB.Asset<Product>("Tea");
+        ProductButton button = TeaButton(tea);
+        EngineLoop.RunFrame();
+        rec.On(events.loot, "loot", l => l.product.name);
+        rec.On(events.productAddedToInventory, "added", s => s.product.name);
+        rec.On(events.inventoryFull, "full", p => p.name);
+        rec.On(events.heroMistake, "mistake", b => b.name);
+        Inventory tray = Hero.Instance.Inventory;
+        Assert.Equal(3, tray.GetSize());
+
+        button.OnClicked();
+        Assert.Equal(1, tray.NumberOfReservations());
+        Assert.True(EngineLoop.RunUntil(() => rec.Log.Count == 2, 30 * 10));
+        Assert.Equal(new[] { "added:Tea", "loot:Tea" }, rec.Log);
+        Assert.Equal(1, button.CurrentQuantity);
+        Assert.True(tray.ContainsProduct(tea));
+
+        button.OnClicked();
+        Assert.True(EngineLoop.RunUntil(() => rec.Log.Count == 4, 30 * 10));
+        Assert.Equal(0, button.CurrentQuantity);
+        Assert.Equal(2, tray.CountFullSlots());
+
+        EngineLoop.RunFrames(10);
+        button.OnClicked();
+        Assert.Equal("mistake:TeaButton", rec.Log[4]);
+        Assert.Equal(0, tray.NumberOfReservations());
+
+        // A full tray: the next loot finds no free slot.
+        events.loot.Invoke(new LootObject(tea));
+        events.loot.Invoke(new LootObject(tea));
+        Assert.Equal(3, tray.CountFullSlots());
+        Assert.Equal(new[] { "added:Tea", "loot:Tea", "full:Tea", "loot:Tea" }, rec.Log.GetRange(5, 4));
+    }
+}

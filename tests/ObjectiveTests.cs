@@ -1,0 +1,65 @@
+using ELRENOR;
+using UnityEngine;
+using Xunit;
+
+// Tests of level objectives and challenges (J13).
+public class ObjectiveTests : EngineTest
+{
+    readonly TB.Recorder rec = new TB.Recorder();
+
+    public override void Dispose()
+    {
+        rec.Dispose();
+        base.Dispose();
+    }
+
+    static DataObjective Objective(string name, int stars, BaseObjective.AtLevelEnd atLevelEnd)
+    {
+        var tracker = TB.Asset<ReachXStarsTracker>(name + "Tracker");
+        Fields.Set(tracker, "maxCount", stars);
+        DataObjective objective = null;
+        EngineLoop.Build(() =>
+        {
+            objective = new GameObject(name).AddComponent<DataObjective>();
+            objective.tracker = tracker;
+            objective.scoreForObjective = 50;
+            Fields.Set(objective, "atLevelEnd", atLevelEnd);
+        });
+        return objective;
+    }
+
+    // J13: data objectives start with the shift; "reach 2 stars" succeeds once the score passes the second
+    // threshold (objectiveEnded once, scoreForObjective added, objective completed for the results) and then
+    // stops tracking; an unfinished "reach 3 stars" set to fail at level end fails on levelFinished, with no score.
+    [Fact]
+    public void DataObjective_ReachStars_SucceedsOnScore_UnfinishedFailsAtLevelEnd()
+    {
+        TB.Data();
+        TB.Level.starScore = new[] { 20, 60, 300 };
+        ScoreSystem score = TB.Scene();
+        DataObjective twoStars = Objective("TwoStars", 2, BaseObjective.AtLevelEnd.DoNothing);
+        DataObjective threeStars = Objective("ThreeStars", 3, BaseObjective.AtLevelEnd.Fail);
+        EngineLoop.RunFrame();
+        rec.On(GameEventSystem.Events.objectiveEnded, "ended");
+
+        GameEventSystem.Events.startOfShift.Invoke(TB.Compo);
+        score.IncreaseScore(30);
+        Assert.Empty(rec.Log);
+        Assert.False(twoStars.IsFinished);
+
+        score.IncreaseScore(40);
+        Assert.Equal(new[] { "ended:TwoStars" }, rec.Log);
+        Assert.True(twoStars.IsSuccessfull);
+        Assert.Equal(70 + 50, score.GetScore());
+        Assert.True(score.HasCompletedObjective);
+
+        score.IncreaseScore(10);
+        Assert.Single(rec.Log);
+
+        GameEventSystem.Events.levelFinished.Invoke();
+        Assert.Equal(new[] { "ended:TwoStars", "ended:ThreeStars" }, rec.Log);
+        Assert.True(threeStars.IsFinished);
+        Assert.False(threeStars.IsSuccessfull);
+        Assert.Equal(130, score.GetScore());
+    }
+}

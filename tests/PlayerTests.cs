@@ -1,0 +1,20 @@
+using ELRENOR;
+using Xunit;
+
+// The start's boot path (issue 7): splash, start scene, the first level played by the game's bot, the result saved,
+// back on the world map; then a second boot from that save.
+public class PlayerTests : EngineTest
+{
+    [Fact]
+    public void Boot_PlaysTheFirstShiftSavesItsResultAndReturnsToTheWorldMap()
+    {
+        PlayerRun.Setup(PlayerRun.FindRepoRoot(), dataPath);
+
+        Assert.True(PlayerRun.RunUntil(PlayerRun.BackOnWorldMap, 30 * 60 * 10));
+        Assert.Equal("Ivy", PlayerData.CurrentProfileName);
+        ScoreSystem.LevelResult result = ScoreSystem.GetLevelResult(GameData.Shift);
+        Assert.NotNull(result);
+        Assert.True(result.bestScore > 0);
+        Assert.Equal(1, result.playedCount);
+    }
+}

@@ -1,0 +1,107 @@
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using ELRENOR;
+using UnityEngine;
+using Xunit;
+
+// Tests of playing a shift (J8), driven from the player's boot of the game (player/) with its level "Shift1"
+// of the location "Digsite": two customers at 1000 and 4000 ms, served by the game's autoplay hands.
+public class ShiftTests : EngineTest
+{
+    readonly TB.Recorder rec = new TB.Recorder();
+
+    public override void Dispose()
+    {
+        rec.Dispose();
+        base.Dispose();
+    }
+
+    static string RepoRoot([CallerFilePath] string file = "")
+    {
+        return Path.GetDirectoryName(Path.GetDirectoryName(file));
+    }
+
+    // J8: levelReady starts the scheduler: the customer list is picked (saved Shift1_lastCustomerListIndex), the
+    // shift starts, each customer spawns at its level time, and once the last one has left the shift ends, the
+    // level finishes and the results popup opens.
+    [Fact]
+    public void Shift_FromLevelReady_SpawnsCustomersInTime_EndsAndOpensResults()
+    {
+        var events = GameEventSystem.Events;
+        rec.On(events.levelReady, "ready");
+        rec.On(events.startOfShift, "start");
+        rec.On(events.willSpawnCustomer, "will");
+        rec.On(events.spawnCustomer, "spawn", p => p.time.ToString());
+        rec.On(events.customerSpawned, "spawned", c => LevelScheduler.levelTime >= c.Parameters.time ? "on time" : "early");
+        rec.On(events.lastCustomerSpawned, "last");
+        rec.On(events.endOfShift, "end");
+        rec.On(events.levelFinished, "finished");
+        rec.On(events.onResultScreen, "results");
+
+        PlayerRun.Setup(RepoRoot(), dataPath);
+        Assert.True(EngineLoop.RunUntil(() => rec.Log.Contains("results:Shift1"), 30 * 60 * 3));
+
+        Assert.Equal(new[]
+        {
+            "ready:Shift1", "start:Shift1",
+            "will:0", "spawn:1000", "spawned:on time",
+            "will:1", "spawn:4000", "spawned:on time",
+            "last", "end", "finished", "results:Shift1"
+        }, rec.Log);
+        Assert.Contains("Picking present customer list, <b>normal</b> index 0", rec.Lines);
+        Assert.Equal(0, PlayerData.LoadInt("Shift1_lastCustomerListIndex", -1));
+        Assert.Contains("#LS# Waiting for customer 4000", rec.Lines);
+        Assert.Contains("#Wait# Start 2N 0P", rec.Lines);
+        Assert.True(rec.Lines.Count(l => l.StartsWith("#Wait# One Customer Done")) == 2);
+    }
+
+    // J14: the luggage conveyor runs only during the shift: from startOfShift it sends a luggage along its
+    // points every spawnDelay (1 s) at luggagesSpeed (1 unit/s), removing it at the last point; a station break
+    // stops belt and spawns until the station is fixed; endOfShift stops the spawns.
+    [Fact]
+    public void LuggageConveyor_RunsDuringShift_StopsOnBreak()
+    {
+        LuggageConveyor conveyor = null;
+        EngineLoop.Build(() =>
+        {
+            var go = new GameObject("LuggageConveyor");
+            var points = new ConveyorPoint[3];
+            for (int i = 0; i < points.Length; i++)
+            {
+                var point = TB.Child(go, "Point" + i);
+                point.transform.position = new Vector3(i, 0f, 0f);
+                points[i] = point.AddComponent<ConveyorPoint>();
+                points[i].rotator = point.transform;
+            }
+            var luggage = EngineLoop.BuildAsset(() => new GameObject("Suitcase").AddComponent<MovingLuggage>());
+            conveyor = go.AddComponent<LuggageConveyor>();
+            Fields.Set(conveyor, "conveyorPoints", points);
+            Fields.Set(conveyor, "luggagePrefabs", new[] { luggage });
+            Fields.Set(conveyor, "spawnDelay", new ELRENOR.Core.MinMaxRangeInt { rangeStart = 1000, rangeEnd = 1000 });
+        });
+        var events = GameEventSystem.Events;
+        EngineLoop.RunFrames(5);
+        Assert.Empty(conveyor.GetMovingLuggages());
+
+        events.startOfShift.Invoke(new LevelComposition());
+        EngineLoop.RunFrames(16);
+        MovingLuggage first = Assert.Single(conveyor.GetMovingLuggages());
+        float x = first.transform.position.x;
+        Assert.InRange(x, 0.4f, 0.6f);
+
+        events.stationBreak.Invoke();
+        EngineLoop.RunFrames(60);
+        Assert.Equal(x, first.transform.position.x);
+        Assert.Single(conveyor.GetMovingLuggages());
+
+        events.stationFixed.Invoke();
+        Assert.True(EngineLoop.RunUntil(() => !first, 60));
+        Assert.InRange(Assert.Single(conveyor.GetMovingLuggages()).transform.position.x, 0.9f, 1.1f);
+
+        events.endOfShift.Invoke();
+        Assert.True(EngineLoop.RunUntil(() => conveyor.GetMovingLuggages().Count == 0, 90));
+        EngineLoop.RunFrames(60);
+        Assert.Empty(conveyor.GetMovingLuggages());
+    }
+}
