@@ -24,6 +24,7 @@ public static class PlayerRun
         SceneManager.RegisterScene("Assets/Scenes/WorldMap.unity", StartScenes.BuildWorldMap);
         SceneManager.RegisterScene("Assets/Scenes/Digsite.unity", LevelScene.Build);
 
+        GameEventSystem.UnregisterFromAllEvents(Context);
         worldMapShown = false;
         worldMapLoaded = false;
         autoplayStarted = false;

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 
-// Base of every test: a fresh engine world, PlayerPrefs in a folder of its own, fixed random seed.
+// Base of every test: a fresh engine world and game state, PlayerPrefs in a folder of its own, fixed random seed.
 public abstract class EngineTest : IDisposable
 {
     protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
@@ -13,6 +13,10 @@ public abstract class EngineTest : IDisposable
         Directory.CreateDirectory(dataPath);
         Application.SetPersistentDataPath(dataPath);
         UnityEngine.Random.InitState(1);
+        // The game's own static state that outlives a scene.
+        PopupManager.stack = null;
+        PauseManager.IsPaused = false;
+        PauseMenu.IsOpen = false;
     }
 
     public virtual void Dispose()

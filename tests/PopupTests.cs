@@ -25,12 +25,7 @@ public abstract class UiTest : EngineTest
         StreamingAssets = Path.Combine(dataPath, "StreamingAssets");
         Directory.CreateDirectory(StreamingAssets);
         Application.SetStreamingAssetsPath(StreamingAssets);
-        PopupManager.stack = null;
         Application.logMessageReceived += OnLog;
-        DropListenersOfDestroyedObjects();
-        PauseManager.IsPaused = false;
-        PauseMenu.IsOpen = false;
-        Time.timeScale = 1f;
     }
 
     public override void Dispose()
@@ -47,20 +42,6 @@ public abstract class UiTest : EngineTest
     }
 
     protected bool Logged(string part) => Logs.Any(l => l.Contains(part));
-
-    // The event bus is static: listeners left by objects of earlier tests would still run (Unity skips listeners of
-    // destroyed objects, the stand-in does not), so they are dropped before each test.
-    static void DropListenersOfDestroyedObjects()
-    {
-        FieldInfo listeners = typeof(UnityEventBase).GetField("m_Listeners", BindingFlags.Instance | BindingFlags.NonPublic);
-        foreach (FieldInfo f in typeof(EventHolder).GetFields(BindingFlags.Instance | BindingFlags.Public))
-        {
-            if (f.GetValue(GameEventSystem.Events) is UnityEventBase e && listeners.GetValue(e) is List<Delegate> list)
-            {
-                list.RemoveAll(d => d.Target is UnityEngine.Object o && o == null);
-            }
-        }
-    }
 
     protected void Record(GameEvent e, string name)
     {

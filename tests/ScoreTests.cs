@@ -375,7 +375,6 @@ static class TB
     {
         public readonly List<string> Log = new List<string>();
         public readonly List<string> Lines = new List<string>();
-        public readonly List<string> Errors = new List<string>();
 
         public Recorder()
         {
@@ -385,7 +384,6 @@ static class TB
         void OnLog(string condition, string stackTrace, LogType type)
         {
             Lines.Add(condition);
-            if (type == LogType.Exception || type == LogType.Error) Errors.Add(condition + "\n" + stackTrace);
         }
 
         public void On(GameEvent e, string name)

@@ -1,7 +1,7 @@
 // Stand-in for the publisher's SDK billing part (ghsdk): Vending (store, paywall, purchases), its products and
 // purchase events, and the SDK logger (PellaNoSdk, LogLevel). There is no store here, so billing answers unpaid:
 // the full game is not unlocked, the user is not subscribed, no product is purchased and a purchase request is not
-// granted. Only a test's own call to the *ForTest setters may set it otherwise.
+// granted.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -103,35 +103,17 @@ namespace ghsdk
         public const int kErrorNoStore = 1;
 
         static InAppPurchaseEventDelegate s_Handler;
-        static bool s_FullGameUnlocked;
-        static bool s_UserSubscribed;
-        static bool s_GrantPurchases;
         static int s_NextFetchId;
 
-        public static void SetFullGameUnlockedForTest(bool unlocked)
-        {
-            s_FullGameUnlocked = unlocked;
-        }
-
-        public static void SetUserSubscribedForTest(bool subscribed)
-        {
-            s_UserSubscribed = subscribed;
-        }
-
-        // true: a purchase request is granted and reported to the handler as purchased.
-        public static void SetGrantPurchasesForTest(bool grant)
-        {
-            s_GrantPurchases = grant;
-        }
-
+        // Unpaid: the full game is not unlocked and the user is not subscribed.
         public static bool isFullGameUnlocked()
         {
-            return s_FullGameUnlocked;
+            return false;
         }
 
         public static bool isUserSubscribed()
         {
-            return s_UserSubscribed;
+            return false;
         }
 
         // No remote configuration here, so no level is configured as free.
@@ -155,10 +137,8 @@ namespace ghsdk
 
         public static bool startPurchaseRequest(string productId)
         {
-            PellaNoSdk.Log(LogLevel.kLogLevelInfo, "startPurchaseRequest " + productId + (s_GrantPurchases ? ": granted" : ": not granted"));
-            if (!s_GrantPurchases) return false;
-            s_Handler?.Invoke(new InAppPurchaseEvent(InAppPurchaseEvent.EventType.kEventTypePurchased, productId, 0f, "", 0));
-            return true;
+            PellaNoSdk.Log(LogLevel.kLogLevelInfo, "startPurchaseRequest " + productId + ": not granted");
+            return false;
         }
 
         public static void restorePurchases()

@@ -108,13 +108,6 @@ namespace UnityEngine
             m_Block = new MaterialPropertyBlock { m_Props = properties.m_Props };
         }
 
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            if (dest == null) return;
-            if (m_Block != null) dest.m_Props = m_Block.m_Props;
-            else dest.Clear();
-        }
-
         internal virtual Bounds GetLocalBounds()
         {
             return new Bounds(Vector3.zero, Vector3.one);
