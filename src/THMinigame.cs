@@ -251,6 +251,7 @@ public abstract class THMinigame<T> : MonoBehaviour, ITHMinigame where T : MiniG
 		ELRENOR.Singleton<PointerManager>.Instance.UnblockFor(8);
 		StopAllCoroutines();
 		HandleScore();
+		THMinigameManager.CurrentMinigame = null;
 		Destroy(gameObject);
 	}
 

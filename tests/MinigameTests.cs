@@ -43,6 +43,8 @@ public class MinigameTests : EngineTest
         EngineLoop.RunFrame();
         Assert.Null(UnityEngine.Object.FindObjectOfType<WashingMinigame>());
         Assert.False(scheduler.IsInMinigame());
+        // Pointing is blocked only while the minigame runs.
+        Assert.Null(THMinigameManager.CurrentMinigame);
 
         game.Run(null, false);
         Assert.Same(normal, THMinigameManager.CurrentMinigame.BasePreset);
