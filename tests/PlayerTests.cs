@@ -1,4 +1,5 @@
 using ELRENOR;
+using UnityEngine;
 using Xunit;
 
 // The start's boot path (issue 7): splash, start scene, the first level played by the game's bot, the result saved,
@@ -6,7 +7,7 @@ using Xunit;
 public class PlayerTests : EngineTest
 {
     [Fact]
-    public void Boot_PlaysTheFirstShiftSavesItsResultAndReturnsToTheWorldMap()
+    public void Boot_PlaysTheFirstShiftSavesItsResult_SecondBootStartsFromTheSave()
     {
         PlayerRun.Setup(PlayerRun.FindRepoRoot(), dataPath);
 
@@ -16,5 +17,13 @@ public class PlayerTests : EngineTest
         Assert.NotNull(result);
         Assert.True(result.bestScore > 0);
         Assert.Equal(1, result.playedCount);
+
+        EngineLoop.Reset();
+        PlayerRun.Setup(PlayerRun.FindRepoRoot(), dataPath);
+
+        Assert.True(PlayerRun.RunUntil(PlayerRun.BackOnWorldMap, 30 * 60 * 10));
+        Assert.Equal(1, PlayerData.ProfilesCount);
+        Assert.Equal(result.bestScore, ScoreSystem.GetLevelResult(GameData.Shift).bestScore);
+        Assert.Null(Object.FindObjectOfType<LevelScheduler>());
     }
 }
