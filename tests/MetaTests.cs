@@ -59,32 +59,11 @@ public abstract class MetaTestBase : EngineTest
         return list;
     }
 
-    private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
     // Sets a serialized (possibly private, possibly inherited) field, as the inspector does.
-    protected static T Set<T>(T target, string field, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, AnyInstance);
-            if (info != null)
-            {
-                info.SetValue(target, value);
-                return target;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
+    protected static T Set<T>(T target, string field, object value) => Fields.Set(target, field, value);
 
-    protected static object Get(object target, string field)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, AnyInstance);
-            if (info != null) return info.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
+    protected static object Get(object target, string field) => Fields.Get(target, field);
 
     protected static void SetStatic(Type type, string field, object value)
     {

@@ -196,19 +196,7 @@ public class MinigameTests : EngineTest
 // Shared setup for the minigame tests: scene singletons, presets, MiniGame assets, minigame prefabs, pointer input.
 static class MG
 {
-    public static void Set(object target, string field, object value)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new ArgumentException("No field " + field + " on " + target.GetType().Name);
-    }
+    public static void Set(object target, string field, object value) => Fields.Set(target, field, value);
 
     // The scene objects a level has while a minigame runs: pointer manager, level scheduler, minigame setup asset.
     public static void World()

@@ -53,19 +53,7 @@ public abstract class UiTest : EngineTest
         e.AddListener(p => Raised.Add(payload == null ? name : name + ":" + payload(p)), this);
     }
 
-    protected static T Set<T>(T target, string field, object value)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return target;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
+    protected static T Set<T>(T target, string field, object value) => Fields.Set(target, field, value);
 
     protected static object Get(object target, string member)
     {
