@@ -10,8 +10,6 @@ using Sirenix.OdinInspector;
 
 using UnityEngine;
 using UnityEngine.Playables;
-using UnityEngine.Profiling;
-using UnityEngine.Scripting;
 
 using Prime31.StateKit;
 

@@ -9,7 +9,6 @@ using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
-using UnityEngine.Scripting;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 using TMPro;

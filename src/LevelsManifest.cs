@@ -5,7 +5,6 @@ using ELRENOR;
 using ELRENOR.Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.Assertions;
 
 using Object = UnityEngine.Object;
 using Debug = UnityEngine.Debug;

@@ -8,7 +8,6 @@ using MiveRix;
 using SylaZo.Scripts.Gameplay;
 using SylaZo.Scripts.UI;
 using UnityEngine;
-using UnityEngine.Experimental.Rendering;
 using static MiveRix.MonoBehaviourExtensions;
 
 /// <summary>

@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI.Extensions;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using ELRENOR;
 

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Rendering (scriptable render pipeline API) and the Core RP package's CommandBufferPool: draws
 // nothing. A CommandBuffer records its commands in a list; a ScriptableRenderContext accepts the calls (nothing drives a
-// pipeline: no engine renders, so nothing calls RenderPipeline.Render); the settings structs keep the values given. Also declares UnityEngine.Experimental.Rendering, imported by src.
+// pipeline: no engine renders, so nothing calls RenderPipeline.Render); the settings structs keep the values given.
 using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
@@ -234,13 +234,5 @@ namespace UnityEngine.Rendering
     public abstract class RenderPipelineAsset : ScriptableObject
     {
         protected abstract RenderPipeline CreatePipeline();
-    }
-}
-
-namespace UnityEngine.Experimental.Rendering
-{
-    public enum GraphicsFormat
-    {
-        None = 0
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine.Experimental.Rendering;
 using UnityEngine.Rendering;
 using UnityEngine;
 
