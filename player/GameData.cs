@@ -124,13 +124,44 @@ public static class GameData
             var go = new GameObject(name, typeof(RectTransform));
             var image = StartScenes.Child(go, "Image");
             image.AddComponent<UnityEngine.UI.Image>();
-            go.AddComponent<Animator>();
+            go.AddComponent<Animator>().runtimeAnimatorController = BalloonController;
             var pointable = go.AddComponent<UIPointable>();
             Fields.Set(pointable, "hitboxes", new List<Rect> { new Rect(-0.4f, 0f, 0.8f, 0.8f) });
             T balloon = go.AddComponent<T>();
             Fields.Set(balloon, "pointable", pointable);
             return balloon;
         });
+    }
+
+    // A balloon's animations: Open (or OpenWobble) pops it and calls OnOpened at the end of the clip, Close shrinks
+    // it and leaves through the state whose BalloonDestroyedState destroys it.
+    static RuntimeAnimatorController BalloonController
+    {
+        get
+        {
+            var controller = new RuntimeAnimatorController { name = "Balloon" };
+            foreach (string trigger in new[] { "Open", "OpenWobble", "Close", "Mistake" })
+            {
+                controller.AddParameter(trigger, AnimatorControllerParameterType.Trigger);
+            }
+            var openClip = new AnimationClip { name = "BalloonOpen", length = 0.2f };
+            openClip.AddEvent(new AnimationEvent { time = 0.2f, functionName = "OnOpened" });
+
+            AnimatorState hidden = controller.AddState("Hidden");
+            AnimatorState open = controller.AddState("Open", openClip);
+            AnimatorState opened = controller.AddState("Opened");
+            AnimatorState close = controller.AddState("Close", new AnimationClip { name = "BalloonClose", length = 0.2f });
+            AnimatorState destroyed = controller.AddState("Destroyed");
+            destroyed.AddStateMachineBehaviour<BalloonDestroyedState>();
+
+            hidden.AddTransition(open).AddCondition(AnimatorConditionMode.If, 0, "Open");
+            hidden.AddTransition(open).AddCondition(AnimatorConditionMode.If, 0, "OpenWobble");
+            open.AddTransition(opened).hasExitTime = true;
+            controller.AddAnyStateTransition(close).AddCondition(AnimatorConditionMode.If, 0, "Close");
+            close.AddTransition(destroyed).hasExitTime = true;
+            destroyed.AddTransition(hidden).hasExitTime = true;
+            return controller;
+        }
     }
 
     static CustomerParameters Customer(int time)

@@ -1,6 +1,5 @@
 // Game class (was missing from the tree): a speech balloon holding a text, with its pointer drawn
 // on one side, sized around the text.
-using System.Collections;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -97,24 +96,6 @@ public class DialogBalloon : Balloon
         {
             icon.sprite = newSprite;
             icon.gameObject.SetActive(newSprite != null);
-        }
-    }
-
-    public override IEnumerator Init()
-    {
-        yield return base.Init();
-        if (!BalloonAnimator.runtimeAnimatorController)
-        {
-            OnOpened();
-        }
-    }
-
-    public override void Close()
-    {
-        base.Close();
-        if (!BalloonAnimator || !BalloonAnimator.runtimeAnimatorController)
-        {
-            DestroyBalloonAndCanvas();
         }
     }
 }

@@ -1,6 +1,5 @@
 // Game class (was missing from the tree): the balloon over a generator showing the product it
 // needs; clicking it raises generatorBalloonClicked.
-using System.Collections;
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.UI;
@@ -37,24 +36,6 @@ public class GeneratorBalloon : Balloon
         if (Generator)
         {
             GameEventSystem.Events.generatorBalloonClicked.Invoke(Generator);
-        }
-    }
-
-    public override IEnumerator Init()
-    {
-        yield return base.Init();
-        if (!BalloonAnimator.runtimeAnimatorController)
-        {
-            OnOpened();
-        }
-    }
-
-    public override void Close()
-    {
-        base.Close();
-        if (!BalloonAnimator || !BalloonAnimator.runtimeAnimatorController)
-        {
-            DestroyBalloonAndCanvas();
         }
     }
 }

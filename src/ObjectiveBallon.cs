@@ -1,6 +1,5 @@
 // Game class (was missing from the tree): the balloon over an objective asking for the hero;
 // clicking it raises objectiveClicked for that objective.
-using System.Collections;
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.UI;
@@ -50,24 +49,6 @@ public class ObjectiveBallon : Balloon
         if (Objective)
         {
             Objective.OnPointerExit();
-        }
-    }
-
-    public override IEnumerator Init()
-    {
-        yield return base.Init();
-        if (!BalloonAnimator.runtimeAnimatorController)
-        {
-            OnOpened();
-        }
-    }
-
-    public override void Close()
-    {
-        base.Close();
-        if (!BalloonAnimator || !BalloonAnimator.runtimeAnimatorController)
-        {
-            DestroyBalloonAndCanvas();
         }
     }
 }

@@ -1,6 +1,5 @@
 // Game class (was missing from the tree): the balloon over a customer showing the service it asks
 // for; clicking it raises serviceBalloonClicked for that customer.
-using System.Collections;
 using System.Collections.Generic;
 using ELRENOR;
 using UnityEngine;
@@ -81,25 +80,6 @@ public class ServiceBalloon : Balloon
         if (Customer)
         {
             Customer.OnPointerExit();
-        }
-    }
-
-    public override IEnumerator Init()
-    {
-        yield return base.Init();
-        if (!BalloonAnimator.runtimeAnimatorController)
-        {
-            OnOpened();
-        }
-    }
-
-    public override void Close()
-    {
-        base.Close();
-        // Without an animator controller no close state will destroy the balloon.
-        if (!BalloonAnimator || !BalloonAnimator.runtimeAnimatorController)
-        {
-            DestroyBalloonAndCanvas();
         }
     }
 }
