@@ -116,7 +116,7 @@ public class ExcavatorStation : PersistentCustomerSpawnStation {
         _currentGestureIndex = 0;
         
         this.DelayExec(0.1f, () => {
-            occupant.Character.ClearLookAt();
+            if (occupant != null) occupant.Character.ClearLookAt();
         });
     }
 

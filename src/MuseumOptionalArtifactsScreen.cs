@@ -30,6 +30,7 @@ public class MuseumOptionalArtifactsScreen : MuseumSubScreen<MuseumOptionalArtif
             foreach (var level in location.levels)
             {
                 var levelResult = ScoreSystem.GetLevelResult(level.balancing);
+                if (levelResult == null) continue;
                 for (int i = 0; i < levelResult.nextFindIndex; i++)
                 {
                     LevelBalancing.DigFindHolder holder = level.balancing.digFindConfig.DigFindRelativeScores[i];
