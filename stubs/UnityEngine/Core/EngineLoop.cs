@@ -1,5 +1,5 @@
 // Host API of the engine stand-in (no Unity counterpart): the deterministic frame loop, object registry,
-// MonoBehaviour messages, coroutines, Invoke and deferred Destroy.
+// MonoBehaviour messages (OnMouseDown too), coroutines, Invoke and deferred Destroy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -55,6 +55,7 @@ namespace UnityEngine
             SendToRunnable("FixedUpdate");
             ResumeCoroutines(Coroutine.Wait.FixedUpdate);
             s_Phase = PhaseUpdate;
+            SendMouseDown();
             SendToRunnable("Update");
             RunInvokes();
             s_Phase = PhaseCoroutines;
@@ -338,6 +339,18 @@ namespace UnityEngine
                 if (FindMethod(mb.GetType(), message, 0) == null) continue;
                 EnsureStarted(mb);
                 if (IsRunnable(mb)) Send(mb, message);
+            }
+        }
+
+        // OnMouseDown: on a left-button press, the behaviours of the collider under the mouse, seen through Camera.main.
+        static void SendMouseDown()
+        {
+            Camera camera = Camera.main;
+            if (!Input.GetMouseButtonDown(0) || camera == null) return;
+            if (!Physics.Raycast(camera.ScreenPointToRay(Input.mousePosition), out RaycastHit hit)) return;
+            foreach (MonoBehaviour mb in hit.collider.GetComponents<MonoBehaviour>())
+            {
+                if (IsRunnable(mb)) Send(mb, "OnMouseDown");
             }
         }
 
