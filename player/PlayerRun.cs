@@ -45,7 +45,8 @@ public static class PlayerRun
         }
     }
 
-    static readonly object Context = new object();
+    // Owner of the player's event listeners.
+    public static readonly object Context = new object();
     static bool worldMapShown;
     static bool worldMapLoaded;
     static bool autoplayStarted;

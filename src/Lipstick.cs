@@ -109,6 +109,7 @@ public class Lipstick : MinigameWinBehaviourStateMashine<MakeupMinigame,Lipstick
                 
 				// The tween runs on unscaled time, so it is finished here by a delayed call
 				// instead of by a callback.
+				_tween = _minigame.Camera.transform.DOMove(_cameraPos.position, _tweenDuration).SetUpdate(true);
 				this.DelayExec(_tweenDuration,
 					() =>
 					{

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ELRENOR;
 using UnityEngine;
 
 // Base of every test: a fresh engine world and game state, PlayerPrefs in a folder of its own, fixed random seed.
@@ -21,6 +22,7 @@ public abstract class EngineTest : IDisposable
 
     public virtual void Dispose()
     {
+        GameEventSystem.UnregisterFromAllEvents(PlayerRun.Context);
         EngineLoop.Reset();
         try { Directory.Delete(dataPath, true); } catch (IOException) { }
     }
