@@ -56,16 +56,6 @@ namespace DG.Tweening
             Finish();
         }
 
-        public void Kill(bool complete = false)
-        {
-            if (complete)
-            {
-                Complete();
-                return;
-            }
-            active = false;
-        }
-
         internal void Advance(float dt)
         {
             if (!active) return;

@@ -35,8 +35,6 @@ namespace UnityEngine.Animations
             return new AnimationClipPlayable(node);
         }
 
-        public AnimationClip GetAnimationClip() => m_Node?.userObject as AnimationClip;
-
         public PlayableHandle GetHandle() => new PlayableHandle(m_Node);
 
         public static implicit operator Playable(AnimationClipPlayable playable) => new Playable(playable.m_Node);
@@ -65,13 +63,6 @@ namespace UnityEngine.Animations
             var data = graph.AddOutput(typeof(AnimationPlayableOutput), name);
             data.target = target;
             return new AnimationPlayableOutput(data);
-        }
-
-        public Animator GetTarget() => m_Data?.target as Animator;
-
-        public void SetTarget(Animator value)
-        {
-            if (m_Data != null) m_Data.target = value;
         }
 
         public PlayableOutputHandle GetHandle() => new PlayableOutputHandle(m_Data);

@@ -29,7 +29,6 @@ namespace UnityEngine
         public float normalizedTime => m_NormalizedTime;
         public float length => m_Length;
         public float speed => m_Speed;
-        public int shortNameHash => m_Name;
         public int fullPathHash => m_FullPath;
         public bool loop => m_Loop;
 

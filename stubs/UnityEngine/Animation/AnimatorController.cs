@@ -89,19 +89,6 @@ namespace UnityEngine
         public readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
         public AnimatorState defaultState;
 
-        public AnimationClip[] animationClips
-        {
-            get
-            {
-                var def = Definition;
-                var result = new List<AnimationClip>();
-                if (def == null) return result.ToArray();
-                foreach (var c in def.clips) Add(result, ResolveClip(c));
-                foreach (var s in def.states) Add(result, ResolveClip(s.clip));
-                return result.ToArray();
-            }
-        }
-
         static void Add(List<AnimationClip> list, AnimationClip clip)
         {
             if (clip != null && !list.Contains(clip)) list.Add(clip);

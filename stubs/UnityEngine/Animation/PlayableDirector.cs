@@ -105,11 +105,6 @@ namespace UnityEngine.Playables
             return !ReferenceEquals(key, null) && m_Bindings.TryGetValue(key, out Object value) ? value : null;
         }
 
-        public void ClearGenericBinding(Object key)
-        {
-            if (!ReferenceEquals(key, null)) m_Bindings.Remove(key);
-        }
-
         public void SetReferenceValue(PropertyName id, Object value)
         {
             m_References[id] = value;

@@ -215,8 +215,6 @@ namespace UnityEngine.Playables
 
         public bool IsPlayableOfType<T>() where T : struct, IPlayable => m_Node != null && m_Node.type == typeof(T);
 
-        public Type GetPlayableType() => m_Node?.type;
-
         public bool Equals(Playable other) => m_Node == other.m_Node;
 
         public override bool Equals(object obj) => obj is Playable p && Equals(p);
@@ -395,22 +393,11 @@ namespace UnityEngine.Playables
 
         public void Evaluate(float deltaTime) => m_Data?.Evaluate(deltaTime, true);
 
-        public string GetEditorName() => m_Data?.name;
-
         public IExposedPropertyTable GetResolver() => m_Data?.resolver;
 
         public void SetResolver(IExposedPropertyTable resolver)
         {
             if (m_Data != null) m_Data.resolver = resolver;
-        }
-
-        public int GetPlayableCount() => IsValid() ? m_Data.nodes.Count : 0;
-
-        public int GetOutputCount() => IsValid() ? m_Data.outputs.Count : 0;
-
-        public PlayableOutput GetOutput(int index)
-        {
-            return IsValid() && index >= 0 && index < m_Data.outputs.Count ? new PlayableOutput(m_Data.outputs[index]) : PlayableOutput.Null;
         }
 
         public int GetOutputCountByType<T>() where T : struct, IPlayableOutput
@@ -482,8 +469,6 @@ namespace UnityEngine.Playables
         public PlayableOutputHandle GetHandle() => new PlayableOutputHandle(m_Data);
 
         public bool IsPlayableOutputOfType<T>() where T : struct, IPlayableOutput => m_Data != null && m_Data.type == typeof(T);
-
-        public Type GetPlayableOutputType() => m_Data?.type;
 
         public bool Equals(PlayableOutput other) => m_Data == other.m_Data;
 

@@ -81,7 +81,6 @@ namespace UnityEngine.Timeline
         public double clipIn { get; set; }
         public Object asset { get; set; }
         public string displayName { get; set; }
-        public TrackAsset parentTrack => m_ParentTrack;
     }
 
     [Serializable]
@@ -97,11 +96,6 @@ namespace UnityEngine.Timeline
                 foreach (var t in GetOutputTracks()) d = Math.Max(d, t.duration);
                 return d;
             }
-        }
-
-        public IEnumerable<TrackAsset> GetRootTracks()
-        {
-            return m_Tracks.ToArray();
         }
 
         public IEnumerable<TrackAsset> GetOutputTracks()
@@ -236,16 +230,6 @@ namespace UnityEngine.Timeline
                 foreach (var c in m_Clips) d = Math.Max(d, c.end);
                 return d;
             }
-        }
-
-        public IEnumerable<TimelineClip> GetClips()
-        {
-            return m_Clips.ToArray();
-        }
-
-        public IEnumerable<TrackAsset> GetChildTracks()
-        {
-            return m_Children.ToArray();
         }
 
         internal virtual void CollectOutputTracks(List<TrackAsset> result)

@@ -96,8 +96,6 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button) => !s_Buttons.Contains(button) && s_PrevButtons.Contains(button);
 
-        public static bool GetKey(KeyCode key) => s_Keys.Contains(key);
-
         public static bool GetKeyDown(KeyCode key) => s_Keys.Contains(key) && !s_PrevKeys.Contains(key);
 
         public static bool GetKeyUp(KeyCode key) => !s_Keys.Contains(key) && s_PrevKeys.Contains(key);

@@ -42,8 +42,6 @@ namespace UnityEngine.SceneManagement
 
         public bool isLoaded => m_Data != null && m_Data.IsLoaded;
 
-        public int rootCount => GetRootGameObjects().Length;
-
         public bool IsValid()
         {
             return m_Data != null;
@@ -144,21 +142,9 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCount => s_Loaded.Count;
 
-        public static int sceneCountInBuildSettings => s_Build.Count;
-
         public static Scene GetActiveScene()
         {
             return new Scene(s_Active);
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene.m_Data == null || !scene.m_Data.IsLoaded || !s_Loaded.Contains(scene.m_Data)) return false;
-            if (scene.m_Data == s_Active) return true;
-            Scene old = new Scene(s_Active);
-            s_Active = scene.m_Data;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
         }
 
         public static Scene GetSceneAt(int index)
@@ -193,12 +179,6 @@ namespace UnityEngine.SceneManagement
             SceneData d = new SceneData { Name = sceneName, Path = "", IsLoaded = true };
             s_Loaded.Add(d);
             return new Scene(d);
-        }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go == null || scene.m_Data == null || go.m_Transform.m_Parent != null) return;
-            go.SetSceneRecursive(scene.m_Data);
         }
 
         static Registered Find(string sceneName)

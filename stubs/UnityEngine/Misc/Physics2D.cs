@@ -168,22 +168,6 @@ namespace UnityEngine
             set => SetPath(0, value);
         }
 
-        public int pathCount
-        {
-            get
-            {
-                EnsureShape();
-                return m_Paths.Count;
-            }
-            set
-            {
-                EnsureShape();
-                m_PathsSet = true;
-                while (m_Paths.Count < value) m_Paths.Add(new Vector2[0]);
-                if (value >= 0 && m_Paths.Count > value) m_Paths.RemoveRange(value, m_Paths.Count - value);
-            }
-        }
-
         public Vector2[] GetPath(int index)
         {
             EnsureShape();

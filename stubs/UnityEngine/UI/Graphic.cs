@@ -19,11 +19,6 @@ namespace UnityEngine
             m_Color = color;
         }
 
-        public float GetAlpha()
-        {
-            return m_Color.a;
-        }
-
         public void SetAlpha(float alpha)
         {
             m_Color.a = alpha;
@@ -192,11 +187,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] bool m_Maskable = true;
 
-        public bool maskable
-        {
-            get { return m_Maskable; }
-            set { m_Maskable = value; }
-        }
     }
 
     public class Image : MaskableGraphic
@@ -247,12 +237,6 @@ namespace UnityEngine.UI
         {
             get { return m_PreserveAspect; }
             set { m_PreserveAspect = value; }
-        }
-
-        public FillMethod fillMethod
-        {
-            get { return m_FillMethod; }
-            set { m_FillMethod = value; }
         }
 
         public float fillAmount

@@ -60,12 +60,6 @@ namespace UnityEngine.UI
         {
         }
 
-        public AspectMode aspectMode
-        {
-            get { return m_AspectMode; }
-            set { m_AspectMode = value; }
-        }
-
         public float aspectRatio
         {
             get { return m_AspectRatio; }

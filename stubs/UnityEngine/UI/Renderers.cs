@@ -361,11 +361,6 @@ namespace UnityEngine
             return m_BlendShapes.FindIndex(b => b.name == blendShapeName);
         }
 
-        public string GetBlendShapeName(int shapeIndex)
-        {
-            return m_BlendShapes[shapeIndex].name;
-        }
-
         internal void ApplyBlendShape(int index, float weight, Vector3[] verts)
         {
             BlendShape b = m_BlendShapes[index];

@@ -191,8 +191,6 @@ namespace TMPro
             set { m_OnValueChanged = value; }
         }
 
-        public bool isFocused => m_Focused;
-
         public void ActivateInputField()
         {
             m_Focused = true;

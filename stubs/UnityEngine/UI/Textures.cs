@@ -41,11 +41,6 @@ namespace UnityEngine
             set { m_Height = value; }
         }
 
-        public FilterMode filterMode
-        {
-            get { return m_FilterMode; }
-            set { m_FilterMode = value; }
-        }
     }
 
     public sealed class Texture2D : Texture
