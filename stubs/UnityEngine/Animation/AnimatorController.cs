@@ -89,11 +89,6 @@ namespace UnityEngine
         public readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
         public AnimatorState defaultState;
 
-        static void Add(List<AnimationClip> list, AnimationClip clip)
-        {
-            if (clip != null && !list.Contains(clip)) list.Add(clip);
-        }
-
         internal virtual RuntimeAnimatorController Definition => this;
 
         internal virtual AnimationClip ResolveClip(AnimationClip clip) => clip;

@@ -73,7 +73,6 @@ namespace UnityEngine.Timeline
     [Serializable]
     public class TimelineClip
     {
-        internal TrackAsset m_ParentTrack;
 
         public double start { get; set; }
         public double duration { get; set; }
@@ -272,8 +271,7 @@ namespace UnityEngine.Timeline
                 asset = asset,
                 start = duration,
                 duration = double.IsInfinity(d) || d <= 0 ? 5.0 : d,
-                displayName = asset.GetType().Name,
-                m_ParentTrack = this
+                displayName = asset.GetType().Name
             };
             m_Clips.Add(clip);
             return clip;

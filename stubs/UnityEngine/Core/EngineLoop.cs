@@ -161,8 +161,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool Deferring => s_DeferDepth > 0;
-
         static void FlushDeferred()
         {
             while (s_DeferDepth == 0 && s_DeferredActivation.Count > 0)

@@ -46,8 +46,6 @@ namespace UnityEngine
             return m_InstanceID;
         }
 
-        internal bool IsAlive => !m_Destroyed;
-
         static bool IsNullOrDead(Object o)
         {
             return ReferenceEquals(o, null) || o.m_Destroyed;
