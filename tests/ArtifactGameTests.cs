@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 // Tests of the artifact and optional find minigames: artifact piece found (J24), optional treasure dig (J25),
-// brush (J26), documentation grid (J27), measuring tape (J28) and the artifact puzzle (J29).
+// brush (J26), documentation grid (J27) and measuring tape (J28).
 public class ArtifactGameTests : EngineTest
 {
     readonly MG.Recorder rec = new MG.Recorder();
