@@ -175,31 +175,13 @@ namespace UnityEngine
     {
         internal PropertyValues m_Props;
 
-        public void Clear() => m_Props.Clear();
-
-        public void SetFloat(int nameID, float value) => m_Props.Set(nameID, value);
-        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
-        public float GetFloat(int nameID) => m_Props.GetFloat(nameID);
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-
-        public void SetColor(int nameID, Color value) => m_Props.Set(nameID, value);
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
-        public Color GetColor(int nameID) => m_Props.GetColor(nameID);
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-
         public void SetVector(int nameID, Vector4 value) => m_Props.Set(nameID, value);
         public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
-        public Vector4 GetVector(int nameID) => m_Props.GetVector(nameID);
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
 
         public void SetMatrix(int nameID, Matrix4x4 value) => m_Props.Set(nameID, value);
         public void SetMatrix(string name, Matrix4x4 value) => SetMatrix(Shader.PropertyToID(name), value);
-        public Matrix4x4 GetMatrix(int nameID) => m_Props.Get(nameID) is Matrix4x4 m ? m : Matrix4x4.identity;
-        public Matrix4x4 GetMatrix(string name) => GetMatrix(Shader.PropertyToID(name));
 
         public void SetTexture(int nameID, Texture value) => m_Props.Set(nameID, value);
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
-        public Texture GetTexture(int nameID) => m_Props.Get(nameID) as Texture;
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
     }
 }
