@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ELRENOR;
+using MiveRix;
 using Unity.IL2CPP.CompilerServices;
 using UnityEngine;
 using UnityEngine.Serialization;
