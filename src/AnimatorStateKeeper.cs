@@ -21,8 +21,6 @@ public class AnimatorStateKeeper : MonoBehaviour
     private Animator _animator;
     private AnimatorStateSave _lastSave;
 
-    public AnimatorStateSave LastSave => _lastSave;
-
     private Animator Animator => _animator ? _animator : (_animator = GetComponent<Animator>());
 
     public AnimatorStateSave Save()

@@ -23,7 +23,6 @@ public class SimpleInstancedMaterialControl : ELRENORMono
     public float CurrentEmission { get; private set; }
     private Color? tint;
     public Color CurrentTint { get => tint ?? defaultTint; private set => tint = value; }
-    public bool IsHighlightBlinking => highlightRoutine != null;
 
     protected Renderer TargetRenderer
     {

@@ -52,11 +52,6 @@ namespace PathologicalGames
             return instance;
         }
 
-        public bool IsSpawned(Transform instance)
-        {
-            return instance != null && _prefabOf.ContainsKey(instance) && instance.gameObject.activeSelf;
-        }
-
         public void Despawn(Transform instance)
         {
             if (!_prefabOf.TryGetValue(instance, out Transform prefab))
