@@ -178,14 +178,7 @@ public class SimpleInstancedMaterialControl : ELRENORMono
 
     private IEnumerator FadeRoutine(float from, float to, int duration)
     {
-        float elapsed = 0f;
-        while (elapsed < duration)
-        {
-            SetEmission(Mathf.Lerp(from, to, elapsed / duration));
-            yield return null;
-            elapsed += Time.deltaTime * 1000f;
-        }
-        SetEmission(to);
+        yield return FadeSteps(from, to, duration);
         emissionRoutine = null;
     }
 
