@@ -28,6 +28,7 @@ public static class GameData
 
         Dig = Asset<Treatment>("Dig");
         Dig.heroTimedAnimation = new TimedAnimation { duration = 1500 };
+        Dig.heroTimedAnimation.SetClip(new AnimationClip { name = "Dig", length = 1.5f });
         Dig.quickServiceTime = 1000;
 
         DigStation = Asset<StationParameters>("DigStation");
@@ -71,6 +72,7 @@ public static class GameData
         Digsite.locationMusic = Asset<Music>("DigsiteMusic");
         Digsite.locationMusic.main = AudioClip.Create("DigsiteTheme", 44100 * 90, 2, 44100, false);
         Digsite.locationMusic.loop = true;
+        Digsite.locationMusic.audioMixerGroup = new AudioMixerGroup(Mixer, "Music");
         Digsite.commonScenes = new Composition(new ScenePath { path = "Assets/Scenes/Digsite.unity" });
         Digsite.levels = new[] { new LevelComposition { balancing = Tutorial }, new LevelComposition { balancing = Shift } };
 
@@ -89,6 +91,13 @@ public static class GameData
         parameters.AllArtifacts = new List<ArtifactSetup>();
         parameters.delayBeforeEndOfShiftPopup = 300;
         Resources.Register("Parameters/GameParameters", parameters);
+
+        // The game's achievements (its WalkAchievement is internal to the game's assembly, named as the asset's script).
+        var walker = (Achievements.AchievementDefinition)ScriptableObject.CreateInstance(typeof(Achievements.AchievementDefinition).Assembly.GetType("Achievements.WalkAchievement"));
+        walker.name = "Walker";
+        var achievements = Asset<Achievements.AchievementsDirectory>("AchievementsDirectory");
+        achievements.achievementsDefinitions = new[] { walker };
+        Resources.Register("Parameters/AchievementsDirectory", achievements);
 
         var application = Asset<ApplicationParameters>("ApplicationParameters");
         application.supportedRatios = new[] { new ApplicationParameters.sScreenRatio { width = 16, height = 9, cameraZoom = 6f, uiFitterRatio = 1f } };

@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 // The start's boot path (issue 7): splash, start scene, the first level played by the game's bot, the result saved,
-// back on the world map; then a second boot from that save.
-public class PlayerTests : EngineTest
+// back on the world map, the walk achievement completed in the profile; then a second boot from that save.
+public class PlayerTests : MetaTestBase
 {
     [Fact]
     public void Boot_PlaysTheFirstShiftSavesItsResult_SecondBootStartsFromTheSave()
@@ -17,6 +17,7 @@ public class PlayerTests : EngineTest
         Assert.NotNull(result);
         Assert.True(result.bestScore > 0);
         Assert.Equal(1, result.playedCount);
+        Assert.Equal(100f, PlayerData.LoadFloat("_Walker"));
 
         EngineLoop.Reset();
         PlayerRun.Setup(PlayerRun.FindRepoRoot(), dataPath);

@@ -167,6 +167,20 @@ public class SettingsTests : UiTest
         Assert.Equal(new[] { "pauseChanged:True" }, Raised);
     }
 
+    // In the player's level the pause menu low-passes the location's music through its group in the AudioManager's mixer.
+    [Fact]
+    public void PauseMenuInThePlayersLevelLowPassesTheMusic()
+    {
+        PlayerRun.Setup(PlayerRun.FindRepoRoot(), dataPath);
+        Resources.Load<PopupList>("Parameters/PopupList").pauseMenu = PauseMenuPrefab();
+        Record(GameEventSystem.Events.startOfShift, "start", l => l.Name);
+        Assert.True(EngineLoop.RunUntil(() => Raised.Contains("start:Shift1"), 30 * 60));
+
+        PauseMenu.OnPauseClicked();
+        Assert.True(AudioManager.Instance.masterMixer.GetFloat("Lowpass", out float lowpass));
+        Assert.Equal(2000f, lowpass);
+    }
+
     [Fact]
     public void VolumeSettingsAreAppliedFromPlayerPrefsAndSavedFromTheMenu()
     {

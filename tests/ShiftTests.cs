@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -54,6 +55,19 @@ public class ShiftTests : EngineTest
         Assert.Contains("#LS# Waiting for customer 4000", rec.Lines);
         Assert.Contains("#Wait# Start 2N 0P", rec.Lines);
         Assert.True(rec.Lines.Count(l => l.StartsWith("#Wait# One Customer Done")) == 2);
+    }
+
+    // The hero's work at the dig station lasts the Dig treatment's 1500 ms, as its clip plays.
+    [Fact]
+    public void Shift_HeroWorksAtTheDigStationForTheTreatmentsDuration()
+    {
+        var times = new List<float>();
+        GameEventSystem.Events.workStarting.AddListener(b => { if (b.name == "DigStation") times.Add(Time.time); }, rec);
+        GameEventSystem.Events.workFinished.AddListener(b => { if (b.name == "DigStation") times.Add(Time.time); }, rec);
+
+        PlayerRun.Setup(RepoRoot(), dataPath);
+        Assert.True(EngineLoop.RunUntil(() => times.Count == 2, 30 * 60));
+        Assert.InRange(times[1] - times[0], 1.5f, 1.6f);
     }
 
     // J14: the luggage conveyor runs only during the shift: from startOfShift it sends a luggage along its
