@@ -1,8 +1,10 @@
-// Game class (was missing from the tree): how a timed animation uses a prop: which prefab, when it
-// appears and is released (ms from the animation start), which hand, and what happens to it after.
 using System;
 using UnityEngine;
 
+/// <summary>
+/// How a timed animation uses a prop: which prefab, when it appears and is released (ms from the
+/// animation start), which hand, and what happens to it after.
+/// </summary>
 [Serializable]
 public class AnimationPropsSettings
 {

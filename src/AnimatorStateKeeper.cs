@@ -1,9 +1,10 @@
-// Game class (was missing from the tree): keeps an Animator's parameters (and records its current
-// state and time) across a deactivation, which would otherwise reset them; with AutoSave it saves on
-// disable and restores on enable.
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// Keeps an Animator's parameters (and records its current state and time) across a deactivation,
+/// which would otherwise reset them; with AutoSave it saves on disable and restores on enable.
+/// </summary>
 [RequireComponent(typeof(Animator))]
 public class AnimatorStateKeeper : MonoBehaviour
 {

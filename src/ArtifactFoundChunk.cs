@@ -1,13 +1,15 @@
-// Game class (was missing from the tree): one stone chunk covering the found artifact piece. A tap
-// makes an idle chunk shake; a tap on a shaking chunk breaks it and it falls away along the
-// minigame's movement curves. When a chunk falls and none is shaking, a random idle one starts
-// shaking, so there is always a target; the game is won once every chunk has fallen.
 using System.Collections;
 using System.Linq;
 using ELRENOR;
 using MiveRix;
 using UnityEngine;
 
+/// <summary>
+/// One stone chunk covering the found artifact piece. A tap makes an idle chunk shake; a tap on a
+/// shaking chunk breaks it and it falls away along the minigame's movement curves. When a chunk
+/// falls and none is shaking, a random idle one starts shaking, so there is always a target; the
+/// game is won once every chunk has fallen.
+/// </summary>
 public class ArtifactFoundChunk : MinigameWinBehaviour<ArtifactPieceFoundMinigame>
 {
     public enum ChunkState

@@ -1,12 +1,13 @@
-// Game class (was missing from the tree): the box that closes an artifact minigame: it opens, the
-// found object(s) move to its centre along MoveToCenterCurve, then after a short hold it calls
-// back to end the game.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using MiveRix;
 using UnityEngine;
 
+/// <summary>
+/// The box that closes an artifact minigame: it opens, the found object(s) move to its centre along
+/// MoveToCenterCurve, then after a short hold it calls back to end the game.
+/// </summary>
 public class ArtifactMinigameBox : MonoBehaviour
 {
     private static readonly int ShowTrigger = Animator.StringToHash("Show");

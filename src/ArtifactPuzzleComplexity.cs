@@ -1,5 +1,6 @@
-// Game enum (was missing from the tree): which of the artifact-found puzzles (few or many chunks)
-// an artifact uses.
+/// <summary>
+/// Which of the artifact-found puzzles (few or many chunks) an artifact uses.
+/// </summary>
 public enum ArtifactPuzzleComplexity
 {
     Simple,

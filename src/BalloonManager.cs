@@ -1,8 +1,10 @@
-// Game class (was missing from the tree): creates every balloon (station, service, dialog,
-// objective, generator) on its own world canvas under this object, and clears them all.
 using ELRENOR;
 using UnityEngine;
 
+/// <summary>
+/// Creates every balloon (station, service, dialog, objective, generator) on its own world canvas
+/// under this object, and clears them all.
+/// </summary>
 public class BalloonManager : Singleton<BalloonManager>
 {
     [SerializeField] private BalloonParameters parameters;

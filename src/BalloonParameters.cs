@@ -1,7 +1,9 @@
-// Game class (was missing from the tree): the balloon prefabs BalloonManager instantiates, and the
-// side a dialog balloon's pointer is drawn on.
 using UnityEngine;
 
+/// <summary>
+/// The balloon prefabs BalloonManager instantiates, and the side a dialog balloon's pointer is
+/// drawn on.
+/// </summary>
 [CreateAssetMenu(menuName = "Parameters/BalloonParameters")]
 public class BalloonParameters : ScriptableObject
 {

@@ -1,4 +1,6 @@
-// Game enum (was missing from the tree): blend shape indices of the characters' head mesh.
+/// <summary>
+/// Blend shape indices of the characters' head mesh.
+/// </summary>
 public enum BlendShape
 {
     Head_EyesClosed = 0,

@@ -1,10 +1,11 @@
-// Game class (was missing from the tree): shakes its camera on cameraShake and stops on
-// cameraStopShake; the shake offset is currentShake, applied to the local position here
-// (subclasses may apply it otherwise).
 using System.Collections;
 using ELRENOR;
 using UnityEngine;
 
+/// <summary>
+/// Shakes its camera on cameraShake and stops on cameraStopShake; the shake offset is currentShake,
+/// applied to the local position here (subclasses may apply it otherwise).
+/// </summary>
 public abstract class CameraShaker : ELRENORMono
 {
     [SerializeField] protected ShakeParameters defaultShake;

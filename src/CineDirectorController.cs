@@ -1,13 +1,15 @@
-// Game class (was missing from the tree): plays the level's intro and outro timelines from the
-// CinematicsHolder on its PlayableDirector. On cinematicRequested it closes the loading screen and
-// plays the intro between introStarted and introFinished; on endOfShiftContinuePressed it plays the
-// outro between outroStarted and outroFinished (both raised at once when there is no outro). A
-// cinematicSkipped ends the running cinematic at once.
 using System.Collections;
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.Timeline;
 
+/// <summary>
+/// Plays the level's intro and outro timelines from the CinematicsHolder on its PlayableDirector.
+/// On cinematicRequested it closes the loading screen and plays the intro between introStarted and
+/// introFinished; on endOfShiftContinuePressed it plays the outro between outroStarted and
+/// outroFinished (both raised at once when there is no outro). A cinematicSkipped ends the running
+/// cinematic at once.
+/// </summary>
 public class CineDirectorController : DirectorController
 {
     public enum eCinematicToPlay

@@ -1,12 +1,14 @@
-// Game class (was missing from the tree): a dialog line on a timeline: when its clip starts it
-// opens a dialog balloon on the bound character (or the subtitle when there is none) and, unless
-// doesntPause, pauses the director until the player skips the dialog.
 using System;
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 
+/// <summary>
+/// A dialog line on a timeline: when its clip starts it opens a dialog balloon on the bound
+/// character (or the subtitle when there is none) and, unless doesntPause, pauses the director
+/// until the player skips the dialog.
+/// </summary>
 [Serializable]
 public class CinematicDialogBehaviour : CharacterPlayableBehaviour
 {

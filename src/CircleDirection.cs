@@ -1,4 +1,6 @@
-// Game enum (was missing from the tree): the turning direction a circle gesture asks for.
+/// <summary>
+/// The turning direction a circle gesture asks for.
+/// </summary>
 public enum CircleDirection
 {
     ClockWise,

@@ -1,10 +1,11 @@
-// Game class (was missing from the tree): the timed notes written for one timeline, shown by
-// CinematicCommentsManager while it plays.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Timeline;
 
+/// <summary>
+/// The timed notes written for one timeline, shown by CinematicCommentsManager while it plays.
+/// </summary>
 [Serializable]
 public class CommentsForTimeline
 {

@@ -1,4 +1,6 @@
-// Game enum (was missing from the tree): the space a RectTransform position is read or written in.
+/// <summary>
+/// The space a RectTransform position is read or written in.
+/// </summary>
 public enum CoordinateSystem
 {
     IgnoreAnchors,

@@ -1,10 +1,12 @@
-// Game class (was missing from the tree): base of the project's timeline tracks; a track binds to
-// the scene object named like its group, or to that object's component of the track's binding type.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 
+/// <summary>
+/// Base of the project's timeline tracks; a track binds to the scene object named like its group,
+/// or to that object's component of the track's binding type.
+/// </summary>
 public abstract class CustomTrack : TrackAsset
 {
     public override void GatherProperties(PlayableDirector director, IPropertyCollector driver)

@@ -1,5 +1,7 @@
-// Game class (was missing from the tree): payload of customerStartedWork, the customer and the
-// timed animation it plays while its service is worked on.
+/// <summary>
+/// Payload of customerStartedWork: the customer and the timed animation it plays while its service
+/// is worked on.
+/// </summary>
 public class CustomerAndAnimation
 {
     public Customer customer;

@@ -1,9 +1,10 @@
-// Game class (was missing from the tree): a speech balloon holding a text, with its pointer drawn
-// on one side, sized around the text.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// A speech balloon holding a text, with its pointer drawn on one side, sized around the text.
+/// </summary>
 public class DialogBalloon : Balloon
 {
     public enum eTypeOfDialog

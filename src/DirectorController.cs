@@ -1,8 +1,10 @@
-// Game class (was missing from the tree): owns a PlayableDirector and binds its timeline's tracks
-// to the scene objects named like the track groups.
 using UnityEngine;
 using UnityEngine.Playables;
 
+/// <summary>
+/// Owns a PlayableDirector and binds its timeline's tracks to the scene objects named like the
+/// track groups.
+/// </summary>
 [RequireComponent(typeof(PlayableDirector))]
 public class DirectorController : MonoBehaviour
 {

@@ -1,5 +1,6 @@
-// Game enum (was missing from the tree): cinematic kinds, with the values of
-// CineDirectorController.eCinematicToPlay (compared as ints).
+/// <summary>
+/// Cinematic kinds, with the values of CineDirectorController.eCinematicToPlay (compared as ints).
+/// </summary>
 public enum ECinematic
 {
     NONE = 0,

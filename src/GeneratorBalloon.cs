@@ -1,9 +1,11 @@
-// Game class (was missing from the tree): the balloon over a generator showing the product it
-// needs; clicking it raises generatorBalloonClicked.
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// The balloon over a generator showing the product it needs; clicking it raises
+/// generatorBalloonClicked.
+/// </summary>
 public class GeneratorBalloon : Balloon
 {
     [SerializeField]

@@ -1,10 +1,12 @@
-// Game class (was missing from the tree): a UI button that plays a click sound (the subclass picks
-// the sound and the mixer group; overrideGenericSFX replaces the shared one).
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
 
+/// <summary>
+/// A UI button that plays a click sound (the subclass picks the sound and the mixer group;
+/// overrideGenericSFX replaces the shared one).
+/// </summary>
 [RequireComponent(typeof(Button))]
 public abstract class GenericButton : MonoBehaviour
 {

@@ -1,5 +1,6 @@
-// Game enum (was missing from the tree): names of the project's layers, used through nameof with
-// LayerMask.NameToLayer.
+/// <summary>
+/// Names of the project's layers, used through nameof with LayerMask.NameToLayer.
+/// </summary>
 public enum Layer
 {
     Default,

@@ -1,5 +1,6 @@
-// Game class (was missing from the tree): the prefab-related data of a level, read from its
-// LevelBalancing (a balancing converts to it).
+/// <summary>
+/// The prefab-related data of a level, read from its LevelBalancing (a balancing converts to it).
+/// </summary>
 public class LevelPrefabs
 {
     private readonly LevelBalancing balancing;

@@ -1,7 +1,9 @@
-// Game class (was missing from the tree): a level light setting: start light colour and colour
-// remap, optionally moving to end values over a duration (level time in ms) along a curve.
 using UnityEngine;
 
+/// <summary>
+/// A level light setting: start light colour and colour remap, optionally moving to end values over
+/// a duration (level time in ms) along a curve.
+/// </summary>
 [CreateAssetMenu(menuName = "Lighting/LightSetting")]
 public class LightSettingAsset : ScriptableObject, ILightSetting
 {

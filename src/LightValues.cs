@@ -1,8 +1,9 @@
-// Game struct (was missing from the tree): the light applied to the scene: a light colour and the
-// colour remap range, which the render passes push to the shaders; values add up with weights for
-// blending.
 using UnityEngine;
 
+/// <summary>
+/// The light applied to the scene: a light colour and the colour remap range, which the render
+/// passes push to the shaders; values add up with weights for blending.
+/// </summary>
 public struct LightValues
 {
     public Color LightColor;

@@ -1,9 +1,11 @@
-// Game class (was missing from the tree): the balloon over an objective asking for the hero;
-// clicking it raises objectiveClicked for that objective.
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// The balloon over an objective asking for the hero; clicking it raises objectiveClicked for that
+/// objective.
+/// </summary>
 public class ObjectiveBallon : Balloon
 {
     [SerializeField]

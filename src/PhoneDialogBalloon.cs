@@ -1,9 +1,11 @@
-// Game class (was missing from the tree): a dialog balloon styled as a phone message, showing the
-// caller's picture, name and the message time.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// A dialog balloon styled as a phone message, showing the caller's picture, name and the message
+/// time.
+/// </summary>
 public class PhoneDialogBalloon : DialogBalloon
 {
     [SerializeField] private Image characterImage;

@@ -1,8 +1,10 @@
-// Game class (was missing from the tree): the scene objects timeline tracks can be bound to
-// (characters, camera groups, cameras), each name once, the first found winning.
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// The scene objects timeline tracks can be bound to (characters, camera groups, cameras), each
+/// name once, the first found winning.
+/// </summary>
 public static class RebindTracksObjectList
 {
     public static IEnumerable<GameObject> GetAllRebindableObjects()

@@ -1,10 +1,12 @@
-// Game class (was missing from the tree): the balloon over a customer showing the service it asks
-// for; clicking it raises serviceBalloonClicked for that customer.
 using System.Collections.Generic;
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// The balloon over a customer showing the service it asks for; clicking it raises
+/// serviceBalloonClicked for that customer.
+/// </summary>
 public class ServiceBalloon : Balloon
 {
     private static readonly int MistakeTrigger = Animator.StringToHash("Mistake");

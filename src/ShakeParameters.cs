@@ -1,7 +1,9 @@
-// Game class (was missing from the tree): settings of a camera shake: delay and duration (ms),
-// amplitude on each axis, frequency and how the amplitude fades over the shake.
 using UnityEngine;
 
+/// <summary>
+/// Settings of a camera shake: delay and duration (ms), amplitude on each axis, frequency and how
+/// the amplitude fades over the shake.
+/// </summary>
 [CreateAssetMenu(menuName = "Parameters/ShakeParameters")]
 public class ShakeParameters : ScriptableObject
 {

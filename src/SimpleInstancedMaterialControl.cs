@@ -1,10 +1,12 @@
-// Game class (was missing from the tree): drives the instanced sprite material of one renderer
-// through a MaterialPropertyBlock: emission (hover fade, highlight blink, blinks), error tint blink,
-// default tint, visibility and the sprite texture.
 using System.Collections;
 using ELRENOR;
 using UnityEngine;
 
+/// <summary>
+/// Drives the instanced sprite material of one renderer through a MaterialPropertyBlock: emission
+/// (hover fade, highlight blink, blinks), error tint blink, default tint, visibility and the sprite
+/// texture.
+/// </summary>
 public class SimpleInstancedMaterialControl : ELRENORMono
 {
     protected static readonly int EmissionID = Shader.PropertyToID("_Emission");

@@ -1,5 +1,7 @@
-// Game class (was missing from the tree): starts a button's game (a MiniGame or a SimpleGame) for
-// the hero, the way StartGameWithClient does it for a customer.
+/// <summary>
+/// Starts a button's game (a MiniGame or a SimpleGame) for the hero, the way StartGameWithClient
+/// does it for a customer.
+/// </summary>
 public class StartGameWithButton
 {
     public StartGame gameToStart;

@@ -1,12 +1,13 @@
-// Game class (was missing from the tree): the popup announcing something newly unlocked: title,
-// message, second message, optional "unlocked" stamp and picture; the callback runs once it is
-// closed.
 using System;
 using ELRENOR;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// The popup announcing something newly unlocked: title, message, second message, optional
+/// "unlocked" stamp and picture; the callback runs once it is closed.
+/// </summary>
 public class UnlockPopup : PopupBaseWindow
 {
     [Header("UnlockPopup")]

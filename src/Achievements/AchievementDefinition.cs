@@ -1,12 +1,14 @@
-// Game class (was missing from the tree): one achievement: its texts, picture and tracking id, and
-// how many occurrences complete it. Subclasses listen to the game events they count and call
-// Progress; the tracker registers them and reports progress to the platform.
 using System;
 using ELRENOR;
 using UnityEngine;
 
 namespace Achievements
 {
+    /// <summary>
+    /// One achievement: its texts, picture and tracking id, and how many occurrences complete it.
+    /// Subclasses listen to the game events they count and call Progress; the tracker registers
+    /// them and reports progress to the platform.
+    /// </summary>
     public abstract class AchievementDefinition : ScriptableObject
     {
         [LocalizedText] public string titleLocaId;

@@ -1,7 +1,3 @@
-// Game class (was missing from the tree): the achievements service. On first use it loads the
-// directory, picks the social platform (Steam when it runs and is not disabled in the config,
-// otherwise progress kept in the player profile), loads the saved progress, and registers every
-// definition to the game events. Progress goes to the platform; a completion raises onAchievement.
 using System;
 using ELRENOR;
 using UnityEngine;
@@ -9,6 +5,12 @@ using UnityEngine.SocialPlatforms;
 
 namespace Achievements
 {
+    /// <summary>
+    /// The achievements service. On first use it loads the directory, picks the social platform
+    /// (Steam when it runs and is not disabled in the config, otherwise progress kept in the player
+    /// profile), loads the saved progress, and registers every definition to the game events.
+    /// Progress goes to the platform; a completion raises onAchievement.
+    /// </summary>
     public class AchievementsTracker
     {
         private const string DirectoryPath = "Parameters/AchievementsDirectory";

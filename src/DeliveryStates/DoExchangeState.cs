@@ -1,5 +1,3 @@
-// Game class (was missing from the tree): the delivery man hands the parcel to the hero (its give
-// animation while the hero takes it), then walks back to its spawn point.
 using System.Collections;
 using ELRENOR;
 
@@ -12,6 +10,10 @@ namespace DeliveryStates
         }
     }
 
+    /// <summary>
+    /// The delivery man hands the parcel to the hero (its give animation while the hero takes it),
+    /// then walks back to its spawn point.
+    /// </summary>
     public class DoExchangeState : DeliveryState
     {
         public override void begin()

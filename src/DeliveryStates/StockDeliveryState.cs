@@ -1,10 +1,12 @@
-// Game class (was missing from the tree): the hero, arrived at the stock position with the parcel,
-// plays the stock animation, and the delivery counts as a success.
 using System.Collections;
 using ELRENOR;
 
 namespace DeliveryStates
 {
+    /// <summary>
+    /// The hero, arrived at the stock position with the parcel, plays the stock animation, and the
+    /// delivery counts as a success.
+    /// </summary>
     public class StockDeliveryState : DeliveryState
     {
         public override void begin()

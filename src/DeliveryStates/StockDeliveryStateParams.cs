@@ -1,4 +1,3 @@
-// Game class (was missing from the tree): parameters of the hero's StockDeliveryState.
 namespace DeliveryStates
 {
     public class StockDeliveryStateParams : DeliveryStateParam<StockDeliveryState>

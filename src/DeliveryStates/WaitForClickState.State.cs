@@ -1,10 +1,11 @@
-// Game class (was missing from the tree; its param classes live in WaitForClickState.cs): the
-// delivery man waits at the delivery point for the player to click the delivery; after the
-// delivery's cancelDelay without a click the delivery is cancelled and he walks back.
 using ELRENOR;
 
 namespace DeliveryStates
 {
+    /// <summary>
+    /// The delivery man waits at the delivery point for the player to click the delivery; after the
+    /// delivery's cancelDelay without a click the delivery is cancelled and he walks back.
+    /// </summary>
     public class WaitForClickState : DeliveryState
     {
         private bool done;

@@ -1,5 +1,3 @@
-// Game class (was missing from the tree): the delivery man, once clicked, waits at the delivery
-// point until the hero starts working on the delivery objective, then does the exchange.
 using ELRENOR;
 
 namespace DeliveryStates
@@ -11,6 +9,10 @@ namespace DeliveryStates
         }
     }
 
+    /// <summary>
+    /// The delivery man, once clicked, waits at the delivery point until the hero starts working on
+    /// the delivery objective, then does the exchange.
+    /// </summary>
     public class WaitForHeroState : DeliveryState
     {
         public override void begin()

@@ -1,9 +1,10 @@
-// Game class (was missing from the tree): a Pointable on a moving object; its hitbox follows the
-// object every frame.
 using UnityEngine;
 
 namespace ELRENOR
 {
+    /// <summary>
+    /// A Pointable on a moving object; its hitbox follows the object every frame.
+    /// </summary>
     public class DynamicPointable : Pointable
     {
         private void LateUpdate()

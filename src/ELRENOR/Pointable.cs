@@ -1,11 +1,13 @@
-// Game class (was missing from the tree): an object the PointerManager can point at; hitboxes are
-// rectangles around the object, cached in world space by RefreshHitbox.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 
 namespace ELRENOR
 {
+    /// <summary>
+    /// An object the PointerManager can point at; hitboxes are rectangles around the object, cached
+    /// in world space by RefreshHitbox.
+    /// </summary>
     public class Pointable : ELRENORMono
     {
         public int priority;

@@ -1,12 +1,13 @@
-// Game class (was missing from the tree): a tip that reveals and highlights one button the first
-// time it is shown; the button's owner gives the target and keeps the button hidden until the tip
-// has triggered.
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace Tips
 {
+    /// <summary>
+    /// A tip that reveals and highlights one button the first time it is shown; the button's owner
+    /// gives the target and keeps the button hidden until the tip has triggered.
+    /// </summary>
     [CreateAssetMenu(menuName = "Tips/HighlightButtonTip")]
     public class HighlightButtonTip : HighlighterTip
     {

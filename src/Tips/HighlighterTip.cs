@@ -1,12 +1,14 @@
-// Game class (was missing from the tree): a tip pointing at a UI object found at open time; the
-// tip opens around the object's corners and the object's button closes it. With _moveButton the
-// button is lifted above the tip's blocker while the tip is open, then put back.
 using ELRENOR;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace Tips
 {
+    /// <summary>
+    /// A tip pointing at a UI object found at open time; the tip opens around the object's corners
+    /// and the object's button closes it. With _moveButton the button is lifted above the tip's
+    /// blocker while the tip is open, then put back.
+    /// </summary>
     public abstract class HighlighterTip : TipDefinition
     {
         protected GameObject toHighlight;

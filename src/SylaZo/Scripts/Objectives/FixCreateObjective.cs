@@ -1,6 +1,3 @@
-// Game class (was missing from the tree): an objective the hero fixes or builds by working on it
-// for workDuration ms in total; its look goes through the states objects, one shown at a time, as
-// the work advances, and a work gauge shows the progress while he works.
 using System.Collections;
 using ELRENOR;
 using ELRENOR.Core;
@@ -8,6 +5,11 @@ using UnityEngine;
 
 namespace SylaZo.Scripts.Objectives
 {
+    /// <summary>
+    /// An objective the hero fixes or builds by working on it for workDuration ms in total; its
+    /// look goes through the states objects, one shown at a time, as the work advances, and a work
+    /// gauge shows the progress while he works.
+    /// </summary>
     public class FixCreateObjective : BaseObjective
     {
         [Header("FixCreateObjective")]

@@ -1,6 +1,3 @@
-// Game class (was missing from the tree): the dotted path between the map buttons of a page. Each
-// segment (an Image filled along the path) leads to one button and is full once that button is
-// unlocked; FillUntilLast animates the remaining segments up to the last one.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -8,6 +5,11 @@ using UnityEngine.UI;
 
 namespace SylaZo.Scripts.UI.MapSplines
 {
+    /// <summary>
+    /// The dotted path between the map buttons of a page. Each segment (an Image filled along the
+    /// path) leads to one button and is full once that button is unlocked; FillUntilLast animates
+    /// the remaining segments up to the last one.
+    /// </summary>
     public class MapSplineRenderer : MonoBehaviour
     {
         [Serializable]

@@ -1,6 +1,3 @@
-// Game class (was missing from the tree): the past-era rank popup: the list of ranks with their
-// icon, name, required tickets and bonus, the reached ones marked, and the player's tickets. Opening
-// it marks the first opening done; closing it brings the rank bar back.
 using ELRENOR;
 using TMPro;
 using UnityEngine;
@@ -8,6 +5,11 @@ using UnityEngine.UI;
 
 namespace SylaZo.Scripts.UI.PastRankUI
 {
+    /// <summary>
+    /// The past-era rank popup: the list of ranks with their icon, name, required tickets and
+    /// bonus, the reached ones marked, and the player's tickets. Opening it marks the first opening
+    /// done; closing it brings the rank bar back.
+    /// </summary>
     public class PastRankMenu : PopupBaseWindow
     {
         [System.Serializable]

@@ -1,5 +1,3 @@
-// Game class (was missing from the tree): the rank-up display: shows the new rank's icon, name and
-// bonus, plays its animation and holds it for a while before hiding again.
 using System.Collections;
 using TMPro;
 using UnityEngine;
@@ -7,6 +5,10 @@ using UnityEngine.UI;
 
 namespace SylaZo.Scripts.UI.PastRankUI
 {
+    /// <summary>
+    /// The rank-up display: shows the new rank's icon, name and bonus, plays its animation and
+    /// holds it for a while before hiding again.
+    /// </summary>
     public class RankUpUI : MonoBehaviour
     {
         private static readonly int ShowTrigger = Animator.StringToHash("Show");
