@@ -14,7 +14,7 @@ public class RatingEvent : ELRENORMono {
 	[SerializeField] bool autoOpenPlay;
 
 	void Start () {
-
+		GameEventSystem.Events.unlockedPlayed.AddListener(OnUnlockPlayed, this);
 	}
 	private void OnUnlockPlayed(WorldMapDayButton_UI worldMapDayButton)
 	{

@@ -145,7 +145,13 @@ public abstract class THMapButtonBase : MonoBehaviour {
     protected virtual void OnEnable() {
         using (GameEventSystem.Context(this)) {
             GameEventSystem.Events.thUnlockPlayed.AddListener(OnUnlockPlayed);
+            GameEventSystem.Events.newLevelUnlocked.AddListener(OnNewLevelUnlocked);
         }
+    }
+
+    private void OnNewLevelUnlocked(THMapButtonBase button) {
+        if (button == this)
+            _unlockAnimator.SetTrigger("Unlock");
     }
 
     /// <summary>
@@ -166,5 +172,14 @@ public abstract class THMapButtonBase : MonoBehaviour {
     
     [RequireBaseCall]
     public virtual void Unlock() {
+    }
+}
+
+/// <summary>
+/// On the unlock animation's state: raises thUnlockPlayed for its map button when the state ends.
+/// </summary>
+public class THUnlockPlayedState : StateMachineBehaviour {
+    public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
+        GameEventSystem.Events.thUnlockPlayed.Invoke(animator.GetComponentInParent<THMapButtonBase>());
     }
 }

@@ -35,13 +35,11 @@ public class THWorldMapGateButton : THWorldMapButton {
             return;
         }
         
-        PopupBaseWindow.BlockInput = true;
-
-        // An already open gate keeps BlockInput true and returns.
         if (MiveRix.Singleton<MapUnlockManager>.Instance.IsGateUnlocked(_gateIndex)) {
             return;
         }
 
+        PopupBaseWindow.BlockInput = true;
         UnlockGatePopup.GateIndex = _gateIndex;
         UnlockGatePopup.GateButton = this;
         var popup = PopupManager.PopWindow<UnlockGatePopup>(PopupManager.popupList.UnlockGatePopup);

@@ -490,6 +490,33 @@ public class MenuTests : MenuTestBase
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
+    [Fact]
+    public void DayMap_UnlockOfADayInTheRatingListOpensTheRatingPrompt_RateSavesRated()
+    {
+        LevelBalancing day1 = World(LevelTimePeriod.Present, "Day1").levels[0].balancing;
+        day1.levelNumber = 1;
+        var popups = Asset<PopupList>("PopupList");
+        popups.dialogPopup = UiTest.DialogPrefab<TMPPopupDialog>("Dialog");
+        Resources.Register("Parameters/PopupList", popups);
+        EngineLoop.Build(() => Go("Config", typeof(Config)));
+        PellaNo.IAPManager.Init();
+        WorldMapDayButton_UI day = null;
+        EngineLoop.Build(() =>
+        {
+            day = DayButton(Go("MainCanvas", typeof(RectTransform), typeof(Canvas)).transform, day1, null, null);
+            Set(Go("RatingEvent").AddComponent<RatingEvent>(), "_levelBalancings", new[] { day1 });
+        });
+        EngineLoop.RunFrame();
+
+        day.OnUnlockFinished();
+        TMPPopupDialog dialog = null;
+        Assert.True(EngineLoop.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<TMPPopupDialog>()) != null, 60));
+        Assert.Equal("GUI_RatingPrompt_Title", dialog.name);
+        dialog.GetComponentsInChildren<Button>().Single(b => b.name == "GUI_RatingPrompt_Rate").onClick.Invoke();
+        Assert.Equal(1, PlayerPrefs.GetInt("Rated"));
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
+
     // ---------------------------------------------------------------- J6 artifact map and past levels
 
     static THArtifactMapButton MapButtonPrefab(string name)

@@ -111,7 +111,7 @@ public abstract class UiTest : EngineTest
         });
     }
 
-    protected static T DialogPrefab<T>(string name, bool blocker = false, bool reuse = false, bool fullScreen = false) where T : BasePopupDialog
+    internal static T DialogPrefab<T>(string name, bool blocker = false, bool reuse = false, bool fullScreen = false) where T : BasePopupDialog
     {
         return WindowPrefab<T>(name, (go, dialog) =>
         {
