@@ -53,6 +53,7 @@ namespace UnityEngine
             }
             s_Phase = PhaseFixed;
             SendToRunnable("FixedUpdate");
+            Collider2D.SendContacts();
             ResumeCoroutines(Coroutine.Wait.FixedUpdate);
             s_Phase = PhaseUpdate;
             SendMouseDown();

@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine 2D colliders (Collider2D, BoxCollider2D, CircleCollider2D, PolygonCollider2D), Collision2D and
-// ContactFilter2D: no simulation. Shapes are real: OverlapPoint tests the world-space shape (through the transform), bounds is
-// its world AABB (z = transform z, no depth), OverlapCollider counts other enabled 2D colliders whose bounds overlap (in x/y).
+// Stand-in for UnityEngine 2D colliders (Collider2D, BoxCollider2D, CircleCollider2D, PolygonCollider2D), Rigidbody2D, Collision2D
+// and ContactFilter2D: no forces or motion. Shapes are real: OverlapPoint tests the world-space shape (through the transform), bounds
+// is its world AABB (z = transform z, no depth), OverlapCollider counts other enabled 2D colliders whose bounds overlap (in x/y).
+// Contacts: in the fixed step, two enabled colliders on different bodies (one at least under a Rigidbody2D) whose bounds begin to
+// overlap each get OnCollisionEnter2D naming the other (OnTriggerEnter2D when one is a trigger), once until they part.
 // A PolygonCollider2D with no path set takes the outline of its GameObject's SpriteRenderer bounds, as Unity builds it from the sprite.
 using System.Collections.Generic;
 
@@ -34,8 +36,14 @@ namespace UnityEngine
         public GameObject gameObject => m_Collider != null ? m_Collider.gameObject : null;
     }
 
+    public class Rigidbody2D : Component
+    {
+    }
+
     public class Collider2D : Behaviour
     {
+        static HashSet<(Collider2D, Collider2D)> s_Touching = new HashSet<(Collider2D, Collider2D)>();
+
         internal bool m_IsTrigger;
         internal Vector2 m_Offset;
 
@@ -61,16 +69,51 @@ namespace UnityEngine
         public int OverlapCollider(ContactFilter2D contactFilter, Collider2D[] results)
         {
             if (!isActiveAndEnabled || results == null) return 0;
-            GetWorldBounds(out Vector2 min, out Vector2 max);
             int count = 0;
             foreach (Collider2D other in Object.FindObjectsOfType<Collider2D>())
             {
                 if (count >= results.Length) break;
                 if (ReferenceEquals(other, this) || !other.isActiveAndEnabled || !contactFilter.Accepts(other)) continue;
-                other.GetWorldBounds(out Vector2 oMin, out Vector2 oMax);
-                if (min.x <= oMax.x && oMin.x <= max.x && min.y <= oMax.y && oMin.y <= max.y) results[count++] = other;
+                if (BoundsOverlap(other)) results[count++] = other;
             }
             return count;
+        }
+
+        bool BoundsOverlap(Collider2D other)
+        {
+            GetWorldBounds(out Vector2 min, out Vector2 max);
+            other.GetWorldBounds(out Vector2 oMin, out Vector2 oMax);
+            return min.x <= oMax.x && oMin.x <= max.x && min.y <= oMax.y && oMin.y <= max.y;
+        }
+
+        // The fixed step's contacts (see the header); pairs that part are forgotten.
+        internal static void SendContacts()
+        {
+            Collider2D[] all = Object.FindObjectsOfType<Collider2D>();
+            HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+            for (int i = 0; i < all.Length; i++)
+            {
+                for (int j = i + 1; j < all.Length; j++)
+                {
+                    Collider2D a = all[i], b = all[j];
+                    Rigidbody2D bodyA = a.GetComponentInParent<Rigidbody2D>(), bodyB = b.GetComponentInParent<Rigidbody2D>();
+                    if (bodyA == bodyB || !a.isActiveAndEnabled || !b.isActiveAndEnabled || !a.BoundsOverlap(b)) continue;
+                    touching.Add((a, b));
+                    if (s_Touching.Contains((a, b))) continue;
+                    a.SendEnter(b, a.m_IsTrigger || b.m_IsTrigger);
+                    b.SendEnter(a, a.m_IsTrigger || b.m_IsTrigger);
+                }
+            }
+            s_Touching = touching;
+        }
+
+        void SendEnter(Collider2D other, bool trigger)
+        {
+            foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+            {
+                if (trigger) EngineLoop.Send(mb, "OnTriggerEnter2D", other);
+                else EngineLoop.Send(mb, "OnCollisionEnter2D", new Collision2D { m_Collider = other });
+            }
         }
 
         internal Vector2 ToWorld(Vector2 local) => transform.TransformPoint(local + m_Offset);
