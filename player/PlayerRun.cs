@@ -18,6 +18,8 @@ public static class PlayerRun
         Application.logMessageReceived += PrintStackTrace;
 
         GameData.Register();
+        // The graphics settings' render pipeline: the game's, with the outline settings of a new asset.
+        UnityEngine.Rendering.GraphicsSettings.renderPipelineAsset = ScriptableObject.CreateInstance<SylaZoPipelineAsset>();
 
         SceneManager.RegisterScene("Assets/Scenes/Splash.unity", StartScenes.BuildSplash);
         SceneManager.RegisterScene("Assets/Scenes/Start.unity", StartScenes.BuildStart);

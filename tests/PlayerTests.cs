@@ -1,4 +1,5 @@
 using ELRENOR;
+using SylaZo.Scripts.SRP;
 using UnityEngine;
 using Xunit;
 
@@ -25,5 +26,18 @@ public class PlayerTests : EngineTest
         Assert.Equal(1, PlayerData.ProfilesCount);
         Assert.Equal(result.bestScore, ScoreSystem.GetLevelResult(GameData.Shift).bestScore);
         Assert.Null(Object.FindObjectOfType<LevelScheduler>());
+    }
+
+    // Issue 13: each frame renders the enabled cameras through the game's pipeline, whose screenshot pass the results
+    // popup's blur asks for.
+    [Fact]
+    public void Render_TheLevelGoesThroughTheGamesPasses_TheResultsBlurGetsItsScreenshot()
+    {
+        SylaZoRenderPipeline.ScreenshotRenderTexture = null;
+        PlayerRun.Setup(PlayerRun.FindRepoRoot(), dataPath);
+
+        Assert.True(PlayerRun.RunUntil(() => Object.FindObjectOfType<BlurTransitionHandler>() != null, 30 * 60 * 10));
+        EngineLoop.RunFrames(2);
+        Assert.Equal(Camera.main.pixelWidth, SylaZoRenderPipeline.ScreenshotRenderTexture.width);
     }
 }

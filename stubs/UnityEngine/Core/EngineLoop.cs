@@ -75,6 +75,7 @@ namespace UnityEngine
             }
             s_Phase = PhaseLate;
             SendToRunnable("LateUpdate");
+            Rendering.RenderPipelineManager.DoRenderLoop();
             s_Phase = PhaseEndOfFrame;
             ResumeCoroutines(Coroutine.Wait.EndOfFrame);
             RunPendingDestroys();

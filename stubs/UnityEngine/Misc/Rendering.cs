@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Rendering (scriptable render pipeline API) and the Core RP package's CommandBufferPool: draws
-// nothing. A CommandBuffer records its commands in a list; a ScriptableRenderContext accepts the calls (nothing drives a
-// pipeline: no engine renders, so nothing calls RenderPipeline.Render); the settings structs keep the values given.
+// nothing. Each frame the engine loop has the pipeline of GraphicsSettings.renderPipelineAsset (created once per asset)
+// render the enabled cameras; a CommandBuffer records its commands in a list; a ScriptableRenderContext accepts the
+// calls; the settings structs keep the values given.
 using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
@@ -229,10 +230,46 @@ namespace UnityEngine.Rendering
     public abstract class RenderPipeline
     {
         protected abstract void Render(ScriptableRenderContext context, Camera[] cameras);
+
+        internal void InternalRender(ScriptableRenderContext context, Camera[] cameras) => Render(context, cameras);
     }
 
     public abstract class RenderPipelineAsset : ScriptableObject
     {
         protected abstract RenderPipeline CreatePipeline();
+
+        internal RenderPipeline InternalCreatePipeline() => CreatePipeline();
+    }
+
+    public static class GraphicsSettings
+    {
+        public static RenderPipelineAsset renderPipelineAsset { get; set; }
+    }
+
+    // The engine's render loop: a pipeline asset set in the graphics settings gets its pipeline created once, which then
+    // renders the enabled cameras each frame.
+    internal static class RenderPipelineManager
+    {
+        static RenderPipelineAsset s_Asset;
+        static RenderPipeline s_Pipeline;
+
+        internal static void DoRenderLoop()
+        {
+            RenderPipelineAsset asset = GraphicsSettings.renderPipelineAsset;
+            if (asset == null) return;
+            if (!ReferenceEquals(asset, s_Asset))
+            {
+                s_Asset = asset;
+                s_Pipeline = asset.InternalCreatePipeline();
+            }
+            try
+            {
+                s_Pipeline.InternalRender(default(ScriptableRenderContext), Camera.allCameras);
+            }
+            catch (System.Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
     }
 }
