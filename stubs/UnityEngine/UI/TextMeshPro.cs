@@ -1,4 +1,5 @@
-// Stand-in for TMPro (TextMesh Pro package): TMP_Text, TextMeshProUGUI, TMP_InputField, TMP_FontAsset; text and style values kept, no mesh generated.
+// Stand-in for TMPro (TextMesh Pro package): TMP_Text, TextMeshProUGUI, TMP_InputField (focused when activated, selected or
+// clicked; ends its edit on Enter or when deselected), TMP_FontAsset; text and style values kept, no mesh generated.
 using System;
 using System.Globalization;
 using System.Text;
@@ -194,6 +195,29 @@ namespace TMPro
         public void ActivateInputField()
         {
             m_Focused = true;
+        }
+
+        // Selecting or clicking the field focuses it again.
+        public override void OnSelect(BaseEventData eventData)
+        {
+            base.OnSelect(eventData);
+            ActivateInputField();
+        }
+
+        public override void OnPointerDown(PointerEventData eventData)
+        {
+            base.OnPointerDown(eventData);
+            ActivateInputField();
+        }
+
+        // A focused field ends its edit on Enter.
+        internal override void EngineUpdate()
+        {
+            if (m_Focused && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)))
+            {
+                m_Focused = false;
+                m_OnEndEdit.Invoke(m_Text);
+            }
         }
 
         public override void OnDeselect(BaseEventData eventData)
