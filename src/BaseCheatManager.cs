@@ -1,6 +1,6 @@
 // Cheat menu: collects every static [CheatFunction] method of the game by reflection. StartCheat(name)
 // runs a cheat at once, or, when it takes parameters, keeps it pending until its CallBuilder has them
-// all (the menu offers them through IMGUI while Show is on) and then runs it.
+// all (the menu offers them through IMGUI while Show is on; F1 toggles Show) and then runs it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -76,6 +76,11 @@ public class BaseCheatManager : MonoBehaviour
 
     protected virtual void Update()
     {
+        // F1 opens and closes the menu, unless keys are off (TMPInputDialog turns them off while the player types).
+        if (keysActive && Input.GetKeyDown(KeyCode.F1))
+        {
+            Show = !Show;
+        }
         RunPendingIfComplete();
     }
 

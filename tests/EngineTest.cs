@@ -18,6 +18,7 @@ public abstract class EngineTest : IDisposable
         PopupManager.stack = null;
         PauseManager.IsPaused = false;
         PauseMenu.IsOpen = false;
+        BaseCheatManager.keysActive = true;
     }
 
     public virtual void Dispose()

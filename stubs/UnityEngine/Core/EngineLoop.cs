@@ -1,5 +1,5 @@
 // Host API of the engine stand-in (no Unity counterpart): the deterministic frame loop, object registry,
-// MonoBehaviour messages (OnMouseDown too), coroutines, Invoke and deferred Destroy.
+// MonoBehaviour messages (OnMouseDown and OnGUI too), coroutines, Invoke and deferred Destroy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -76,6 +76,7 @@ namespace UnityEngine
             s_Phase = PhaseLate;
             SendToRunnable("LateUpdate");
             Rendering.RenderPipelineManager.DoRenderLoop();
+            SendOnGUI();
             s_Phase = PhaseEndOfFrame;
             ResumeCoroutines(Coroutine.Wait.EndOfFrame);
             RunPendingDestroys();
@@ -350,6 +351,17 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in hit.collider.GetComponents<MonoBehaviour>())
             {
                 if (IsRunnable(mb)) Send(mb, "OnMouseDown");
+            }
+        }
+
+        // OnGUI: each runnable behaviour lays out its IMGUI controls anew.
+        static void SendOnGUI()
+        {
+            foreach (Component c in s_Components.ToArray())
+            {
+                if (!(c is MonoBehaviour mb) || !IsRunnable(mb) || FindMethod(mb.GetType(), "OnGUI", 0) == null) continue;
+                GUILayout.BeginGUI();
+                Send(mb, "OnGUI");
             }
         }
 

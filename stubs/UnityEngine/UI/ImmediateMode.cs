@@ -1,4 +1,6 @@
 // Stand-in for UnityEngine.Graphics, GL, Gizmos, GUI, GUILayout, GUIContent, GUIStyle, GUISkin (engine): calls accepted, settings kept, nothing drawn.
+// GUILayout places its controls top to bottom from the screen's top left corner, each OnGUI call anew; a Button answers
+// true in the frame the left mouse button goes down inside it.
 using System;
 
 namespace UnityEngine
@@ -134,20 +136,43 @@ namespace UnityEngine
 
     public class GUILayout
     {
+        // The top of the next control, in GUI coordinates (y down); a control without options is a line as wide as the screen.
+        static float s_Y;
+        const float LineHeight = 20f;
+
+        internal static void BeginGUI() => s_Y = 0f;
+
+        static Rect NextRect(GUILayoutOption[] options)
+        {
+            float width = Screen.width, height = LineHeight;
+            foreach (GUILayoutOption option in options)
+            {
+                if (option.m_Kind == "width") width = option.m_Value;
+                else height = option.m_Value;
+            }
+            Rect rect = new Rect(0f, s_Y, width, height);
+            s_Y += height;
+            return rect;
+        }
+
+        static bool Pressed(Rect rect) => Input.GetMouseButtonDown(0) && rect.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y));
+
         public static GUILayoutOption Width(float width) => new GUILayoutOption("width", width);
         public static GUILayoutOption Height(float height) => new GUILayoutOption("height", height);
 
         public static void Label(string text, params GUILayoutOption[] options)
         {
+            NextRect(options);
         }
 
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
         {
+            NextRect(options);
         }
 
-        public static bool Button(string text, params GUILayoutOption[] options) => false;
-        public static bool Button(GUIContent content, params GUILayoutOption[] options) => false;
-        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => false;
+        public static bool Button(string text, params GUILayoutOption[] options) => Pressed(NextRect(options));
+        public static bool Button(GUIContent content, params GUILayoutOption[] options) => Pressed(NextRect(options));
+        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => Pressed(NextRect(options));
 
         public static void BeginVertical(params GUILayoutOption[] options)
         {
