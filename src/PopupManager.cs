@@ -357,7 +357,7 @@ public static class PopupManager
                 if (w == windowToRemove)
                 {
                     s += "\nIndex to remove : ".InColor(Color.blue) + i;
-                    break;
+                    continue;
                 }
                 if (!w.UsesBlocker())
                 {

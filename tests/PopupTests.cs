@@ -252,4 +252,22 @@ public class PopupTests : UiTest
         Assert.True(below.IsVisible());
         Assert.Equal(new PopupBaseWindow[] { below }, PopupManager.stack);
     }
+
+    [Fact]
+    public void ClosingTheTopModalMovesTheBlockerUnderTheModalBelow()
+    {
+        Canvas canvas = MainCanvas();
+        RegisterPopupList();
+        TMPPopupDialog first = PopupManager.PopWindow(DialogPrefab<TMPPopupDialog>("First", blocker: true));
+        first.Init(i => { }, "First", "", "Ok");
+        TMPInputDialog top = PopupManager.PopWindow(DialogPrefab<TMPInputDialog>("Top", blocker: true));
+        top.Init(i => { }, "Top", "", "Ok");
+        EngineLoop.RunFrame();
+
+        top.Close();
+        UI_Blocker blocker = canvas.GetComponentInChildren<UI_Blocker>(true);
+        Assert.Equal(new PopupBaseWindow[] { blocker, first }, PopupManager.stack);
+        Assert.True(blocker.gameObject.activeSelf);
+        Assert.Equal(first.transform.GetSiblingIndex() - 1, blocker.transform.GetSiblingIndex());
+    }
 }
