@@ -20,6 +20,8 @@ public class MuseumMainArtifactsDetailView : MuseumDetailView<MuseumMainArtifact
         get { return GameParameters.Instance.AllArtifacts.Where((setup, i) => setup.IsFound()).ToList(); }
     }
 
+    protected override List<ArtifactSetup> AllObjects { get { return GameParameters.Instance.AllArtifacts; } }
+
     protected override void Update()
     {
         base.Update();

@@ -51,6 +51,8 @@ public abstract class MuseumDetailView<T0, T1> : MuseumSubScreen<T0>, IMainMenuP
 
     protected abstract List<T1> ObjectsToShow { get; }
 
+    protected abstract List<T1> AllObjects { get; }
+
     protected abstract void OnObjectSetup(T1 objectToShow);
 
     protected override void Awake()
@@ -84,7 +86,7 @@ public abstract class MuseumDetailView<T0, T1> : MuseumSubScreen<T0>, IMainMenuP
         _objectToShow = ObjectsToShow[_objectIndex];
         
         // Viewing marks the object seen, which clears its new highlight state.
-        _objectToShow.MarkSeen(newObjectIndex);
+        _objectToShow.MarkSeen(AllObjects.IndexOf(_objectToShow));
 
         foreach (TextMeshProUGUI objectNameText in _objectNameTexts)
         {
@@ -124,6 +126,8 @@ public class OptionalArtifactMuseumDetailView : MuseumDetailView<OptionalArtifac
             return _objectsToShow;
         }
     }
+
+    protected override List<Optionals> AllObjects { get { return OptionalsSetup.Instance.Optionals; } }
 
     protected override void OnObjectSetup(Optionals objectToShow)
     {

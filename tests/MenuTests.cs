@@ -391,6 +391,40 @@ public class MenuTests : MenuTestBase
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
+    [Fact]
+    public void Museum_ViewedArtifactAndOptionalAreNotNewWhenTheMuseumOpensAgain()
+    {
+        OptionalList(3);
+        ArtifactSetup helmet = Artifact("Helmet"), coin = Artifact("Coin"), idol = Artifact("Idol");
+        Parameters(helmet, coin, idol);
+        helmet.SaveFound();
+        idol.SaveFound();
+        PlayerData.SaveInt("OptionalFound_0", 1);
+        PlayerData.SaveInt("OptionalFound_2", 1);
+        PlayerData.SaveObject("TentTutorialPlayed", true);
+        SetStatic(typeof(TitleScreen), "_hasBootedBefore", true);
+        LevelBalancing dig = World(LevelTimePeriod.Present, "Dig1").levels[0].balancing;
+        Func<Component[]> open = () =>
+        {
+            BuildMenu(helmet, c => MuseumPages(c, 3, 3), dig);
+            EngineLoop.RunFrame();
+            return new Component[] { MuseumMainArtifactsScreen.Instance.GetComponentsInChildren<MuseumMainArtifactButton>()[2],
+                MuseumOptionalArtifactsScreen.Instance.GetComponentsInChildren<MuseumOptionalArtifactButton>()[2] };
+        };
+        foreach (Component button in open())
+        {
+            Assert.True(ObjectField(button, "_newHighlight").activeSelf);
+            button.GetComponent<Button>().onClick.Invoke();
+        }
+        Assert.Same(idol, MuseumMainArtifactsDetailView.Instance.CurrentObject);
+        UnityEngine.Object.Destroy(canvas.gameObject);
+        EngineLoop.RunFrame();
+
+        // The menu scene loaded again sets the badges up from the saved seen keys.
+        Assert.All(open(), button => Assert.False(ObjectField(button, "_newHighlight").activeSelf));
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
+
     // ---------------------------------------------------------------- J7 legacy day-based world map
 
     static WorldMapDayButton_UI DayButton(Transform page, LevelBalancing level, WorldMapDayButton_UI after, GameObject sparkle)
