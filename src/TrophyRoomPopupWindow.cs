@@ -286,6 +286,7 @@ public class TrophyRoomPopupWindow : PopupBaseWindow
             File.Delete(screenShotPathSB.ToString());
         }
 
+        ScreenCapture.CaptureScreenshot(screenShotPathSB.ToString());
         StartCoroutine(SavingScreenshot());
     }
 

@@ -277,6 +277,26 @@ public class MetaTests : MetaTestBase
         Assert.True(Logged("Already purchased"));
     }
 
+    [Fact]
+    public void Trophy_PictureOpensTheShareViewWithTheCapturedFileAndSharesIt()
+    {
+        Resources.Register("TrophyRoomUnlockableParams", Asset<TrophyRoomUnlockableParams>("TrophyRoomUnlockableParams"));
+        TrophyRoomPopupWindow window = null;
+        EngineLoop.Build(() => window = Parts.Fill(Go("TrophyRoom", typeof(RectTransform)).AddComponent<TrophyRoomPopupWindow>()));
+        window.Open();
+        EngineLoop.RunFrame();
+
+        // The animator's screenshot state raises this event when the picture is taken.
+        GameEventSystem.Events.screenshotTaken.Invoke();
+        RawImage image = (RawImage)Get(window, "rawImage");
+        Assert.True(EngineLoop.RunUntil(() => image.texture != null, 10));
+        Assert.Equal(new[] { Screen.width, Screen.height }, new[] { image.texture.width, image.texture.height });
+
+        window.OnShareButtonPressed();
+        string path = System.IO.Path.Combine(Application.persistentDataPath, "screenshot.png");
+        Assert.True(Logged("file='" + path + "'") && System.IO.File.Exists(path));
+    }
+
     // ---------------------------------------------------------------- J45 tips
 
     TipsTracker Tracker(out TipDefinition tip)

@@ -21,6 +21,7 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, double>> s_PendingDestroy = new List<KeyValuePair<Object, double>>();
         static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static readonly List<Component> s_DeferredActivation = new List<Component>();
+        static readonly List<Action> s_EndOfFrame = new List<Action>();
         static int s_DeferDepth;
         static int s_AssetDepth;
         static int s_Phase;
@@ -76,6 +77,8 @@ namespace UnityEngine
             s_Phase = PhaseLate;
             SendToRunnable("LateUpdate");
             s_Phase = PhaseEndOfFrame;
+            foreach (Action action in s_EndOfFrame.ToArray()) action();
+            s_EndOfFrame.Clear();
             ResumeCoroutines(Coroutine.Wait.EndOfFrame);
             RunPendingDestroys();
             s_Phase = PhaseIdle;
@@ -113,6 +116,7 @@ namespace UnityEngine
             s_PendingDestroy.Clear();
             s_Invokes.Clear();
             s_DeferredActivation.Clear();
+            s_EndOfFrame.Clear();
             s_DeferDepth = 0;
             s_AssetDepth = 0;
             s_Phase = PhaseIdle;
@@ -532,6 +536,12 @@ namespace UnityEngine
         }
 
         // ---------------------------------------------------------------- Invoke
+
+        // Runs the action at the end of the current frame, before the coroutines waiting for it.
+        internal static void AtEndOfFrame(Action action)
+        {
+            s_EndOfFrame.Add(action);
+        }
 
         internal static void AddInvoke(MonoBehaviour target, string method, float delay)
         {
