@@ -221,6 +221,11 @@ public class PauseMenu : PopupBaseWindow {
 		GameEventSystem.Events.pauseClicked.Invoke();
 	}
 
+	public void OnCreditsButtonClicked() {
+		currentTab = CurrentTab.None;
+		GameEventSystem.Events.creditsClicked.Invoke();
+	}
+
 	public void OnGotoMapButtonClicked() {
 		currentTab = CurrentTab.None;
 		dialog = (PopupManager.PopWindow<TMPPopupDialog>(PopupManager.popupList.dialogPopup, false,null) as TMPPopupDialog);
