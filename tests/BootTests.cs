@@ -100,6 +100,7 @@ public class BootTests : UiTest
         Assert.Equal(1, PlayerData.ProfilesCount);
         Assert.Equal("Ivy", PlayerData.GetProfileName(0));
         Assert.Equal(0, PlayerData.CurrentProfileIndex);
+        Assert.True(ScoreSystem.HasLevelResult(GameData.Tutorial));
         Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
         Assert.Same(GameData.Digsite, GameStart.Instance.GetStartedLocation());
         Assert.True(Logged("startLevelIndex: 1"));

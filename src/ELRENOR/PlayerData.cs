@@ -118,7 +118,6 @@ namespace ELRENOR
 
         public static void CreateProfile(int index, string profileName)
         {
-            DeleteProfileKeys(index);
             PlayerPrefs.SetString(ProfileNameKey + index, profileName);
             PlayerPrefs.Save();
             GameEventSystem.Events.onProfileCreated.Invoke(index);
