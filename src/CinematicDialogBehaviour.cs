@@ -32,6 +32,7 @@ public class CinematicDialogBehaviour : CharacterPlayableBehaviour
 
     private bool pendingShow;
     private bool waitingForSkip;
+    private bool shown;
 
     public DialogBalloon Balloon { get; private set; }
 
@@ -39,7 +40,8 @@ public class CinematicDialogBehaviour : CharacterPlayableBehaviour
 
     public override void OnBehaviourPlay(Playable playable, FrameData info)
     {
-        if (!Application.isPlaying)
+        // Unity calls this again when the director resumes; the line shows once per play of its clip.
+        if (!Application.isPlaying || shown)
         {
             return;
         }
@@ -66,6 +68,11 @@ public class CinematicDialogBehaviour : CharacterPlayableBehaviour
         {
             pendingShow = false;
         }
+        // Leaving the clip (the graph still playing) ends this play of the line.
+        if (playable.GetGraph().IsPlaying())
+        {
+            shown = false;
+        }
     }
 
     public override void OnPlayableDestroy(Playable playable)
@@ -76,6 +83,7 @@ public class CinematicDialogBehaviour : CharacterPlayableBehaviour
     private void Show()
     {
         pendingShow = false;
+        shown = true;
         string text = Text;
         Character character = characterBehaviour != null ? characterBehaviour.Character : null;
         if (character)

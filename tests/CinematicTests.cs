@@ -79,4 +79,39 @@ public class CinematicTests : MetaTestBase
         Assert.Equal(1, introFinished[0]);
         Assert.False(CineDirectorController.Instance.IsPlaying);
     }
+
+    // J46: an intro whose Hero group has two dialog lines (0.3 s, 1.4 s) on the subtitle: the first line shows
+    // once (dialogShown) and pauses the director; a skip resumes it, play reaches the second line, and a second
+    // skip plays on to the end of the intro.
+    [Fact]
+    public void CinematicDialog_LineShowsOnce_SkipPlaysOnToNextLineAndEnd()
+    {
+        var intro = Asset<TimelineAsset>("Intro");
+        var track = intro.CreateTrack<CinematicDialogTrack>(intro.CreateTrack<GroupTrack>("Hero"), "Dialog");
+        track.CreateClip<CinematicDialogClip>().start = 0.3;
+        track.CreateClip<CinematicDialogClip>().start = 1.4;
+        EngineLoop.Build(() =>
+        {
+            Go("CineDirectorController", typeof(PlayableDirector), typeof(CineDirectorController));
+            Go("CinematicsHolder").AddComponent<CinematicsHolder>().IntroAsset = intro;
+            var subtitles = Go("SubtitleManager").AddComponent<SubtitleManager>();
+            Set(subtitles, "subtitleWindow", Go("Window"));
+            Set(subtitles, "text", Go("Text").AddComponent<TMPro.TextMeshProUGUI>());
+        });
+        EngineLoop.RunFrame();
+        int[] shown = Count(GameEventSystem.Events.dialogShown);
+        int[] introFinished = Count(GameEventSystem.Events.introFinished);
+
+        GameEventSystem.Events.cinematicRequested.Invoke();
+        Assert.True(EngineLoop.RunUntil(() => shown[0] == 1, 30));
+        EngineLoop.RunFrames(30);
+        Assert.Equal(0, introFinished[0]);
+
+        GameEventSystem.Events.dialogSkipped.Invoke();
+        Assert.True(EngineLoop.RunUntil(() => shown[0] == 2, 60));
+        Assert.True(CineDirectorController.Instance.Director.time >= 1.4);
+        GameEventSystem.Events.dialogSkipped.Invoke();
+        Assert.True(EngineLoop.RunUntil(() => introFinished[0] == 1, 60));
+        Assert.Equal(2, shown[0]);
+    }
 }
