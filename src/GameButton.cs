@@ -356,7 +356,7 @@ public abstract class GameButton : ELRENORMono, ICharacterDestination, IUpgradab
             if (inventory.NumberOfReservations() <= 0)
                 return;
 
-            foreach (Inventory.Slot slot in inventory.GetAllSlots())
+            foreach (Inventory.Slot slot in inventory.GetAllSlots().ToArray())
             {
                 if (slot.IsReserved() && !Hero.Instance.QueueHasParams(slot.SlotReservation.BaseParams))
                     slot.Empty(false);

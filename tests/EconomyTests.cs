@@ -81,4 +81,25 @@ public class EconomyTests : EngineTest
         Assert.Equal(3, tray.CountFullSlots());
         Assert.Equal(new[] { "added:Tea", "loot:Tea", "full:Tea", "loot:Tea" }, rec.Log.GetRange(5, 4));
     }
+
+    // J9: a click on a game button releases, two frames later, every tray reservation that no queued action
+    // uses: two tea reservations whose actions were dropped are both released, with no exception.
+    [Fact]
+    public void ButtonClick_ReleasesEveryStaleReservation()
+    {
+        TB.BootLevel();
+        Assert.True(EngineLoop.RunUntil(() => rec.Lines.Contains("#LS# Waiting for customer 1000"), 30 * 60));
+        ProductButton button = TeaButton(TB.Asset<Product>("Tea"));
+        EngineLoop.RunFrame();
+        Inventory tray = Hero.Instance.Inventory;
+        button.OnClicked();
+        button.OnClicked();
+        Assert.Equal(2, tray.NumberOfReservations());
+
+        Hero.Instance.ClearStateQueue();
+        button.OnClicked();
+        EngineLoop.RunFrames(3);
+        Assert.Equal(0, tray.NumberOfReservations());
+        Assert.DoesNotContain(rec.Lines, l => l.Contains("Collection was modified"));
+    }
 }
