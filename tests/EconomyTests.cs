@@ -102,4 +102,28 @@ public class EconomyTests : EngineTest
         Assert.Equal(0, tray.NumberOfReservations());
         Assert.DoesNotContain(rec.Lines, l => l.Contains("Collection was modified"));
     }
+
+    // J9: a generator that runs empty applies its penalty (customer work slowed x2 at the Kiln it names), and
+    // its refill reverts it: the Kiln's work goes 1300 -> 2600 -> 1300 ms.
+    [Fact]
+    public void GeneratorPenalty_RevertedOnRefill_KilnWorksAtItsSpeedAgain()
+    {
+        TB.Data();
+        TB.Scene();
+        var fire = TB.Asset<Treatment>("Fire");
+        fire.customerWorkAnimation = new TimedAnimation { duration = 1300 };
+        var kiln = TB.Asset<StationParameters>("Kiln");
+        kiln.services = new Service[] { fire };
+        Station station = null;
+        EngineLoop.Build(() => (station = PS.Station<Station>("Kiln")).parameters = kiln);
+        EngineLoop.RunFrame();
+        var penalty = TB.Asset<Pause.NegativeBonusGlobalCustomerWorkSpeed>("GeneratorEmpty");
+        Fields.Set(penalty, "_onlyOnThoseStations", new System.Collections.Generic.List<StationParameters> { kiln });
+        penalty.bonusValue = 2f;
+
+        penalty.ApplyToUpgradable(null); // as Generator.Empty does
+        Assert.Equal(2600, station.parameters.services[0].customerWorkAnimation.duration);
+        penalty.RevertBonus(null); // as Generator.Refill does
+        Assert.Equal(1300, station.parameters.services[0].customerWorkAnimation.duration);
+    }
 }
