@@ -223,7 +223,7 @@ public class RequestAttentionObjective : BaseObjective, ISimpleGamePointProvider
 			var currentTime = LevelScheduler.levelTime;
 
 			// Linear drain, for example 5000 of 10000 elapsed gives 0.5.
-			Attention = 1 - ((currentTime - startTime) / emptyTime);
+			Attention = 1 - ((currentTime - startTime) / (float)emptyTime);
 		}
 
 		// The loop exits just above zero, so this snaps attention fully to empty before failing.

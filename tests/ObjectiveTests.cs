@@ -9,6 +9,7 @@ public class ObjectiveTests : EngineTest
 
     public override void Dispose()
     {
+        PS.StopLevelClock();
         rec.Dispose();
         base.Dispose();
     }
@@ -61,5 +62,39 @@ public class ObjectiveTests : EngineTest
         Assert.True(threeStars.IsFinished);
         Assert.False(threeStars.IsSuccessfull);
         Assert.Equal(130, score.GetScore());
+    }
+
+    // J13: once the shift starts, the attention of a "request attention" objective (emptyTime 5000) drains
+    // linearly on level time after its first second: its gauge reads about 0.5 halfway.
+    [Fact]
+    public void RequestAttention_DrainsLinearly()
+    {
+        TB.Data();
+        TB.Params.workGauge = EngineLoop.BuildAsset(() =>
+        {
+            var go = new GameObject("WorkGauge", typeof(RectTransform), typeof(CanvasGroup));
+            var gauge = go.AddComponent<WorkGauge>();
+            Fields.Set(gauge, "progressImage", TB.Child(go, "Fill").AddComponent<UnityEngine.UI.Image>());
+            return gauge;
+        });
+        PS.LevelClock();
+        RequestAttentionObjective objective = null;
+        EngineLoop.Build(() =>
+        {
+            new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+            new GameObject("BalloonManager").AddComponent<BalloonManager>();
+            objective = new GameObject("Attention").AddComponent<RequestAttentionObjective>();
+            TB.Anchor(objective, "gaugePoint", Vector2.zero);
+            Fields.Set(objective, "emptyTime", 5000);
+            Fields.Set(objective, "playSoundOnProgress", false); // no objective gauge here
+            Fields.Set(objective, "receiver", PS.Character("Receiver").AddComponent<CinematicCharacter>());
+        });
+        EngineLoop.RunFrame();
+
+        GameEventSystem.Events.startOfShift.Invoke(TB.Compo);
+        int start = LevelScheduler.levelTime;
+        var fill = objective.GetComponentInChildren<UnityEngine.UI.Image>(true);
+        Assert.True(EngineLoop.RunUntil(() => LevelScheduler.levelTime - start >= 1000 + 2500, 30 * 5));
+        Assert.InRange(fill.fillAmount, 0.45f, 0.55f);
     }
 }
