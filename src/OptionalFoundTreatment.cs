@@ -19,7 +19,8 @@ public class OptionalFoundTreatment : Treatment
 
     public void InitResultGame(Customer customer)
     {
-        var nextFoundOptional = ELRENOR.Singleton<ScoreSystem>.Instance.GetNextFoundOptional(customer);
+        // Only read here: the optional minigame takes it for this customer.
+        var nextFoundOptional = ELRENOR.Singleton<ScoreSystem>.Instance.GetNextFoundOptional(customer, false);
 
         // When no optional is found, the resultGame prefab is left unchanged.
         if (nextFoundOptional != null)
