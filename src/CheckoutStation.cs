@@ -163,6 +163,7 @@ public class CheckoutStation : Station
             EventHolder events = GameEventSystem.Events;
             events.levelLoaded.AddListener(OnLevelLoaded);
             events.customerCheckout.AddListener(OnCustomerCheckOut);
+            events.customerCheckout.AddListener(OnCustomerCheckout);
             // A checkout also triggers the queue advance, just like a customer leaving or moving
             // up.
             events.customerCheckout.AddListener(OnCustomerLeavesCheckout);

@@ -104,4 +104,29 @@ public class ShiftTests : EngineTest
         EngineLoop.RunFrames(60);
         Assert.Empty(conveyor.GetMovingLuggages());
     }
+
+    // J8/J10: with the checkout's auto-checkout off (checked out by a click, no hero), both served customers
+    // queued (one at the counter, one waiting for a spot): a click checks out the first, then the next one in
+    // turn once at the counter, and the second checkout in a row is announced (checkoutComboEvent 2).
+    [Fact]
+    public void CheckoutByClick_ChecksOutTheQueueAndAnnouncesCombo()
+    {
+        var events = GameEventSystem.Events;
+        var customers = new System.Collections.Generic.List<Customer>();
+        events.customerArrivesAtStation.AddListener(d => { if (!customers.Contains(d.Customer)) customers.Add(d.Customer); }, rec);
+        rec.On(events.checkoutPositionReached, "atCounter", c => "");
+        rec.On(events.customerCheckout, "checkout", c => "");
+        rec.On(events.checkoutComboEvent, "combo");
+        TB.BootLevel();
+        Assert.True(EngineLoop.RunUntil(() => customers.Count == 2, 30 * 30));
+        CheckoutStation checkout = CheckoutStation.Instance;
+        Fields.Set(checkout, "_autoCheckout", false);
+        checkout.CheckoutNeedsHero = false;
+
+        customers.ForEach(c => c.ValidateCurrentOrder()); // both served
+        Assert.True(EngineLoop.RunUntil(() => rec.Log.Contains("atCounter:"), 30 * 10));
+        checkout.OnClicked();
+        Assert.True(EngineLoop.RunUntil(() => rec.Log.Count(l => l == "checkout:") == 2, 30 * 20));
+        Assert.Contains("combo:2", rec.Log);
+    }
 }
