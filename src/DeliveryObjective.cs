@@ -43,7 +43,7 @@ public class DeliveryObjective : BaseObjective
             eventCollection.deliverySuccess.AddListener(OnDeliverySuccess);
         }
 
-        // The objective cannot be pointed at until something re-enables it.
+        // The objective can be pointed at only while the delivery man waits for the click (WaitForClickState).
         pointable.enabled = false;
 
         base.OnEnable();

@@ -13,6 +13,7 @@ namespace DeliveryStates
         {
             base.begin();
             done = false;
+            delivery.owner.pointable.enabled = true;
             using (GameEventSystem.Context(this))
             {
                 GameEventSystem.Events.objectiveClicked.AddListener(OnObjectiveClicked);
@@ -22,6 +23,7 @@ namespace DeliveryStates
 
         public override void end()
         {
+            delivery.owner.pointable.enabled = false;
             GameEventSystem.UnregisterFromAllEvents(this);
             base.end();
         }
