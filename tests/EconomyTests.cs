@@ -81,4 +81,49 @@ public class EconomyTests : EngineTest
         Assert.Equal(3, tray.CountFullSlots());
         Assert.Equal(new[] { "added:Tea", "loot:Tea", "full:Tea", "loot:Tea" }, rec.Log.GetRange(5, 4));
     }
+
+    // J9: a click on a game button releases, two frames later, every tray reservation that no queued action
+    // uses: two tea reservations whose actions were dropped are both released, with no exception.
+    [Fact]
+    public void ButtonClick_ReleasesEveryStaleReservation()
+    {
+        TB.BootLevel();
+        Assert.True(EngineLoop.RunUntil(() => rec.Lines.Contains("#LS# Waiting for customer 1000"), 30 * 60));
+        ProductButton button = TeaButton(TB.Asset<Product>("Tea"));
+        EngineLoop.RunFrame();
+        Inventory tray = Hero.Instance.Inventory;
+        button.OnClicked();
+        button.OnClicked();
+        Assert.Equal(2, tray.NumberOfReservations());
+
+        Hero.Instance.ClearStateQueue();
+        button.OnClicked();
+        EngineLoop.RunFrames(3);
+        Assert.Equal(0, tray.NumberOfReservations());
+        Assert.DoesNotContain(rec.Lines, l => l.Contains("Collection was modified"));
+    }
+
+    // J9: a generator that runs empty applies its penalty (customer work slowed x2 at the Kiln it names), and
+    // its refill reverts it: the Kiln's work goes 1300 -> 2600 -> 1300 ms.
+    [Fact]
+    public void GeneratorPenalty_RevertedOnRefill_KilnWorksAtItsSpeedAgain()
+    {
+        TB.Data();
+        TB.Scene();
+        var fire = TB.Asset<Treatment>("Fire");
+        fire.customerWorkAnimation = new TimedAnimation { duration = 1300 };
+        var kiln = TB.Asset<StationParameters>("Kiln");
+        kiln.services = new Service[] { fire };
+        Station station = null;
+        EngineLoop.Build(() => (station = PS.Station<Station>("Kiln")).parameters = kiln);
+        EngineLoop.RunFrame();
+        var penalty = TB.Asset<Pause.NegativeBonusGlobalCustomerWorkSpeed>("GeneratorEmpty");
+        Fields.Set(penalty, "_onlyOnThoseStations", new System.Collections.Generic.List<StationParameters> { kiln });
+        penalty.bonusValue = 2f;
+
+        penalty.ApplyToUpgradable(null); // as Generator.Empty does
+        Assert.Equal(2600, station.parameters.services[0].customerWorkAnimation.duration);
+        penalty.RevertBonus(null); // as Generator.Refill does
+        Assert.Equal(1300, station.parameters.services[0].customerWorkAnimation.duration);
+    }
 }

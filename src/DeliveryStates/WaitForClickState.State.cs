@@ -14,6 +14,7 @@ namespace DeliveryStates
         {
             base.begin();
             done = false;
+            delivery.owner.pointable.enabled = true;
             using (GameEventSystem.Context(this))
             {
                 GameEventSystem.Events.objectiveClicked.AddListener(OnObjectiveClicked);
@@ -23,6 +24,7 @@ namespace DeliveryStates
 
         public override void end()
         {
+            delivery.owner.pointable.enabled = false;
             GameEventSystem.UnregisterFromAllEvents(this);
             base.end();
         }
