@@ -126,7 +126,7 @@ public class ShiftTests : EngineTest
     public void CheckoutByClick_ChecksOutTheQueueAndAnnouncesCombo()
     {
         var events = GameEventSystem.Events;
-        var customers = new System.Collections.Generic.List<Customer>();
+        var customers = new List<Customer>();
         events.customerArrivesAtStation.AddListener(d => { if (!customers.Contains(d.Customer)) customers.Add(d.Customer); }, rec);
         rec.On(events.checkoutPositionReached, "atCounter", c => "");
         rec.On(events.customerCheckout, "checkout", c => "");

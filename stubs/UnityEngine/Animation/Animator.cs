@@ -112,10 +112,17 @@ namespace UnityEngine
 
         public static int StringToHash(string name)
         {
+            byte[] bytes = Encoding.UTF8.GetBytes(name ?? "");
+            return (int)Crc32(bytes, 0, bytes.Length);
+        }
+
+        // CRC-32 (the one of zlib and PNG) of count bytes from start.
+        internal static uint Crc32(byte[] bytes, int start, int count)
+        {
             uint crc = 0xFFFFFFFFu;
-            foreach (byte b in Encoding.UTF8.GetBytes(name ?? ""))
-                crc = s_Crc[(crc ^ b) & 0xFF] ^ (crc >> 8);
-            return (int)(crc ^ 0xFFFFFFFFu);
+            for (int i = start; i < start + count; i++)
+                crc = s_Crc[(crc ^ bytes[i]) & 0xFF] ^ (crc >> 8);
+            return crc ^ 0xFFFFFFFFu;
         }
 
         // Parameters

@@ -125,13 +125,7 @@ namespace UnityEngine
             BigEndian(chunk, 0, data.Length);
             for (int i = 0; i < 4; i++) chunk[4 + i] = (byte)type[i];
             data.CopyTo(chunk, 8);
-            uint crc = 0xFFFFFFFFu;
-            for (int i = 4; i < data.Length + 8; i++)
-            {
-                crc ^= chunk[i];
-                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320u ^ (crc >> 1) : crc >> 1;
-            }
-            BigEndian(chunk, data.Length + 8, (int)~crc);
+            BigEndian(chunk, data.Length + 8, (int)Animator.Crc32(chunk, 4, data.Length + 4));
             png.Write(chunk);
         }
 
