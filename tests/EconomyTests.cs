@@ -104,7 +104,7 @@ public class EconomyTests : EngineTest
     }
 
     // J9: a generator that runs empty applies its penalty (customer work slowed x2 at the Kiln it names), and
-    // its refill reverts it: the Kiln's work goes 1300 -> 2600 -> 1300 ms.
+    // its refill reverts it, each time it runs out: the Kiln's work goes 1300 -> 2600 -> 1300 -> 2600 -> 1300 ms.
     [Fact]
     public void GeneratorPenalty_RevertedOnRefill_KilnWorksAtItsSpeedAgain()
     {
@@ -124,6 +124,10 @@ public class EconomyTests : EngineTest
         penalty.ApplyToUpgradable(null); // as Generator.Empty does
         Assert.Equal(2600, station.parameters.services[0].customerWorkAnimation.duration);
         penalty.RevertBonus(null); // as Generator.Refill does
+        Assert.Equal(1300, station.parameters.services[0].customerWorkAnimation.duration);
+        penalty.ApplyToUpgradable(null); // the generator runs empty again
+        Assert.Equal(2600, station.parameters.services[0].customerWorkAnimation.duration);
+        penalty.RevertBonus(null);
         Assert.Equal(1300, station.parameters.services[0].customerWorkAnimation.duration);
     }
 }

@@ -37,7 +37,7 @@ namespace Pause
             var stationList = FindObjectsOfType<Station>();
             for (var i = stationList.Length - 1; i >= 0; i--)
             {
-                if (_onlyOnThoseStations.Count <= 0 || _onlyOnThoseStations.Contains(stationList[i].parameters))
+                if (_onlyOnThoseStations.Count <= 0 || _onlyOnThoseStations.Exists(p => p == stationList[i].parameters))
                 {
                     Customer customer = stationList[i].GetOccupant();
                     if ((customer != null) && (customer.Parameters != null)
