@@ -71,8 +71,11 @@ public class AchievementPage : ELRENORMono
 
 	private void OnDisable()
 	{
-		// The overlay only exists after Animate; disabling a page before that throws here.
-		Destroy(overlay.gameObject);
+		// The overlay only exists after Animate.
+		if (overlay != null)
+		{
+			Destroy(overlay.gameObject);
+		}
 	}
 
 	public void Animate()
