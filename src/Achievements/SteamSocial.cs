@@ -324,6 +324,12 @@ namespace Achievements
         public void Reset()
         {
             SteamUserStats.ResetAllStats(true);
+            foreach (var stat in stats)
+            {
+                stat.currentStatValue = 0;
+                stat.unlocked = false;
+                stat.justUnlocked = false;
+            }
         }
 
         #endregion
@@ -406,7 +412,13 @@ namespace Achievements
                             if (stat.justUnlocked && !stat.unlocked)
                             {
                                 Debug.Log("Unlocking achievement " + stat.definition.name);
-                                result &= SteamUserStats.SetAchievement(stat.definition.name);
+                                bool set = SteamUserStats.SetAchievement(stat.definition.name);
+                                result &= set;
+                                if (set)
+                                {
+                                    stat.unlocked = true;
+                                    stat.justUnlocked = false;
+                                }
                             }
                         }
 
