@@ -193,7 +193,7 @@ public class Anchor : MonoBehaviour
             var path = new NavMeshPath();
             // Points with no path from the character are skipped, and null is returned when none
             // of them is reachable.
-            if (NavMesh.CalculatePath(characterPosition, navMeshPosition, NavMesh.AllAreas, path))
+            if (NavMesh.CalculatePath(characterPosition, navMeshPosition, NavMesh.AllAreas, path) && path.status == NavMeshPathStatus.PathComplete)
             {
                 var length = path.GetLength(characterPosition);
                 // The delegate returns true when the current length should replace the best one;
