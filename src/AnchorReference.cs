@@ -75,8 +75,8 @@ public class AnchorReference
             return anchor.points[0].ScreenPosition;
         }
     }
-    public Vector3 WorldPosition => ((AnchorPoint)this).WorldPosition;
-    public Vector3 WorldDirection => ((AnchorPoint)this).WorldDirection;
+    public Vector3 WorldPosition => anchor && anchor.Count > 0 ? anchor[0].WorldPosition : Vector3.zero;
+    public Vector3 WorldDirection => anchor && anchor.Count > 0 ? anchor[0].WorldDirection : Vector3.zero;
 
     public int Length => anchor == null  ? 0 : anchor.Count;
 
