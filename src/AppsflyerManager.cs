@@ -406,9 +406,9 @@ public class AppsflyerManager : MonoBehaviour
         dict.Add(AFInAppEvents.CONTENT_ID, inAppEvent.productId);
         dict.Add(AFInAppEvents.QUANTITY, "1");
         dict.Add(AFInAppEvents.CURRENCY, inAppEvent.currency);
-        // The price is formatted with "n0", which rounds to a whole number with group separators
-        // in the current culture, so 4.99 becomes "5".
-        dict.Add(AFInAppEvents.REVENUE, inAppEvent.price.ToString("n0"));
+        // The price is formatted with the invariant culture, keeping its fractional part, so 4.99
+        // stays "4.99".
+        dict.Add(AFInAppEvents.REVENUE, inAppEvent.price.ToString(System.Globalization.CultureInfo.InvariantCulture));
         dict.Add(AFInAppEvents.CONTENT_TYPE, "iap");
         dict.Add(AFInAppEvents.VALIDATED, "true");
 
