@@ -179,13 +179,13 @@ public abstract class BaseObjective : GameButton
 
 	protected virtual void PlaySFXProgress(float progress)
 	{
-		// Calls gauge without a null check, so a gauge-less objective with this sound on and
-		// progress above zero throws.
+		// Plays the sound for progress above zero and animates the gauge only when one exists.
 		if (playSoundOnProgress && progress > 0f)
 		{
 			var gameParams = ScriptableObjectSingleton<GameParameters>.Instance;
 			SFXSingletonPlayer.StaticPlay(gameParams.objectiveProgressSFX, gameParams.objectiveAMG);
-			gauge.PlayProgressAnimation();
+			if (gauge)
+				gauge.PlayProgressAnimation();
 		}
 	}
 
