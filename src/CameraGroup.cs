@@ -85,9 +85,9 @@ public class CameraGroup : ELRENORMono
             return;
         }
 
-        // previousZoomFactor holds the inverted value, so this compares the raw input against the
-        // stored reciprocal.
-        if (zoomFactor == previousZoomFactor) return;
+        // previousZoomFactor holds the inverted value, so the input is inverted before comparing it
+        // against the stored reciprocal.
+        if (1 / zoomFactor == previousZoomFactor) return;
 
         // The factor is inverted so that a larger zoom gives a smaller orthographic size: base 5
         // with zoom 2 gives 2.5.
@@ -118,8 +118,10 @@ public class CameraGroup : ELRENORMono
             return;
         }
 
-        // Stored as the new base for later SetZoom calls.
+        // Stored as the new base for later SetZoom calls; the zoom cache is cleared so the next
+        // SetZoom applies again.
         orthographicSize = wantedSize;
+        previousZoomFactor = -1;
 
         for (int i = 0; i < cameras.Length; i++)
         {
