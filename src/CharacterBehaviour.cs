@@ -131,8 +131,11 @@ public abstract class CharacterBehaviour : ELRENOR.ELRENORMono
             _machine = null;
         }
         // Detaches the tick so a disabled behaviour no longer drives the machine, which is null at
-        // this point.
-        Character.onTick = null;
+        // this point; a tick held by another behaviour is left in place.
+        if (Character.onTick != null && Character.onTick.Target == (object)this)
+        {
+            Character.onTick = null;
+        }
     }
     #endregion
 
