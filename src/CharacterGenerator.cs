@@ -204,14 +204,15 @@ public class CharacterGenerator : MonoBehaviour
         {
             shoesIndex = Random.Range(0, archetypes[archetypeIndex].shoes.Length);
         }
-        // Clamping to 0 keeps -1 from indexing the array; GetOutfit then hides the slot. An empty
-        // outfit array still throws.
-        GetOutfit(hatIndex, outfitHat, archetypes[archetypeIndex].hats[Mathf.Clamp(hatIndex, 0, 100)]);
-        GetOutfit(hairIndex, outfitHair, archetypes[archetypeIndex].hair[Mathf.Clamp(hairIndex, 0, 100)]);
-        GetOutfit(propIndex, outfitProp, archetypes[archetypeIndex].props[Mathf.Clamp(propIndex, 0, 100)]);
-        GetOutfit(upIndex, outfitUp, archetypes[archetypeIndex].ups[Mathf.Clamp(upIndex, 0, 100)]);
-        GetOutfit(downIndex, outfitDown, archetypes[archetypeIndex].downs[Mathf.Clamp(downIndex, 0, 100)]);
-        GetOutfit(shoesIndex, outfitShoes, archetypes[archetypeIndex].shoes[Mathf.Clamp(shoesIndex, 0, 100)]);
+        // An empty outfit array clamps to -1, which skips the array lookup; GetOutfit then hides
+        // the slot.
+        ClampIndexes();
+        GetOutfit(hatIndex, outfitHat, hatIndex == -1 ? default(Outfit) : archetypes[archetypeIndex].hats[Mathf.Clamp(hatIndex, 0, 100)]);
+        GetOutfit(hairIndex, outfitHair, hairIndex == -1 ? default(Outfit) : archetypes[archetypeIndex].hair[Mathf.Clamp(hairIndex, 0, 100)]);
+        GetOutfit(propIndex, outfitProp, propIndex == -1 ? default(Outfit) : archetypes[archetypeIndex].props[Mathf.Clamp(propIndex, 0, 100)]);
+        GetOutfit(upIndex, outfitUp, upIndex == -1 ? default(Outfit) : archetypes[archetypeIndex].ups[Mathf.Clamp(upIndex, 0, 100)]);
+        GetOutfit(downIndex, outfitDown, downIndex == -1 ? default(Outfit) : archetypes[archetypeIndex].downs[Mathf.Clamp(downIndex, 0, 100)]);
+        GetOutfit(shoesIndex, outfitShoes, shoesIndex == -1 ? default(Outfit) : archetypes[archetypeIndex].shoes[Mathf.Clamp(shoesIndex, 0, 100)]);
     }
 
     void GetOutfit(int index, SkinnedMeshRenderer outfitSMR, Outfit outfit)
