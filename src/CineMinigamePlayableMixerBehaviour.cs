@@ -53,6 +53,8 @@ public class CineMinigamePlayableMixerBehaviour : PlayableBehaviour
 				// Subscribed before Run so that a finish raised during Run still resumes the
 				// director.
 				GameEventSystem.Events.miniGameFinished.AddListener(OnMinigameFinished, this);
+				if (_director == null)
+					_director = playable.GetGraph().GetResolver() as PlayableDirector;
 				Director.Pause();
 				input.miniGame.Run(null, false);
 				input.hasBeenPlayed = true;
