@@ -374,8 +374,8 @@ public class CompoundAssembler : ELRENORMono
             {
                 // An unfinished prediction is abandoned: once the work compound reaches that
                 // prediction's step, it is cleared as notExpected. Both are captured, so the check
-                // follows the current work compound.
-                this.DelayUntil(() => currentWorkCompound.WorkStep() == currentPredicted.predictionStep, () => ClearWorkCompound(PredictedCompound.predictionCompoundStepResult.notExpected));
+                // follows the current work compound, and ends without a clear once none is worked.
+                this.DelayUntil(() => currentWorkCompound == null || currentWorkCompound.WorkStep() == currentPredicted.predictionStep, () => { if (currentWorkCompound != null) ClearWorkCompound(PredictedCompound.predictionCompoundStepResult.notExpected); });
             }
         }
 
