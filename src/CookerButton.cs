@@ -196,7 +196,8 @@ public class CookerButton : ItemButtonWithResult
             CurrentQuantity = 1;
         }
 
-        ShowButton(true);
+        if (IsAvailable())
+            ShowButton(true);
     }
 
     protected void ShowButton(bool show)
@@ -218,6 +219,7 @@ public class CookerButton : ItemButtonWithResult
             CurrentQuantity = 1;
         }
 
-        ShowButton(true);
+        if (IsAvailable())
+            ShowButton(true);
     }
 }
