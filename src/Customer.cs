@@ -234,6 +234,7 @@ public class Customer : CharacterBehaviour
         {
             emptySeat.ReserveStation(this);
             firstStationToTry = emptySeat;
+            currentStation = emptySeat;
             MoveToParam param = new MoveToParam(emptySeat);
             // The order step is queued before the move starts, so reaching the seat dequeues it
             // through OnActionFinished.
