@@ -124,9 +124,8 @@ public class CustomerMoodExpression : ELRENORMono
             return;
         }
 
-        // Fires before the mood gain is applied, so this reads the count as it was just before the
-        // gain.
-        int numberOfFilledHearts = customerMood.GetnumberOfFilledHearts();
+        // Fires before the mood gain is applied, so the count is advanced by the gained heart.
+        int numberOfFilledHearts = Mathf.Min(customerMood.GetnumberOfFilledHearts() + 1, customerMood.GetMaxHearts());
         float currentMoodRatio = (float)numberOfFilledHearts / customerMood.GetMaxHearts();
         if (numberOfFilledHearts == customerMood.GetMaxHearts())
         {
