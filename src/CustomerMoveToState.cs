@@ -16,7 +16,6 @@ public class CustomerMoveToState : MoveToState
 	{
         base.Arrived();
 		Station station = myParam._destination as Station;
-		GameEventSystem.Events.customerArrivesAtStation.Invoke(new CustomerStationData(_customer, station));
 
 		if (station)
 		{
@@ -24,14 +23,15 @@ public class CustomerMoveToState : MoveToState
 			_customer.ChangeLuggageParent(_context.currentStation.luggagePoint, 0);
 		}
 
-        // Luggage and the waiting animation are set straight away, but the station is notified and
-        // the action finished only once the cinematic is over.
+        // Luggage and the waiting animation are set straight away, but the arrival is announced, the
+        // station notified and the action finished only once the cinematic is over.
         if (ELRENOR.Singleton<LevelScheduler>.Instance.IsPlayingCinematic())
         {
             delayedArrived = true;
             return;
         }
 
+		GameEventSystem.Events.customerArrivesAtStation.Invoke(new CustomerStationData(_customer, station));
 		if (station)
 		{
 			station.CustomerHasArrived(_customer);
@@ -68,8 +68,14 @@ public class CustomerMoveToState : MoveToState
         {
             if (ELRENOR.Singleton<LevelScheduler>.Instance.IsPlayingCinematic())
                 return;
-            Arrived();
             delayedArrived = false;
+            Station station = myParam._destination as Station;
+            GameEventSystem.Events.customerArrivesAtStation.Invoke(new CustomerStationData(_customer, station));
+            if (station)
+            {
+                station.CustomerHasArrived(_customer);
+            }
+            _context.OnActionFinished();
         }
         else
         {
