@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace ELRENOR
@@ -20,6 +21,7 @@ namespace ELRENOR
         [LocalizedText] [SerializeField] public string cancel = "Cancel";
 
         private Button[] buttons;
+        private UnityAction closeListener;
 
         /// <summary>
         /// Indices are positions in the choices passed to Init; an out-of-range index throws.
@@ -44,6 +46,10 @@ namespace ELRENOR
             // The window object is renamed after the untranslated title.
             name = title;
 
+            if (buttons != null)
+                for (int i = 1; i < buttons.Length; i++)
+                    Destroy(buttons[i].gameObject);
+
             buttons = new Button[choices.Length];
 
             SetText(this.title, title);
@@ -53,9 +59,14 @@ namespace ELRENOR
 
             // Close buttons also run Close from Awake, so they both close the window and report
             // -1.
+            if (closeListener != null)
+                foreach (Button closeButton in closeButtons)
+                    closeButton.onClick.RemoveListener(closeListener);
+
+            closeListener = () => onClick.Invoke(-1);
             foreach (Button closeButton in closeButtons)
             {
-                closeButton.onClick.AddListener(() => onClick.Invoke(-1));
+                closeButton.onClick.AddListener(closeListener);
             }
 
             GameObject theGameobject = buttonsParent.GetComponentInChildren<Button>(true).gameObject;
@@ -84,8 +95,8 @@ namespace ELRENOR
         }
 
         /// <summary>
-        /// Only choice buttons lose their listeners here; close buttons keep both, so calling Init
-        /// again adds duplicate -1 callbacks.
+        /// Only choice buttons lose their listeners here; close buttons keep both until the next
+        /// Init replaces the -1 callback.
         /// </summary>
         public override void OnClosing()
         {
