@@ -325,7 +325,7 @@ namespace ELRENOR
         /// </summary>
         public virtual void OnClosed()
         {
-            // A non-reusable window is destroyed even when the close was cancelled by a reopen.
+            // A non-reusable window is destroyed unless the close was cancelled by a reopen.
             if (!cancelClose)
                 this.gameObject.SetActive(false);
             if (onClosed != null)
@@ -333,7 +333,7 @@ namespace ELRENOR
                 onClosed();
             }
 
-            if (!reuseWindow)
+            if (!reuseWindow && !cancelClose)
             {
                 Destroy(this.gameObject);
             }
