@@ -121,6 +121,8 @@ namespace ELRENOR
             // instantly.
             if (crossFade && sourcePlaying)
             {
+                if (sourceNext)
+                    AudioManager.Instance.Stop(sourceNext);
                 sourceNext = SetupAudioSourceForMusic(music, skipIntro);
                 // The incoming source starts silent, and StartPlayingNextMusic ramps it up to
                 // music.volume.
@@ -169,7 +171,7 @@ namespace ELRENOR
             {
                 // The main clip replaces the intro on the same source once the intro's length has
                 // elapsed.
-                yield return new WaitForSeconds(music.intro.length);
+                yield return WaitWhileNotPaused(music.intro.length - sourcePlaying.time);
 
                 sourcePlaying.clip = music.main;
                 sourcePlaying.loop = music.loop;
@@ -180,10 +182,19 @@ namespace ELRENOR
             // Non-looping music releases its source after one pass of the main clip, with no fade.
             if (!music.loop)
             {
-                yield return new WaitForSeconds(music.main.length);
+                yield return WaitWhileNotPaused(music.main.length);
 
                 // Don't fade out this music.
                 Stop(false);
+            }
+        }
+        private IEnumerator WaitWhileNotPaused(float seconds)
+        {
+            while (seconds > 0f)
+            {
+                if (!musicPaused)
+                    seconds -= Time.deltaTime;
+                yield return null;
             }
         }
         /// <summary>
@@ -204,7 +215,12 @@ namespace ELRENOR
             while (true)
             {
                 if (musicPaused)
+                {
+                    float pauseStart = Time.realtimeSinceStartup;
                     yield return null;
+                    endTime += Time.realtimeSinceStartup - pauseStart;
+                    continue;
+                }
 
                 sourceNext.volume += Time.deltaTime * music.volume / (crossFadeDuration / 1000f);
                 sourcePlaying.volume -= Time.deltaTime * currentMusic.volume / (crossFadeDuration / 1000f);
@@ -383,12 +399,12 @@ namespace ELRENOR
             Play(newMusic, crossFade);
 
             if (newMusic.intro)
-                yield return new WaitForSeconds(newMusic.intro.length);
+                yield return WaitWhileNotPaused(newMusic.intro.length);
 
             float crossFadeSeconds = crossFade ? crossFadeDuration / 1000f : 0f;
             // Resumes early by the fade length so the fade ends with the clip. Example: a 10 s
             // main clip with 500 ms resumes at 9.5 s.
-            yield return new WaitForSeconds(newMusic.main.length - crossFadeSeconds);
+            yield return WaitWhileNotPaused(newMusic.main.length - crossFadeSeconds);
 
             // The intro is skipped and playback resumes at the saved position. With a cross-fade,
             // the position goes on the incoming source.
