@@ -212,14 +212,16 @@ namespace ELRENOR
 
             RemoveUnpointedObjects();
             AddPointedObjects();
-            // Here the click fires on press, right after OnPressed, so pressedObjects is already
-            // empty by the time the button is released.
+            // Here the click fires on press, right after OnPressed; the pressed set is kept until
+            // release so the pressed flags can be cleared then.
             if (Input.GetMouseButtonDown(0))
             {
                 if (_debug)
                     Debug.Log("#input# mouse down on: " + (newlyPointedObjects.Count > 0 ? newlyPointedObjects[0].ToString() : "NOTHING!") + "  (" + newlyPointedObjects.Count + ")" + _debugText);
                 TriggerOnPressed();
+                List<Pointable> pressedAtDown = new List<Pointable>(pressedObjects);
                 TriggerOnClicked();
+                pressedObjects.AddRange(pressedAtDown);
             }
 
             if (Input.GetMouseButtonUp(0))
@@ -227,6 +229,7 @@ namespace ELRENOR
                 if (_debug)
                     Debug.Log("#input# mouse up");
                 TriggerOnReleased();
+                pressedObjects.Clear();
             }
         }
 
