@@ -100,7 +100,7 @@ namespace ELRENOR
                 yield break;
             }
 
-            yield return new WaitForSeconds(audioSource.clip.length);
+            yield return new WaitForSeconds(audioSource.clip.length / Mathf.Abs(audioSource.pitch));
 
             StopAudioSource(audioSource);
         }
@@ -109,7 +109,7 @@ namespace ELRENOR
             while (true)
             {
                 // Each pass draws a new random variation, volume and pitch.
-                yield return new WaitForSeconds(audioSource.clip.length);
+                yield return new WaitForSeconds(audioSource.clip.length / Mathf.Abs(audioSource.pitch));
                 SetupAudioSource(audioSource, sfx, sfx.GetSoundIndex(), true);
                 audioSource.Play();
             }
