@@ -270,8 +270,8 @@ public class EndOfShiftCamera : MiveRix.Singleton<EndOfShiftCamera>
     private void OnRankUp(RankUpData newRank)
     {
         if (!newRank.Bonus.NewOutfit) return;
-        var pos = heroCharacter.transform.position;
-        var scale = heroCharacter.transform.localScale;
+        var pos = heroCharacter ? heroCharacter.transform.position : Vector3.zero;
+        var scale = heroCharacter ? heroCharacter.transform.localScale : Vector3.one;
         CreateHeroCharacter(false, false);
     }
 
