@@ -97,8 +97,10 @@ public class FindTheMouseGame : ELRENORMono
     {
         if(appearances != null)
         {
-            // The handlers are added each shift start without being removed, so they pile up
+            // The handlers are removed before being added each shift start, so they do not pile up
             // across shifts.
+            appearances.show -= Show;
+            appearances.hide -= Hide;
             appearances.show += Show;
             appearances.hide += Hide;
             StartCoroutine(appearances.Tick(shiftDuration));
