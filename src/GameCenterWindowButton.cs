@@ -8,9 +8,14 @@ public class GameCenterWindowButton : MonoBehaviour
 	void OnEnable()
 	{
 		myButton = GetComponent<Button>();
-		// A listener is added on each enable and never removed, so a button enabled twice opens
-		// the UI twice per click.
+		// A listener is added on each enable and removed on disable, so each click opens
+		// the UI once.
 		myButton.onClick.AddListener(OnButtonPressed);
+	}
+
+	void OnDisable()
+	{
+		myButton.onClick.RemoveListener(OnButtonPressed);
 	}
 
 	void OnButtonPressed()
