@@ -423,9 +423,10 @@ public class Hero : CharacterBehaviour
 
 	private void CheckForLoot(Station theStation)
 	{
-		// Reads the occupant directly, so this relies on the station being occupied; a station
+		// Reads the occupant, or the reserving customer when the station is only reserved; a station
 		// that is only reserved reaches here with a customer.
-		var serviceAsked = theStation.parameters.GetServiceByName((theStation.GetOccupant().currentOrder.service).name);
+		var stationCustomer = theStation.IsOccupied() ? theStation.GetOccupant() : theStation.GetCustomerReservation();
+		var serviceAsked = theStation.parameters.GetServiceByName((stationCustomer.currentOrder.service).name);
 		var loot = theStation.LootByService.FirstOrDefault(o => o.Service == serviceAsked);
 		if (loot != null)
 		{
