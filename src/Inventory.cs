@@ -360,6 +360,8 @@ public class Inventory
           break;
         }
         inventorySlots[i].Empty();
+        // Empty can move the slot to the end of the list, so the next slot may now sit at index i.
+        i--;
       }
     }
 
