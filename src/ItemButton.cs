@@ -224,8 +224,11 @@ public abstract class ItemButton : ServiceButton
 
 	private void ClickScaleStop()
 	{
-		// Appended to the press sequence so the shrink back waits until the press-in scale has
-		// played.
+		// Delayed by what is left of the press sequence so the shrink back waits until the
+		// press-in scale has played.
+		float delay = (_doScale != null && _doScale.IsActive()) ? Mathf.Max(0f, _doScale.Duration() - _doScale.Elapsed()) : 0f;
+		_doScale = DOTween.Sequence();
+		_doScale.AppendInterval(delay);
 		_doScale.Append(transformCached.DOScale(Vector3.one, 0.15f));
 	}
 

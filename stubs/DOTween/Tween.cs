@@ -48,6 +48,16 @@ namespace DG.Tweening
             return active;
         }
 
+        public float Duration()
+        {
+            return duration;
+        }
+
+        public float Elapsed()
+        {
+            return elapsed;
+        }
+
         // Jumps to the end value, calls OnComplete and kills the tween.
         public void Complete()
         {
@@ -168,6 +178,13 @@ namespace DG.Tweening
                 active = true;
                 TweenRunner.Add(this);
             }
+            return this;
+        }
+
+        // Appends a wait: what is appended next starts that much later.
+        public Sequence AppendInterval(float interval)
+        {
+            duration += interval;
             return this;
         }
 
