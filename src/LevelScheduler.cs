@@ -172,7 +172,7 @@ public class LevelScheduler : Singleton<LevelScheduler>
             _fLevelTime = value; 
             // Level time is kept in milliseconds, so the int value is the float truncated toward
             // zero; for example 1234.9 becomes 1234.
-            levelTime = (int)_fLevelTime; 
+            _intLevelTime = (int)_fLevelTime; 
         }
     }
 
