@@ -141,10 +141,16 @@ public class LevelTimeTrigger : ELRENORMono
 			multipleAppearanceIndex = 0;
 			// Events are cycled with Modulo, so with 2 events and 5 appearances the order is
 			// 0,1,0,1,0.
-			multipleAppearance.show += ()=> multipleAppearenceEvents.Modulo(multipleAppearanceIndex++).Invoke();
+			multipleAppearance.show -= ShowNextMultipleAppearanceEvent;
+			multipleAppearance.show += ShowNextMultipleAppearanceEvent;
 			// No hide handler is added, so Tick sets the duration to zero and only show fires.
 			StartCoroutine(multipleAppearance.Tick(levelCompo.balancing.serviceDuration));
 		}
+	}
+
+	private void ShowNextMultipleAppearanceEvent()
+	{
+		multipleAppearenceEvents.Modulo(multipleAppearanceIndex++).Invoke();
 	}
 
 	protected readonly PausableWaitForLevelTime waitForTime = new PausableWaitForLevelTime();
