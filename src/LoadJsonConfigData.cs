@@ -175,8 +175,8 @@ public class LoadJsonConfigData : ELRENORMono
                 Debug.Log("foreach splashContainer");
                 SplashScreenParameters.Splash splash = new SplashScreenParameters.Splash();
                 // A missing video key turns into an empty string after JSON parsing, not null, so
-                // those entries may still be handled as videos.
-                if (splashContainer.video != null)
+                // an empty string also counts as no video.
+                if (!string.IsNullOrEmpty(splashContainer.video))
                 {
                     splash.video = Path.Combine(rootPath, splashContainer.video);
                     Debug.Log("splash video");
