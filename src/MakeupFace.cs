@@ -46,7 +46,7 @@ public class MakeupFace : MinigameWinBehaviour<MakeupMinigame>
             Vector2 uv = mesh.uv[index];
             if (_makeupMaskTexture.GetPixelBilinear(uv.x, uv.y).r > .5f)
             {
-                var point = mesh.vertices[index] + transform.position;
+                var point = mesh.vertices[index];
                 point = transform.localToWorldMatrix.MultiplyPoint(point);
                 points.Add(point);
             }
