@@ -637,7 +637,7 @@ namespace MiveRix
 
             // GetInterfaces also lists interfaces inherited from base types.
             if (baseType.IsInterface)
-                return type.GetInterfaces().Contains(baseType);
+                return type.GetInterfaces().Any(i => i == baseType || baseType.IsGenericTypeDefinition && i.IsGenericType && i.GetGenericTypeDefinition() == baseType);
 
             // this is the case when baseType is a generic type definition (IList<>) and a type implements a constructed generic type
             // for example: inheriting from Stack<T>, type check Stack<String> inheritsFrom Stack<>
