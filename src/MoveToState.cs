@@ -76,6 +76,7 @@ public class MoveToState : CharacterState
         {
             if(!NavMesh.FindClosestEdge(endPosition, out NavMeshHit hit, NavMesh.AllAreas))
             {
+                agentPath = null;
                 Debug.LogError("Path to destination " + myParam._destination +" is invalid for "+_context.name + "("+endPosition+")");
                 OnMistake();
                 return;
@@ -83,6 +84,7 @@ public class MoveToState : CharacterState
             NavMesh.CalculatePath(startPosition, hit.position, NavMesh.AllAreas, agentPath);
             if (agentPath.status == NavMeshPathStatus.PathInvalid)
             {
+                agentPath = null;
                 Debug.LogError("Path to destination " + myParam._destination +" is invalid for "+_context.name + "("+endPosition+")");
                 OnMistake();
                 return;
