@@ -12,7 +12,7 @@ using static ELRENOR.GameEventSystem;
 public class MoveTransformWithCMR : ELRENOR.AutoSingleton<MoveTransformWithCMR>
 {
     /// <summary>
-    /// Moves still in flight; entries leave only on arrival or on a level clear.
+    /// Moves still in flight; entries leave on arrival, on a level clear, or when their move throws.
     /// </summary>
     protected List<ACMRMovingObject> movingObjects;
     /// <summary>
@@ -221,7 +221,16 @@ public class MoveTransformWithCMR : ELRENOR.AutoSingleton<MoveTransformWithCMR>
         {
             // A move that reaches its end this frame snaps there, fires its callback and is
             // removed in the same frame.
-            movingObjects[i].MoveObject(currentTime);
+            try
+            {
+                movingObjects[i].MoveObject(currentTime);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                objectsToRemove.Add(i);
+                continue;
+            }
             if (movingObjects[i].ObjectHasArrived())
             {
                 objectsToRemove.Add(i);
@@ -480,7 +489,7 @@ public class MoveTransformWithCMR : ELRENOR.AutoSingleton<MoveTransformWithCMR>
 
         protected override Vector3 GetP2()
         {
-            // A destroyed target throws here, and the move stays in the list.
+            // A destroyed target throws here, and Update drops the move from the list.
             return transformEndPosition.position;
         }
 
