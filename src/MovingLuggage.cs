@@ -31,7 +31,7 @@ public class MovingLuggage : ELRENOR.ELRENORMono
 			events.stationBreak.AddListener(StopMoving);
 			// Resumes the current segment without resetting traveled distance, so luggage
 			// continues where it stopped.
-			events.stationFixed.AddListener(() => { shouldUpdate = true; });
+			events.stationFixed.AddListener(() => { shouldUpdate = from != null && to != null && traveledDistance < distance; });
 		}
 	}
 
