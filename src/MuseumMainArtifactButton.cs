@@ -48,6 +48,11 @@ public class MuseumMainArtifactButton : MonoBehaviour
         }
     }
 
+    private void OnDisable()
+    {
+        GameEventSystem.Events.artifactPuzzleComplete.RemoveListener(OnArtifactPuzzleComplete);
+    }
+
     /// <summary>
     /// Rebuilds with the stored artifact and index so a puzzle just completed is shown as found.
     /// </summary>
