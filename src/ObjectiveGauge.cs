@@ -365,8 +365,8 @@ public class ObjectiveGauge : PopupBaseWindow
 
 		var vfx = Instantiate(objectiveProgressVFX);
 		vfx.transform.SetParent(VFXposition, false);
-		// Uses the anchor's world position as an anchored position inside that anchor.
-		vfx.GetComponent<RectTransform>().anchoredPosition = VFXposition.position;
+		// Places the effect at the anchor's own position.
+		vfx.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 	}
 
 	public void PlayProgressAnimation()
