@@ -86,9 +86,9 @@ public class PastRankManager : ELRENOR.Singleton<PastRankManager>
         int[] bonusses = new int[4];
         var ranks = ScriptableObjectSingleton<PastRankConfig>.Instance;
 
-        // Counts one bonus per category for ranks before index next-1. With next index 3, only
-        // ranks 0 and 1 are counted.
-        for (int i = 0; i < GetNextRankIndex(withTemporaryStars) - 1; i++)
+        // Counts one bonus per category for ranks before the next index. With next index 3,
+        // ranks 0, 1 and 2 are counted.
+        for (int i = 0; i < GetNextRankIndex(withTemporaryStars); i++)
         {
             var r = ranks.RankBonus[i];
 
