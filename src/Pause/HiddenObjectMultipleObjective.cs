@@ -53,6 +53,7 @@ namespace Pause
         {
             base.Initialize();
             foundCount = 0;
+            _foundObjects.Clear();
             var i = _objectsToSearch.Length;
             while (--i >= 0)
             {
