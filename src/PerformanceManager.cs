@@ -154,7 +154,7 @@ public class PerformanceManager : PersistentSingleton<PerformanceManager>
 
         // Startup probing waits for customers; a manual retry starts measuring at once.
         pauseQualityProbing = !startImmediately;
-        StartCoroutine(ProbeQuality());
+        probeCoroutine = StartCoroutine(ProbeQuality());
     }
 
     public static void SetTargetFrameRate(int rate)
@@ -185,6 +185,18 @@ public class PerformanceManager : PersistentSingleton<PerformanceManager>
     }
 
     bool pauseQualityProbing = false;
+
+    private Coroutine probeCoroutine;
+
+    private static void StopProbeCoroutine()
+    {
+        var instance = PersistentSingleton<PerformanceManager>.Instance;
+        if (instance && instance.probeCoroutine != null)
+        {
+            instance.StopCoroutine(instance.probeCoroutine);
+            instance.probeCoroutine = null;
+        }
+    }
 
     private void OnDestroy()
     {
@@ -251,7 +263,7 @@ public class PerformanceManager : PersistentSingleton<PerformanceManager>
             // to Medium and back to High; probing stops on the lower of the two.
             if (lastQuality.HasValue && lastQuality.Value == nextQuality)
             {
-                CurrentQuality = (Quality)Mathf.Min((int)lastQuality.Value, (int)nextQuality);
+                CurrentQuality = (Quality)Mathf.Min((int)CurrentQuality, (int)nextQuality);
                 IsProbing = false;
                 yield break;
             }
@@ -423,6 +435,7 @@ public class PerformanceManager : PersistentSingleton<PerformanceManager>
     /// </summary>
     public static void UserSetQuality(bool value)
     {
+        StopProbeCoroutine();
         PerformanceManager.IsProbing = false;
         PerformanceManager.CurrentQuality = value ? Quality.High : Quality.Low;
     }
@@ -432,6 +445,7 @@ public class PerformanceManager : PersistentSingleton<PerformanceManager>
     /// </summary>
     public static void UserSetQuality(float value)
     {
+        StopProbeCoroutine();
         PerformanceManager.IsProbing = false;
         // The float is truncated to an enum index, e.g. 1.9 becomes Medium. Values outside 0 to 2
         // are not clamped.
