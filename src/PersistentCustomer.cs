@@ -92,8 +92,8 @@ public class PersistentCustomer : Customer
                     availableStations.RemoveAll(s => !s.IsFree());
 
                     // With no free matching station the random pick has nothing to return; the
-                    // code does not guard this case.
-                    spawn = (PersistentCustomerSpawnStation) availableStations.GetRandomElement();
+                    // customer then keeps its own spawn station.
+                    spawn = (PersistentCustomerSpawnStation) availableStations.GetRandomElement() ?? SpawnStation;
                     //reassign new target to spawn station for consistency
                     SpawnStation = spawn;
                 }
