@@ -282,6 +282,9 @@ public class PredictedCompound
 
 		foreach (CompoundRecipe recipe in acceptableRecipes)
 		{
+			// A recipe already on its last step has let the reservation go.
+			if (inventoryReservation == null)
+				break;
 			inventoryReservation.compoundRecipe = recipe;
 			inventoryReservation.step = predictionStep;
 			// On the last step a cooked result frees its slot; the reservation is let go either
