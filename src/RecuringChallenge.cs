@@ -18,7 +18,8 @@ public class RecuringChallenge : ChallengeBase
     {
         count = 0;
 
-        // Subscribes on every Play, so one appearance counts as many times as Play has run.
+        // Removes any earlier subscription first, so one appearance counts once however often Play has run.
+        appearances.show -= Occur;
         appearances.show += Occur;
 
         debugState = "Ticking";
