@@ -130,9 +130,14 @@ public class ResultScreenPopup : PopupBaseWindow
 		// gives 2. Thresholds are assumed to be in ascending order.
 		if(currentBalancing.IsPastLevel()) {
 			starsObtained = 0;
+			bestPreviousStars = 0;
+			var previousBestScore = ScoreSystem.HasLevelResult(currentBalancing) ? ScoreSystem.GetLevelResult(currentBalancing).bestScore : 0;
 			for (int i = 0; i < currentBalancing.starScore.Length; i++) {
 				if (playerScore >= currentBalancing.starScore[i]) {
 					starsObtained = i + 1;
+				}
+				if (ScoreSystem.HasLevelResult(currentBalancing) && previousBestScore >= currentBalancing.starScore[i]) {
+					bestPreviousStars = i + 1;
 				}
 			}
 			if (starsObtained > 0) {
