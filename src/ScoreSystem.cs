@@ -207,8 +207,10 @@ public class ScoreSystem : ELRENOR.Singleton<ScoreSystem>
         hasFoundMouse = false;
         currentScore = 0;
         _levelCurrencyFound = 0;
+        hasCompletedObjective = false;
+        _digFindConfig = null;
 
-        // Past levels keep no dig-find state; the dig-find fields keep their old values.
+        // Past levels keep no dig-find config; the other dig-find fields keep their old values.
         if (balancing != null && balancing.location.timePeriod != LevelTimePeriod.Past)
         {
             _digFindConfig = balancing.digFindConfig;
@@ -228,6 +230,19 @@ public class ScoreSystem : ELRENOR.Singleton<ScoreSystem>
                 hasFoundMouse = levelResult.mouseFound;
                 _everythingFoundTellStoryPlayed = levelResult.everythingFoundTellStoryPlayed;
                 _hasAllArtifactPieces = AllArtifactPiecesFound(balancing);
+            }
+            else
+            {
+                _nextFindScore = 0;
+                _nextFindIndex = 0;
+                _artifactPiecesFound = 0;
+                _artifactPiecesFoundThisPlaythrough = 0;
+                _artifactPiecesUnlocked = 0;
+                _optionalsFound = 0;
+                _optionalsFoundThisPlaythrough = 0;
+                _nextArtifactCumulativeFindScore = 0;
+                _everythingFoundTellStoryPlayed = false;
+                _hasAllArtifactPieces = false;
             }
 
             // The saved best score is applied only after the level and score bar are loaded, so
