@@ -46,12 +46,16 @@ public class SimpleGame : ResultGame
     }
 
     /// <summary>
-    /// The list is created only in OnLevelReady, so a reset arriving before any level is ready
-    /// would meet a null list.
+    /// The list is created only in OnLevelReady; a reset arriving before any level is ready only
+    /// blocks the games.
     /// </summary>
     private void ResetAllRunningSimpleGames()
     {
         _allowSimpleGames = false;
+        if (RunningSimpleGames == null)
+        {
+            return;
+        }
         foreach (var simpleGameRunner in RunningSimpleGames)
         {
             simpleGameRunner?.Cancel();
