@@ -26,8 +26,8 @@ public class SimpleGameGauge : MonoBehaviour
         // shown.
         if (gesture == myGesture)
         {
-            // Tweens the fill scale toward the raw TotalProgress over 0.35 s.
-            gaugeFill.DOScale(gesture.TotalProgress, .35f);
+            // Tweens the fill scale toward the mapped TotalProgress over 0.35 s.
+            gaugeFill.DOScale(Mathf.Lerp(minScale, maxScale, gesture.TotalProgress), .35f);
             // The scale is set directly to a value mapped into [minScale, maxScale]; for example,
             // progress 0.5 with the defaults gives 0.75.
             gaugeFill.localScale = Mathf.Lerp(minScale, maxScale, gesture.TotalProgress) * Vector3.one;
