@@ -66,6 +66,7 @@ public class Station : GameButton
     /// </summary>
     private bool _oldOverride;
     private int _oldPriority;
+    private bool _prioritySaved;
     
     [ShowIf("IsOrderByPriority", true)][PropertyOrder(100)]
     public int customerPriority;
@@ -136,20 +137,29 @@ public class Station : GameButton
     {
         Debug.Log($"#Station# Reserve station {name}; customer: {customer}", this);
         customerReservation = customer;
+        bool keepSaved = _prioritySaved;
         
         foreach (var deactivateOtherStation in DeactivateOtherStationsWithCustomer)
         {
             // With several linked stations, the loop leaves only the last station's values saved.
-            _oldPriority = deactivateOtherStation.pointable.priority;
-            _oldOverride = deactivateOtherStation.pointable.overridePriority;
+            if (!keepSaved)
+            {
+                _oldPriority = deactivateOtherStation.pointable.priority;
+                _oldOverride = deactivateOtherStation.pointable.overridePriority;
+                _prioritySaved = true;
+            }
             deactivateOtherStation.pointable.overridePriority = true;
             deactivateOtherStation.pointable.priority = -1;    
         }
         
         if (DeactivateWithCustomer)
         {
-            _oldPriority = this.pointable.priority;
-            _oldOverride = this.pointable.overridePriority;
+            if (!keepSaved)
+            {
+                _oldPriority = this.pointable.priority;
+                _oldOverride = this.pointable.overridePriority;
+                _prioritySaved = true;
+            }
             this.pointable.overridePriority = true;
             this.pointable.priority = -1;
         }
@@ -166,6 +176,7 @@ public class Station : GameButton
         Debug.Log($"#Station# Free station {name}; customer: {occupant}", occupant);
         customerReservation = null;
         occupant = null;
+        _prioritySaved = false;
         if ( OnlyActiveWithCustomer )
         {
             pointable.priority = -1;
@@ -279,7 +290,7 @@ public class Station : GameButton
         {
             // The occupant's current order wins; otherwise the reserved customer's next service
             // that isn't self treatment is used.
-            var serv = GetOccupant()?.currentOrder.service ?? GetCustomerReservation()?.GetNextNotSelfTreatment();
+            var serv = GetOccupant()?.currentOrder?.service ?? GetCustomerReservation()?.GetNextNotSelfTreatment();
             if (serv is ProductRequest request && !hero.Inventory.ContainsProduct(request.product))
             {
                 GameEventSystem.Events.productMissing.Invoke(request.product);
@@ -287,13 +298,13 @@ public class Station : GameButton
                 return false;
             }
 
-            var serviceAsked = GetOccupant()?.currentOrder.service ?? GetCustomerReservation().GetNextNotSelfTreatment();
+            var serviceAsked = GetOccupant()?.currentOrder?.service ?? GetCustomerReservation().GetNextNotSelfTreatment();
             var holder = LootByService.FirstOrDefault(o => o.Service == serviceAsked);
             
             if (holder != null && hero.Inventory.IsFull() && !hero.Inventory.ContainsReservationFor(holder.LootObject.product))
             {
                 // That means, not enough space for a loot
-                if (!hero.Inventory.ContainsProduct((occupant?.currentOrder.service as ProductRequest).product))
+                if (!(serviceAsked is ProductRequest askedRequest && hero.Inventory.ContainsProduct(askedRequest.product)))
                 {
                     // That mean, a customer ask for a service with a product but the inventory is not enough to get we get the loot ?
                     // Simple case, Customer ask to buy a taffy, but he have no space in his inventory because he have another taffy to deliver. 
