@@ -326,6 +326,7 @@ public class StayAlertObjective : BaseObjective
     {
         base.Initialize();
         heroIsWorking = false;
+        _count = 0;
         // Starts at 1 so the first progress update is seen as a change.
         previousProgress = 1f;
         character.Speed = characterSpeed;
@@ -347,10 +348,15 @@ public class StayAlertObjective : BaseObjective
     private void InitPointable()
     {
         pointable = character.GetComponentInChildren<DynamicPointable>(true);
+        pointable.OnPointerClicked.RemoveListener(OnClicked);
         pointable.OnPointerClicked.AddListener(OnClicked);
+        pointable.OnPointerEnter.RemoveListener(OnPointerEnter);
         pointable.OnPointerEnter.AddListener(OnPointerEnter);
+        pointable.OnPointerExit.RemoveListener(OnPointerExit);
         pointable.OnPointerExit.AddListener(OnPointerExit);
+        pointable.OnPointerPressed.RemoveListener(OnPointerPressed);
         pointable.OnPointerPressed.AddListener(OnPointerPressed);
+        pointable.OnPointerReleased.RemoveListener(OnPointerReleased);
         pointable.OnPointerReleased.AddListener(OnPointerReleased);
         // Stays disabled until the character starts running away.
         pointable.enabled = false;
