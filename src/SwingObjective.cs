@@ -84,6 +84,7 @@ public class SwingObjective : RequestAttentionObjective
 	
 	private void OnSimpleGameStarted(SimpleGame arg0)
 	{
+		if (arg0 != _swingSimpleGame) return;
 		_swingHeroAnimationIdle.StartPlayOn(Hero.Instance.Character);
 	}
 
