@@ -31,22 +31,22 @@ public class SwipeGesture : BaseGesture
         switch (parameters.gestureType)
         {
             case GestureType.SingleSwipe:
-                singleSwipeGestureAction = singleSwipeGestureAction ?? cursorImage.gameObject.AddComponent<SingleSwipeGestureAction>();
+                singleSwipeGestureAction = singleSwipeGestureAction ? singleSwipeGestureAction : cursorImage.gameObject.AddComponent<SingleSwipeGestureAction>();
                 singleSwipeGestureAction.InitSwipe(this, parameters);
                 gestureAction = singleSwipeGestureAction;
                 break;
             case GestureType.LoopSwipe:
-                loopSwipeGestureAction = loopSwipeGestureAction ?? cursorImage.gameObject.AddComponent<LoopSwipeGestureAction>();
+                loopSwipeGestureAction = loopSwipeGestureAction ? loopSwipeGestureAction : cursorImage.gameObject.AddComponent<LoopSwipeGestureAction>();
                 loopSwipeGestureAction.InitSwipe(this, parameters);
                 gestureAction = loopSwipeGestureAction;
                 break;
             case GestureType.GaugeSwipe:
-                gaugeGestureAction = gaugeGestureAction ?? cursorImage.gameObject.AddComponent<GaugeSwipeGestureAction>();
+                gaugeGestureAction = gaugeGestureAction ? gaugeGestureAction : cursorImage.gameObject.AddComponent<GaugeSwipeGestureAction>();
                 gaugeGestureAction.InitSwipe(this, parameters);
                 gestureAction = gaugeGestureAction;
                 break;
             case GestureType.GaugeTouch:
-                gaugeTouchGestureAction = gaugeTouchGestureAction ?? cursorImage.gameObject.AddComponent<GaugeTouchGestureAction>();
+                gaugeTouchGestureAction = gaugeTouchGestureAction ? gaugeTouchGestureAction : cursorImage.gameObject.AddComponent<GaugeTouchGestureAction>();
                 gaugeTouchGestureAction.InitSwipe(this, parameters);
                 gestureAction = gaugeTouchGestureAction;
                 break;
@@ -226,10 +226,12 @@ public class SwipeGesture : BaseGesture
             {
                 owner.CountToGo--;
                 forward = !forward;
-                // animator is only assigned when gameplayAnimator is set, and arrowFill is not
-                // null-checked here.
-                animator.SetFloat("direction", forward ? 0 : 1);
-                arrowFill.transform.localScale = new Vector3(-arrowFill.transform.localScale.x, 1, 1);
+                // animator is only assigned when gameplayAnimator is set, so both it and arrowFill
+                // may be missing.
+                if (animator)
+                    animator.SetFloat("direction", forward ? 0 : 1);
+                if (arrowFill)
+                    arrowFill.transform.localScale = new Vector3(-arrowFill.transform.localScale.x, 1, 1);
             }
 
             // The distance moved in either direction feeds overall progress, scaled so wantedCount
