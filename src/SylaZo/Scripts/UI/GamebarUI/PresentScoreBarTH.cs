@@ -191,9 +191,9 @@ namespace SylaZo.Scripts.UI.GamebarUI
             yield return new WaitForSeconds(1f);
 
             int optionalIndex = _previouslyFoundOptionals;
-            // The text restarts at zero even when treasures were found before; earlier ones are
-            // not animated again, so the count jumps to the new index on the first step.
-            _treasuresCount.text = "0/"+ _currentBalancing.digFindConfig.OptionalsToFind;
+            // The text starts at the count of treasures found before; earlier ones are
+            // not animated again.
+            _treasuresCount.text = optionalIndex + "/"+ _currentBalancing.digFindConfig.OptionalsToFind;
 
             while (optionalIndex < ScoreSystem.Instance.OptionalsFound)
             {
