@@ -56,7 +56,10 @@ public class THButton : Button
             case SelectionState.Disabled:
                 targetColor = colors.disabledColor;
                 break;
-            // Any state not listed, including Selected, tints black.
+            case SelectionState.Selected:
+                targetColor = colors.selectedColor;
+                break;
+            // Any state not listed tints black.
             default:
                 targetColor = Color.black;
                 break;
