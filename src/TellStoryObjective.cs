@@ -83,12 +83,15 @@ public class TellStoryObjective : BaseObjective
     }
 
     /// <summary>
-    /// Any objective click, this one included, clears the pressed scale and withdraws the request.
+    /// Any objective click clears the pressed scale; only a click on this one withdraws the request.
     /// </summary>
     void OnObjectiveClicked(BaseObjective arg0)
     {
         SetPointerReaction(0f);
-        IsAskingToTellStory = false;
+        if (arg0 == this)
+        {
+            IsAskingToTellStory = false;
+        }
     }
 
     public override void OnClicked()
@@ -114,6 +117,7 @@ public class TellStoryObjective : BaseObjective
         storyIndex = 0;
         // Appearance timer drives requests; it is paused while a request is pending and resumed
         // after each story.
+        appearances.show -= AskToTellStory;
         appearances.show += AskToTellStory;
         StartCoroutine(appearances.Tick(shiftDuration));
     }
