@@ -88,12 +88,13 @@ public class TentScreen : MainMenuPage<TentScreen>, IMainMenuPage {
 
     /// <summary>
     /// Shows the hint and makes only the highlighted button clickable. A click then restores the
-    /// other buttons. The listener is added on every call and never removed, so each tutorial call
-    /// stacks one more handler on that button.
+    /// other buttons. The listener removes itself after its first click, so it runs only once.
     /// </summary>
     private void ShowTutorial(GameObject hint, Button button) {
         hint.gameObject.SetActive(true);
-        button.onClick.AddListener(() => {
+        UnityAction handler = null;
+        handler = () => {
+            button.onClick.RemoveListener(handler);
             hint.gameObject.SetActive(false);
             // Museum and achievements unlock together, and only after the museum hint is clicked.
             // After the map hint, both stay disabled and achievements stays hidden.
@@ -102,7 +103,8 @@ public class TentScreen : MainMenuPage<TentScreen>, IMainMenuPage {
             _achievementsButton.gameObject.SetActive(_museumButton == button);
             _settingsButton.interactable = true;
             _mapScreenButton.interactable = true;
-        });
+        };
+        button.onClick.AddListener(handler);
 
         // The button may have been hidden in Show, so it is activated before its interactable
         // state is set.
