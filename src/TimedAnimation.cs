@@ -156,6 +156,10 @@ public struct TimedAnimation
                     animComp.CrossFade(animClip.name, blendLength);
                     RemoveProps(character);
                 }
+                else
+                {
+                    Stop(animComp, character);
+                }
             }
             else if (animComp.GetState(clip.name) != null)
             {
@@ -332,6 +336,10 @@ public struct TimedAnimation
                         animComp.AddClip(animClip, animClip.name);
                     animComp.CrossFade(animClip.name, blendLength);
                     yield return new WaitForSeconds(blendLength);
+                    Stop(animComp, character);
+                }
+                else
+                {
                     Stop(animComp, character);
                 }
             }
