@@ -67,6 +67,7 @@ namespace Tips
         void ClearRequests()
         {
             openRequests.Clear();
+            EscapeInputCheck.Instance.enabled = true;
         }
 
         [CheatFunction(CheatCategory.Data, true)]
@@ -244,12 +245,13 @@ namespace Tips
         private MiniGame currentGame;
 
         /// <summary>
-        /// Dequeues the showing hint and opens the next one; calling it with an empty queue throws.
+        /// Dequeues the showing hint and opens the next one; calling it with an empty queue does nothing.
         /// </summary>
         public void Seen()
         {
+            if (!openRequests.Any()) return;
             openRequests.Dequeue();
-            if (currentGame) return;
+            if (currentGame && openRequests.Any()) return;
             if (openRequests.Any())
             {
                 GrantOpen();
