@@ -47,11 +47,11 @@ public class TitleScreen : MainMenuPage<TitleScreen>, IMainMenuPage {
             if ( (PlayerData.HasKey("TentTutorialPlayed")) && !_hasBootedBefore) {
                 Show();
                 PopupManager.PopWindow<MainMenuWindow>(PopupManager.popupList.mainMenuWindow);
+            } else {
+                Singleton<TentScreen>.Instance.Show();
+
+                TentTutorialManager.Instance.StartCoroutine(TentTutorialManager.Instance.StartTutorial());
             }
-
-            Singleton<TentScreen>.Instance.Show();        
-
-            TentTutorialManager.Instance.StartCoroutine(TentTutorialManager.Instance.StartTutorial());
         }
 
         // Setting this only after the checks means the main menu window pops only on the first
