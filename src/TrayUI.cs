@@ -210,7 +210,7 @@ public class TrayUI : ELRENORMono
 			{
 				// Background children are read from index 2 on, or from the end for Bottom/Right,
 				// so the first two children are never used as slot positions.
-				backgroundItem = trayItemBGParent.GetChild(backgrondItemsCount - (i+2));
+				backgroundItem = trayItemBGParent.GetChild(backgrondItemsCount - (i+1));
 			}
 			else
 			{
