@@ -24,6 +24,8 @@ public class UnlockGatePopup : PopupBaseWindow {
     [SerializeField] private TextMeshProUGUI _fullGameText;
     [SerializeField] private Image _starBarFillImage;
     [SerializeField] private TextMeshProUGUI _starCountText;
+    private float _starBarFullWidth = -1f;
+    private string _mainTextTemplate;
 
     protected override void Awake()
     {
@@ -126,16 +128,18 @@ public class UnlockGatePopup : PopupBaseWindow {
 
         var starBarFillRect = _starBarFillImage.GetComponent<RectTransform>();
         var starBarSize = starBarFillRect.sizeDelta;
-        // Scales the bar's current width by the clamped ratio, e.g. 3 of 12 treasures gives a
-        // quarter. Since this multiplies the existing width, opening the same instance again
-        // shrinks the bar further.
-        starBarSize.x *= Mathf.Clamp01((float)current / (float)needed);
+        if (_starBarFullWidth < 0f) _starBarFullWidth = starBarSize.x;
+        // Scales the bar's full width by the clamped ratio, e.g. 3 of 12 treasures gives a
+        // quarter. The full width is kept from the first opening, so reopening does not
+        // shrink the bar further.
+        starBarSize.x = _starBarFullWidth * Mathf.Clamp01((float)current / (float)needed);
         starBarFillRect.sizeDelta = starBarSize;
 
         _starCountText.text = $"{current}/{needed}";
-        // The "%T%" token is replaced in place, so after the first opening the text no longer
-        // contains it and later openings keep the first count.
-        _mainText.text = _mainText.text.Replace("%T%",needed.ToString());
+        // The "%T%" token is replaced in a copy of the last text that held it (the original, or
+        // the text localized again), so every opening shows its own count.
+        if (_mainTextTemplate == null || _mainText.text.Contains("%T%")) _mainTextTemplate = _mainText.text;
+        _mainText.text = _mainTextTemplate.Replace("%T%",needed.ToString());
 
         Debug.Log($"Gate popup Opening, GateIndex: {GateIndex}");
     }
