@@ -41,6 +41,8 @@ internal class WorldMapCharacterVisibility : ELRENORMono
       // With no result or zero stars the character keeps its locked state.
       if (stars > 0)
       {
+         lockedObject.SetActive(false);
+         unlockedObject.SetActive(true);
          animator.SetTrigger("unlocked");
       }
 
