@@ -208,8 +208,11 @@ public class PersistentCustomer : Customer
             _machine = null;
         }
 
-        // Clearing onTick drops every subscriber, not just this customer's.
-        Character.onTick = null;
+        // A tick held by another behaviour is left in place.
+        if (Character.onTick != null && Character.onTick.Target == (object)this)
+        {
+            Character.onTick = null;
+        }
         Character.onUpdateAnimationParameters -= UpdateAnimatorParameters;
 
         customers.Remove(this);
