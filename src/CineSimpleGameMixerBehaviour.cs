@@ -52,6 +52,8 @@ public class CineSimpleGameMixerBehaviour : PlayableBehaviour
 				if (inputWeight > .9f && !input.hasBeenPlayed)
 				{
 					// The timeline stays paused until OnGestureComplete plays it again.
+					if (_director == null)
+						_director = playable.GetGraph().GetResolver() as PlayableDirector;
 					Director.Pause();
 					currentGesture = PopupManager.PopWindow(input.gesture);
 					// Places the gesture at the anchor's screen position, seen through the main
