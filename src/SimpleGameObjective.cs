@@ -63,6 +63,7 @@ public class SimpleGameObjective : BaseObjective, ISimpleGameDataProvider
         if (appearances != null)
         {
             // Appearances are paused while a balloon is shown and resume when a game ends.
+            appearances.show -= Show;
             appearances.show += Show;
             StartCoroutine(appearances.Tick(levelCompo.balancing.serviceDuration));
         }
