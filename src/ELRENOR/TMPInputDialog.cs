@@ -71,8 +71,9 @@ namespace ELRENOR
 
         public override void OnClosed()
         {
-            // Validation listeners go here, but the onEndEdit listener from Init remains.
+            // Validation listeners and the onEndEdit listener from Init go here.
             field.onValueChanged.RemoveAllListeners();
+            field.onEndEdit.RemoveAllListeners();
             
             base.OnClosed();
             BaseCheatManager.keysActive = cheatKeysActive;
