@@ -85,8 +85,15 @@ public class THArtifactMapButton : THWorldMapButton
         base.OnEnable();
         using (GameEventSystem.Context(this))
         {
+            GameEventSystem.Events.artifactPuzzleComplete.RemoveListener(OnPuzzleDone);
             GameEventSystem.Events.artifactPuzzleComplete.AddListener(OnPuzzleDone);
         }
+    }
+
+    // Removed only at destroy: the handler also shows buttons that were deactivated.
+    private void OnDestroy()
+    {
+        GameEventSystem.Events.artifactPuzzleComplete.RemoveListener(OnPuzzleDone);
     }
 
     private void OnPuzzleDone(ArtifactSetup artifactSetup)
