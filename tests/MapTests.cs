@@ -221,4 +221,30 @@ public class MapTests : MenuTestBase
         Assert.Equal(new Vector2(4f, -6f), new Vector2(destination.x, destination.y));
         Assert.False(Logged("is invalid"));
     }
+
+    // With no ground at all there is no path and no edge: the customer's move ends where it is, as an arrival.
+    [Fact]
+    public void Navigation_NoPathAtAll_TheMoveEndsAsAnArrival()
+    {
+        Customer customer = null;
+        EngineLoop.Build(() =>
+        {
+            var camera = Go("Main Camera");
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            camera.AddComponent<Camera>().orthographic = true;
+            camera.AddComponent<PlaneProj>();
+            customer = PS.Customer("Customer");
+            customer.transform.position = new Vector3(0f, 0f, -3.5f);
+        });
+        PS.LevelClock();
+        EngineLoop.RunFrame();
+        int arrived = 0;
+        GameEventSystem.Events.customerArrivesAtStation.AddListener(_ => arrived++);
+        var move = new MoveToParam(new Vector3(8f, 0f), NavmeshPoint.SpaceParam.ScreenSpace);
+        customer.EnqueueStateParam(move);
+        customer.Machine.changeState(move);
+        EngineLoop.RunFrames(30);
+        PS.StopLevelClock();
+        Assert.True(arrived > 0);
+    }
 }

@@ -284,6 +284,31 @@ public class MenuTests : MenuTestBase
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
+    // After the map hint and then the museum hint, a later click on the map leaves the museum and achievements
+    // buttons usable.
+    [Fact]
+    public void Tent_MapHintRunsOnceAndLocksNothingLater()
+    {
+        OptionalList(0);
+        ArtifactSetup first = Artifact("FirstArtifact");
+        Parameters(first);
+        BuildMenu(first, c => MuseumPages(c, 1, 0));
+        int[] finished = Count(GameEventSystem.Events.introFinished);
+        EngineLoop.RunFrame();
+        Assert.True(EngineLoop.RunUntil(() => finished[0] > 0, 120));
+        ButtonField(tent, "_mapScreenButton").onClick.Invoke();
+
+        first.SaveFound();
+        tent.Show();
+        ButtonField(tent, "_museumButton").onClick.Invoke();
+        tent.Show();
+        ButtonField(tent, "_mapScreenButton").onClick.Invoke();
+        tent.Show();
+        Assert.True(ButtonField(tent, "_museumButton").interactable);
+        Assert.True(ButtonField(tent, "_achievementsButton").interactable);
+        Assert.True(ButtonField(tent, "_achievementsButton").gameObject.activeSelf);
+    }
+
     // ---------------------------------------------------------------- J38 museum
 
     [Fact]

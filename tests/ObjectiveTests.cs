@@ -149,4 +149,58 @@ public class ObjectiveTests : EngineTest
         Assert.Equal(new[] { "clicked:Mailbox", "delivered:" }, rec.Log);
         Assert.False(mailbox.pointable.enabled);
     }
+
+    // A storyteller with two stories in a 6 s shift: a click on another objective while the first request is open
+    // loses no story, and answering every open request tells both and completes the objective.
+    [Fact]
+    public void TellStory_ClickOnAnotherObjectiveLosesNoStory()
+    {
+        TB.Data();
+        TB.Level.serviceDuration = 6000;
+        PS.LevelClock();
+        TellStoryObjective story = null;
+        DataObjective other = null;
+        EngineLoop.Build(() =>
+        {
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            camera.AddComponent<Camera>().orthographic = true;
+            camera.AddComponent<PlaneProj>();
+            var parameters = TB.Asset<BalloonParameters>("BalloonParameters");
+            parameters.objectiveBalloonPrefab = EngineLoop.BuildAsset(() => new GameObject("ObjectiveBalloon", typeof(RectTransform), typeof(Animator)).AddComponent<ObjectiveBallon>());
+            Fields.Set(new GameObject("BalloonManager").AddComponent<BalloonManager>(), "parameters", parameters);
+            story = new GameObject("Storyteller").AddComponent<TellStoryObjective>();
+            story.pointable = story.gameObject.AddComponent<Pointable>();
+            TB.Anchor(story, "balloonPoint", Vector2.zero);
+            story.heroPoints = TB.Anchor(story, "heroPoints", Vector2.zero);
+            Fields.Set(story, "cinematics", new UnityEngine.Playables.PlayableAsset[] { TB.Asset<UnityEngine.Timeline.TimelineAsset>("Story") });
+            Fields.Set(story, "noPointerReaction", true);
+            story.appearances = new MultipleAppearanceParameters();
+            Fields.Set(story.appearances, "appearanceCount", 2);
+            Fields.Set(story.appearances, "appearanceRandomTimeShift", 0);
+            var otherObject = new GameObject("Other");
+            otherObject.SetActive(false);
+            other = otherObject.AddComponent<DataObjective>();
+            PS.Character("Hero").AddComponent<Hero>();
+        });
+        EngineLoop.RunFrame();
+        GameEventSystem.UnregisterFromAllEvents(Hero.Instance);
+        GameEventSystem.Events.levelLoaded.Invoke(TB.Compo);
+        GameEventSystem.Events.startOfShift.Invoke(TB.Compo);
+
+        Assert.True(EngineLoop.RunUntil(() => story.pointable.enabled, 30 * 4));
+        GameEventSystem.Events.objectiveClicked.Invoke(other);
+        int start = LevelScheduler.levelTime;
+        while (LevelScheduler.levelTime - start < 6000 && !story.IsFinished)
+        {
+            EngineLoop.RunFrame();
+            if (story.pointable.enabled)
+            {
+                story.OnClicked();
+                var work = story.Work(null);
+                while (work.MoveNext()) { }
+            }
+        }
+        Assert.True(story.IsFinished && story.IsSuccessfull);
+    }
 }

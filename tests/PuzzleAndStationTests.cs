@@ -194,6 +194,28 @@ public class PuzzleAndStationTests : EngineTest
         Assert.False(station.IsOccupied());
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
+
+    // A station reserved twice before it is freed (a customer swap) gets its own priority back when freed.
+    [Fact]
+    public void Station_ReservedTwice_FreeGivesItsPriorityBack()
+    {
+        Station station = null;
+        Customer a = null, b = null;
+        EngineLoop.Build(() =>
+        {
+            station = PS.Station<Station>("Desk");
+            station.DeactivateWithCustomer = true;
+            a = PS.Customer("A");
+            b = PS.Customer("B");
+        });
+        EngineLoop.RunFrame();
+        station.pointable.priority = 5;
+        station.ReserveStation(a);
+        station.ReserveStation(b);
+        station.FreeStation();
+        Assert.Equal(5, station.pointable.priority);
+        Assert.False(station.pointable.overridePriority);
+    }
 }
 
 // Shared setup of the puzzle and station tests: the artifact puzzle screen with the artifact map manager it

@@ -168,6 +168,49 @@ public class ScoreTests : EngineTest
         Assert.Equal(35, score.NextFindScore);
         Assert.DoesNotContain(rec.Lines, l => l.StartsWith("#Score#") || l.StartsWith("#Dig#"));
     }
+
+    // A level without a saved result, loaded after one with progress and a completed objective, starts afresh.
+    [Fact]
+    public void DigFind_NextLevelWithoutResultStartsAfresh()
+    {
+        TB.Data();
+        TB.Level.digFindConfig.DigFindRelativeScores.Add(new LevelBalancing.DigFindHolder { Type = LevelBalancing.DigFindType.Artifact, ScoreNeeded = 100 });
+        TB.Level.digFindConfig.DigFindRelativeScores.Add(new LevelBalancing.DigFindHolder { Type = LevelBalancing.DigFindType.Artifact, ScoreNeeded = 100 });
+        ScoreSystem.SaveLevelResult(TB.Level, new ScoreSystem.LevelResult { nextFindIndex = 1, nextFindScore = 35, artifactPiecesFound = 1 });
+        var other = TB.Asset<LevelBalancing>("Shift2");
+        other.starScore = new[] { 20, 60, 100 };
+        other.digFindConfig = new LevelBalancing.DigFindConfig();
+        var otherCompo = new LevelComposition { balancing = other };
+        TB.Location.levels = new[] { TB.Compo, otherCompo };
+        ScoreSystem score = TB.Scene();
+        Assert.Equal(1, score.NextFindIndex);
+        Fields.Set(score, "hasCompletedObjective", true);
+
+        GameEventSystem.Events.levelLoaded.Invoke(otherCompo);
+        Assert.Equal(0, score.NextFindIndex);
+        Assert.Equal(0, score.NextFindScore);
+        Assert.Equal(0, score.ArtifactPiecesFound);
+        Assert.False(score.HasCompletedObjective);
+    }
+
+    // A move whose end can no longer be read (its target gone) is dropped and does not stall the other moves.
+    [Fact]
+    public void ScreenMove_ThrowingMoveDoesNotStallTheOthers()
+    {
+        Transform a = null, b = null, target = null;
+        EngineLoop.Build(() =>
+        {
+            a = new GameObject("A").transform;
+            b = new GameObject("B").transform;
+        });
+        EngineLoop.RunFrame();
+        int landed = 0;
+        AutoSingleton<MoveTransformWithCMR>.Instance.MoveTransform(a, Vector3.zero, new Vector3(1f, 0f, 0f), 100, 1f, () => landed++);
+        AutoSingleton<MoveTransformWithCMR>.Instance.MoveTransform(b, Vector3.zero, () => target.position, 100);
+        EngineLoop.RunFrames(10);
+        Assert.Equal(1, landed);
+        Assert.Equal(new Vector3(1f, 0f, 0f), a.position);
+    }
 }
 
 // Shared setup of the shift, economy, score and objective tests: the level's data assets, the level scene's

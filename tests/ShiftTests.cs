@@ -143,4 +143,69 @@ public class ShiftTests : EngineTest
         Assert.True(EngineLoop.RunUntil(() => rec.Log.Count(l => l == "checkout:") == 2, 30 * 20));
         Assert.Contains("combo:2", rec.Log);
     }
+
+    // A tap on a station that a customer has only reserved (still walking to it) queues the hero's walk and work.
+    [Fact]
+    public void Shift_TapOnAStationOnlyReserved_QueuesTheHerosWork()
+    {
+        TB.BootLevel();
+        Assert.True(EngineLoop.RunUntil(() => Object.FindObjectsOfType<Customer>().Length > 0, 30 * 60));
+        Customer customer = Object.FindObjectsOfType<Customer>()[0];
+        Station dig = Object.FindObjectsOfType<Station>().Single(s => s.name == "DigStation");
+        dig.ReserveStation(customer);
+        Assert.False(dig.IsOccupied());
+        Hero.Instance.ClearStateQueue();
+        GameEventSystem.Events.stationClicked.Invoke(dig);
+        Assert.True(Hero.Instance.StateQueueCount() > 0);
+    }
+
+    // Level time keeps each frame's fractional milliseconds: 30 frames of 1/30 s make 1000 ms.
+    [Fact]
+    public void LevelClock_KeepsEachFramesFractionalMilliseconds()
+    {
+        PS.LevelClock();
+        EngineLoop.RunFrame();
+        int start = LevelScheduler.levelTime;
+        EngineLoop.RunFrames(30);
+        try { Assert.InRange(LevelScheduler.levelTime - start, 999, 1001); }
+        finally { PS.StopLevelClock(); }
+    }
+
+    // A customer whose first order is served at the waiting seat it was given asks for that service there.
+    [Fact]
+    public void Shift_CustomerSeatedForAnOrderAtTheSeat_AsksForTheServiceThere()
+    {
+        var asked = new List<string>();
+        GameEventSystem.Events.serviceAsked.AddListener(d => asked.Add(d.Station.name), rec);
+        TB.BootLevel();
+        GameData.WaitingSeat.services = new Service[] { GameData.Dig };
+        GameData.Customers[0].orderList[0] = new CustomerParameters.Order(GameData.WaitingSeat, GameData.Dig);
+        Assert.True(EngineLoop.RunUntil(() => asked.Count > 0, 30 * 20));
+        Assert.Equal("WaitingSeat", asked[0]);
+    }
+
+    // A customer who reaches the checkout while a cinematic plays is announced once, after the cinematic, and the
+    // auto checkout then checks the customer out.
+    [Fact]
+    public void CheckoutReachedDuringCinematic_AnnouncedOnce_StillAutoCheckedOut()
+    {
+        var events = GameEventSystem.Events;
+        var customers = new List<Customer>();
+        var atCheckout = new List<string>();
+        events.customerArrivesAtStation.AddListener(d => { if (!customers.Contains(d.Customer)) customers.Add(d.Customer); if (d.Station is CheckoutStation) atCheckout.Add(d.Customer.name); }, rec);
+        rec.On(events.customerCheckout, "checkout", c => "");
+        TB.BootLevel();
+        Assert.True(EngineLoop.RunUntil(() => customers.Count == 2, 30 * 30));
+        Customer customer = customers[0];
+        var spot = CheckoutStation.Instance.GetFirstFreeSpot();
+        customer.transform.position = Singleton<PlaneProj>.Instance.NavmeshToWorld(spot.AnchorPoint.NavMeshPosition);
+        var scheduler = Singleton<LevelScheduler>.Instance;
+        Fields.Set(scheduler, "_isPlayingCine", true);
+        customer.ValidateCurrentOrder();
+        EngineLoop.RunFrames(30);
+        Assert.Empty(atCheckout);
+        Fields.Set(scheduler, "_isPlayingCine", false);
+        Assert.True(EngineLoop.RunUntil(() => rec.Log.Contains("checkout:"), 30 * 10));
+        Assert.Single(atCheckout);
+    }
 }
