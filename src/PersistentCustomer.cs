@@ -92,8 +92,8 @@ public class PersistentCustomer : Customer
                     availableStations.RemoveAll(s => !s.IsFree());
 
                     // With no free matching station the random pick has nothing to return; the
-                    // code does not guard this case.
-                    spawn = (PersistentCustomerSpawnStation) availableStations.GetRandomElement();
+                    // customer then keeps its own spawn station.
+                    spawn = (PersistentCustomerSpawnStation) availableStations.GetRandomElement() ?? SpawnStation;
                     //reassign new target to spawn station for consistency
                     SpawnStation = spawn;
                 }
@@ -208,8 +208,11 @@ public class PersistentCustomer : Customer
             _machine = null;
         }
 
-        // Clearing onTick drops every subscriber, not just this customer's.
-        Character.onTick = null;
+        // A tick held by another behaviour is left in place.
+        if (Character.onTick != null && Character.onTick.Target == (object)this)
+        {
+            Character.onTick = null;
+        }
         Character.onUpdateAnimationParameters -= UpdateAnimatorParameters;
 
         customers.Remove(this);
