@@ -5,8 +5,8 @@ using ELRENOR;
 using UnityEngine;
 using Xunit;
 
-// Tests of the artifact and optional find minigames: artifact piece found (J24), optional treasure dig (J25),
-// brush (J26), documentation grid (J27) and measuring tape (J28); the optional a find customer brings (J12).
+// Tests of the artifact and optional find minigames: artifact piece found, optional treasure dig,
+// brush, documentation grid and measuring tape; the optional a find customer brings.
 public class ArtifactGameTests : EngineTest
 {
     readonly MG.Recorder rec = new MG.Recorder();
@@ -24,7 +24,7 @@ public class ArtifactGameTests : EngineTest
         base.Dispose();
     }
 
-    // J24: one chunk of the shown (simple) puzzle shakes first; a tap breaks a shaking chunk and the next one
+    // One chunk of the shown (simple) puzzle shakes first; a tap breaks a shaking chunk and the next one
     // starts shaking; once every chunk has fallen the piece is shown ("1/1"), digObjectFound(Artifact) counts it,
     // and the box closes the game.
     [Fact]
@@ -55,7 +55,7 @@ public class ArtifactGameTests : EngineTest
         Assert.True(EngineLoop.RunUntil(() => rec.Log.Contains("finished:Piece"), 90));
     }
 
-    // J25: dragging over the ground uncovers the buried coins; once all are uncovered the currency is paid
+    // Dragging over the ground uncovers the buried coins; once all are uncovered the currency is paid
     // (digObjectFound(Currency): twice its value into PlayerMoney), the current currency optional is used up
     // and the game closes.
     [Fact]
@@ -82,7 +82,7 @@ public class ArtifactGameTests : EngineTest
         Assert.Null(score.CurrentCurrencyOptional);
     }
 
-    // J27: only the cells over the artifact's shape have to be marked; a tap on any other cell does not count,
+    // Only the cells over the artifact's shape have to be marked; a tap on any other cell does not count,
     // and marking the last shape cell wins and pays the optional.
     [Fact]
     public void Documentation_MarkCellsOverShape_OtherCellsDoNotCount()
@@ -106,7 +106,7 @@ public class ArtifactGameTests : EngineTest
         Assert.Equal(new[] { "found:Currency" }, finds.Log);
     }
 
-    // J12: a find customer brings an optional: the station's OptionalFoundTreatment reads it to pick its
+    // A find customer brings an optional: the station's OptionalFoundTreatment reads it to pick its
     // reaction minigame, and that minigame digs up the same optional (digObjectFound:Optional), which the
     // level result counts.
     [Fact]
@@ -147,7 +147,7 @@ public class ArtifactGameTests : EngineTest
         Assert.Equal(1, score.OptionalsFound);
     }
 
-    // J26: the brush clears the treasure only while dragging, with a wider reach than the bare press
+    // The brush clears the treasure only while dragging, with a wider reach than the bare press
     // (a stroke 0.12 above the centre clears the whole 0.16 coin); then the optional is paid.
     [Fact]
     public void Brush_DragNearTreasure_ClearsItAndPays()
@@ -167,7 +167,7 @@ public class ArtifactGameTests : EngineTest
         Assert.Equal(new[] { "found:Currency" }, finds.Log);
     }
 
-    // J28: the tape is picked up, carried to the artifact's left edge, then pulled past its right edge and
+    // The tape is picked up, carried to the artifact's left edge, then pulled past its right edge and
     // held there for the countdown (1 s); slipping off the line restarts it. Then the optional is paid.
     [Fact]
     public void MeasurementTape_PullPastEdgeAndHold_Wins()

@@ -1,5 +1,5 @@
-// Tests of J1 (boot: config.json, splashes, LoadScene(1)), J2 (GameStart: default profile, first location or intro
-// step) and J3 (a location or level loaded behind the loading screen), run on the program's own boot scenes and data
+// Tests of the boot (config.json, splashes, LoadScene(1)), GameStart (default profile, first location or intro
+// step) and a location or level loaded behind the loading screen, run on the program's own boot scenes and data
 // (player/StartScenes, player/GameData, player/LevelScene).
 using System.IO;
 using System.Linq;

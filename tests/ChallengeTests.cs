@@ -3,8 +3,8 @@ using ELRENOR;
 using UnityEngine;
 using Xunit;
 
-// Tests of the challenges (J13: ChallengeBase, ChallengeBrokenStation), the whack-a-mole challenge (J30) and
-// the special stations (J14).
+// Tests of the challenges (ChallengeBase, ChallengeBrokenStation), the whack-a-mole challenge and
+// the special stations.
 public class ChallengeTests : EngineTest
 {
     readonly TB.Recorder rec = new TB.Recorder();
@@ -23,7 +23,7 @@ public class ChallengeTests : EngineTest
         return TB.Scene();
     }
 
-    // J30: from the start of the challenge shift two of the three moles are up; tapping one raises moleFound
+    // From the start of the challenge shift two of the three moles are up; tapping one raises moleFound
     // once (scoreForFindingMole added) and brings the hidden one up at once; hidden or already tapped moles
     // ignore taps; the end of the level hides them all and finishes the challenge.
     [Fact]
@@ -70,7 +70,7 @@ public class ChallengeTests : EngineTest
         Assert.All(moles, m => Assert.True(m.IsHidden()));
     }
 
-    // J13: a broken-station challenge breaks its station when the shift starts (stationBreak, alarm on, a repair
+    // A broken-station challenge breaks its station when the shift starts (stationBreak, alarm on, a repair
     // balloon whose click asks for the hero); the hero's work fixes it (stationFixed, alarm off); the end of the
     // level stops it during the next breakdown and finishes the challenge.
     [Fact]
@@ -123,7 +123,7 @@ public class ChallengeTests : EngineTest
         Assert.Equal(2, rec.Log.Count(l => l == "break"));
     }
 
-    // J14: the excavator answers a service asked at it (serviceAsked trigger on its animator), not one asked
+    // The excavator answers a service asked at it (serviceAsked trigger on its animator), not one asked
     // at another station; a simple game started at another station while the excavator is empty is none of
     // its business and must not fail.
     [Fact]

@@ -1,4 +1,4 @@
-// Tests of the cinematics on Timeline (J46): CineDirectorController plays the CinematicsHolder's intro
+// Tests of the cinematics on Timeline: CineDirectorController plays the CinematicsHolder's intro
 // on cinematicRequested and its outro after endOfShiftContinuePressed, through the PlayableDirector and
 // a Cine* track. Helpers: MetaTestBase (MetaTests.cs).
 using System.Collections.Generic;
@@ -80,7 +80,7 @@ public class CinematicTests : MetaTestBase
         Assert.False(CineDirectorController.Instance.IsPlaying);
     }
 
-    // J46: an intro whose Hero group has two dialog lines (0.3 s, 1.4 s) on the subtitle: the first line shows
+    // An intro whose Hero group has two dialog lines (0.3 s, 1.4 s) on the subtitle: the first line shows
     // once (dialogShown) and pauses the director; a skip resumes it, play reaches the second line, and a second
     // skip plays on to the end of the intro.
     [Fact]

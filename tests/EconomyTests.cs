@@ -2,7 +2,7 @@ using ELRENOR;
 using UnityEngine;
 using Xunit;
 
-// Tests of the hero's item economy (J9): product buttons, the hero's tray (inventory) and its events, on the
+// Tests of the hero's item economy: product buttons, the hero's tray (inventory) and its events, on the
 // player's level "Shift1" (tray of 3) loaded the way the game starts it.
 public class EconomyTests : EngineTest
 {
@@ -39,7 +39,7 @@ public class EconomyTests : EngineTest
         return button;
     }
 
-    // J9: a click on a product sends the hero to it; after the work the product is looted into the tray
+    // A click on a product sends the hero to it; after the work the product is looted into the tray
     // (loot, productAddedToInventory) and the stock goes down; once the stock is out the button refuses the
     // hero (heroMistake); a full tray refuses the loot (inventoryFull).
     [Fact]
@@ -82,7 +82,7 @@ public class EconomyTests : EngineTest
         Assert.Equal(new[] { "added:Tea", "loot:Tea", "full:Tea", "loot:Tea" }, rec.Log.GetRange(5, 4));
     }
 
-    // J9: a click on a game button releases, two frames later, every tray reservation that no queued action
+    // A click on a game button releases, two frames later, every tray reservation that no queued action
     // uses: two tea reservations whose actions were dropped are both released, with no exception.
     [Fact]
     public void ButtonClick_ReleasesEveryStaleReservation()
@@ -103,7 +103,7 @@ public class EconomyTests : EngineTest
         Assert.DoesNotContain(rec.Lines, l => l.Contains("Collection was modified"));
     }
 
-    // J9: a generator that runs empty applies its penalty (customer work slowed x2 at the Kiln it names), and
+    // A generator that runs empty applies its penalty (customer work slowed x2 at the Kiln it names), and
     // its refill reverts it, each time it runs out: the Kiln's work goes 1300 -> 2600 -> 1300 -> 2600 -> 1300 ms.
     [Fact]
     public void GeneratorPenalty_RevertedOnRefill_KilnWorksAtItsSpeedAgain()

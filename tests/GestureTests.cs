@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// Tests of the gesture games (J32): SimpleGame.Play -> SimpleGameRunner -> SwipeGesture / CircleGesture popups.
+// Tests of the gesture games: SimpleGame.Play -> SimpleGameRunner -> SwipeGesture / CircleGesture popups.
 public class GestureTests : EngineTest
 {
     readonly List<string> log = new List<string>();
@@ -31,7 +31,7 @@ public class GestureTests : EngineTest
         base.Dispose();
     }
 
-    // J32: a two-gesture swipe game: each swipe dragged from start to end completes, the runner moves to the next one,
+    // A two-gesture swipe game: each swipe dragged from start to end completes, the runner moves to the next one,
     // and the game reports started, progress and finished, and tells the provider it ended.
     [Fact]
     public void SwipeGame_TwoSwipesDragged_RaisesStartedProgressFinished()
@@ -59,7 +59,7 @@ public class GestureTests : EngineTest
         Assert.Empty(game.RunningSimpleGames);
     }
 
-    // J32 rules: a single swipe never loses progress when the finger goes back, and past the tolerance
+    // Swipe rules: a single swipe never loses progress when the finger goes back, and past the tolerance
     // (but short of the end) it completes only once the button is released.
     [Fact]
     public void Swipe_PastToleranceCompletesOnReleaseOnly_ProgressNeverGoesBack()
@@ -82,7 +82,7 @@ public class GestureTests : EngineTest
         Assert.True(EngineLoop.RunUntil(() => log.Contains("finished:Tol"), 10));
     }
 
-    // J32: games are refused until a level is ready.
+    // Games are refused until a level is ready.
     [Fact]
     public void SimpleGame_BeforeLevelReady_IsRefused()
     {

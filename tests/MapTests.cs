@@ -1,5 +1,5 @@
-// Tests of the world map (J5: map buttons' unlock keys, gates) and of the screen-plane projection (J50:
-// PlaneProj). Helpers: MenuTestBase (MenuTests.cs).
+// Tests of the world map (map buttons' unlock keys, gates) and of the screen-plane projection
+// (PlaneProj). Helpers: MenuTestBase (MenuTests.cs).
 using System;
 using System.Collections.Generic;
 using ELRENOR;
@@ -11,7 +11,7 @@ using Xunit;
 
 public class MapTests : MenuTestBase
 {
-    // ---------------------------------------------------------------- J5 world map
+    // ---------------------------------------------------------------- world map
 
     static T MapButton<T>(string name) where T : THMapButtonBase
     {
@@ -155,7 +155,7 @@ public class MapTests : MenuTestBase
         Assert.Equal(Tuple.Create(0, 0), map.GetTreasuresCurrentAndNeededForGate(3));
     }
 
-    // ---------------------------------------------------------------- J50 projection
+    // ---------------------------------------------------------------- projection
 
     [Fact]
     public void PlaneProj_ScreenNavmeshRoundTripAndDepthSorting()
@@ -192,7 +192,7 @@ public class MapTests : MenuTestBase
         Assert.Equal(0, high.sortingOrder);
     }
 
-    // ---------------------------------------------------------------- J50 navigation
+    // ---------------------------------------------------------------- navigation
 
     // The ground the game bakes on the layout event (NavmeshGround, its projected outline x, y in [-4, 4]): no path reaches a
     // point off it, so MoveToState heads for the nearest point of the ground's edge instead.

@@ -1,5 +1,5 @@
-// Tests of the menu side of the game: title screen and tent hub (J4), artifact map and past levels (J6),
-// the legacy day-based world map (J7) and the museum (J38). MenuTestBase is the one helper class of this
+// Tests of the menu side of the game: title screen and tent hub, artifact map and past levels,
+// the legacy day-based world map and the museum. MenuTestBase is the one helper class of this
 // file: the tent menu scene as the menu location holds it (menu canvas with its pages, cameras, tutorial
 // manager), built on MetaTestBase (MetaTests.cs).
 using System;
@@ -205,7 +205,7 @@ public abstract class MenuTestBase : MetaTestBase
 
 public class MenuTests : MenuTestBase
 {
-    // ---------------------------------------------------------------- J4 title screen, tent hub
+    // ---------------------------------------------------------------- title screen, tent hub
 
     [Fact]
     public void Title_FirstRunShowsTentAndPlaysTutorialThenSavesKeyAndPointsAtMap()
@@ -309,7 +309,7 @@ public class MenuTests : MenuTestBase
         Assert.True(ButtonField(tent, "_achievementsButton").gameObject.activeSelf);
     }
 
-    // ---------------------------------------------------------------- J38 museum
+    // ---------------------------------------------------------------- museum
 
     [Fact]
     public void Museum_ViewingNewArtifactRaisesSeenOnceAndClearsNewFlags()
@@ -450,7 +450,7 @@ public class MenuTests : MenuTestBase
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
-    // ---------------------------------------------------------------- J7 legacy day-based world map
+    // ---------------------------------------------------------------- legacy day-based world map
 
     static WorldMapDayButton_UI DayButton(Transform page, LevelBalancing level, WorldMapDayButton_UI after, GameObject sparkle)
     {
@@ -576,7 +576,7 @@ public class MenuTests : MenuTestBase
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
-    // ---------------------------------------------------------------- J6 artifact map and past levels
+    // ---------------------------------------------------------------- artifact map and past levels
 
     static THArtifactMapButton MapButtonPrefab(string name)
     {

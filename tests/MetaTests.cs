@@ -1,5 +1,5 @@
-// Tests of the meta game around the levels: past rank (J36), achievements (J37), trophy room (J39),
-// tips queue (J45), external links (J48). MetaTestBase is the one helper class of the td test files
+// Tests of the meta game around the levels: past rank, achievements, trophy room,
+// tips queue, external links. MetaTestBase is the one helper class of the td test files
 // (MetaTests, MapTests, CinematicTests, StoreTests): data assets, private fields, event and log capture.
 using System;
 using System.Collections.Generic;
@@ -138,7 +138,7 @@ public abstract class MetaTestBase : EngineTest
 
 public class MetaTests : MetaTestBase
 {
-    // ---------------------------------------------------------------- J36 past rank
+    // ---------------------------------------------------------------- past rank
 
     static PastRankConfig RankConfig(LevelBalancing unlockAfter, params int[] thresholds)
     {
@@ -196,7 +196,7 @@ public class MetaTests : MetaTestBase
         Assert.Equal(2, PlayerData.LoadInt("LastRank"));
     }
 
-    // ---------------------------------------------------------------- J37 achievements
+    // ---------------------------------------------------------------- achievements
 
     static AchievementDefinition Achievements(out AchievementsDirectory directory, int occurences)
     {
@@ -241,7 +241,7 @@ public class MetaTests : MetaTestBase
         Assert.Single(achieved);
     }
 
-    // ---------------------------------------------------------------- J39 trophy room
+    // ---------------------------------------------------------------- trophy room
 
     [Fact]
     public void Trophy_PurchaseSpendsDiamondsOnceAndSavesUnlock()
@@ -297,7 +297,7 @@ public class MetaTests : MetaTestBase
         Assert.True(Logged("file='" + path + "'") && System.IO.File.Exists(path));
     }
 
-    // ---------------------------------------------------------------- J45 tips
+    // ---------------------------------------------------------------- tips
 
     TipsTracker Tracker(out TipDefinition tip)
     {
@@ -376,7 +376,7 @@ public class MetaTests : MetaTestBase
         Assert.True(EscapeInputCheck.Instance.enabled);
     }
 
-    // ---------------------------------------------------------------- J48 links
+    // ---------------------------------------------------------------- links
 
     [Fact]
     public void Survey_ButtonsOpenTheirLinks()

@@ -6,7 +6,7 @@ using MiveRix;
 using UnityEngine;
 using Xunit;
 
-// Tests of the rule each timed minigame rests on (J17-J22): the order of its steps, what counts as done, the win.
+// Tests of the rule each timed minigame rests on: the order of its steps, what counts as done, the win.
 public class MinigameRuleTests : EngineTest
 {
     readonly MG.Recorder rec = new MG.Recorder();
@@ -34,7 +34,7 @@ public class MinigameRuleTests : EngineTest
     // only by a penalty.
     static float Clock<T>(THMinigame<T> mg) where T : MiniGamePreset => mg.TimeLeftInSeconds + (mg.Won ? mg.WonTime : Time.time);
 
-    // J17: the first lipstick round adds 5 s once; poking the eye costs EyePokePenalty; the lipstick waits for the face
+    // The first lipstick round adds 5 s once; poking the eye costs EyePokePenalty; the lipstick waits for the face
     // (ordered), the face is done once 90 % of its points are touched, the lips once the brush passes x < -0.1: then it wins.
     [Fact]
     public void Makeup_EyePokeCostsTime_FaceThenLipstick_Wins()
@@ -70,7 +70,7 @@ public class MinigameRuleTests : EngineTest
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
-    // J18: each piece goes basket -> board -> scrubbed (under the water and back up StrokeCount times); letting go on the
+    // Each piece goes basket -> board -> scrubbed (under the water and back up StrokeCount times); letting go on the
     // way sends it back to the basket; the second piece waits in the basket area until the first is done.
     [Fact]
     public void Washing_BasketThenBoardThenScrub_PiecesInOrder_Wins()
@@ -111,7 +111,7 @@ public class MinigameRuleTests : EngineTest
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
-    // J19: rows of 3 plants, one row at a time; a swipe cuts the three; a cut above the good area costs
+    // Rows of 3 plants, one row at a time; a swipe cuts the three; a cut above the good area costs
     // FailTimeHardPenalty for each plant; the next row is enabled only once the row before is cut; all rows cut wins.
     [Fact]
     public void CutRice_RowByRow_BadCutCostsTime_AllRowsWin()
@@ -150,7 +150,7 @@ public class MinigameRuleTests : EngineTest
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
-    // J20: a leaf pulled less than the snap distance goes back; pulled further it snaps off, falls when let go and is done
+    // A leaf pulled less than the snap distance goes back; pulled further it snaps off, falls when let go and is done
     // at plate height: on the plate it stays there, beside it costs PenaltyTime but still counts; all leaves done wins.
     [Fact]
     public void CutLeaves_SnapOffAndDrop_OnPlateOrPenalty_AllDoneWins()
@@ -189,7 +189,7 @@ public class MinigameRuleTests : EngineTest
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
-    // J21: with roots chosen, the branch herb drops out, roots and bark are used; a herb dropped on the mortar is ground while
+    // With roots chosen, the branch herb drops out, roots and bark are used; a herb dropped on the mortar is ground while
     // the pestle moves fast beside it; only one herb is in the mortar at a time; every herb finished or unused wins.
     [Fact]
     public void GrindHerbs_ChosenItemAndBark_OneAtATimeInMortar_Wins()
@@ -219,7 +219,7 @@ public class MinigameRuleTests : EngineTest
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
-    // J22, by pointer alone: paper first, then the stamp: a stamp dragged onto the sign before the paper is placed prints
+    // By pointer alone: paper first, then the stamp: a stamp dragged onto the sign before the paper is placed prints
     // nothing; once the paper is on the press the stamp's touch prints, the game is won and the page turns (the text shows
     // mirrored), the stamp goes home.
     [Fact]

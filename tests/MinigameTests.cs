@@ -7,7 +7,7 @@ using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Xunit;
 
-// Tests of the timed minigame framework (J15) and the minigames that run headless (J16, J23, J31, J33, J34).
+// Tests of the timed minigame framework and the minigames that run headless.
 public class MinigameTests : EngineTest
 {
     readonly MG.Recorder rec = new MG.Recorder();
@@ -18,7 +18,7 @@ public class MinigameTests : EngineTest
         base.Dispose();
     }
 
-    // J15: MiniGame.Run -> THMinigame.Initialize; first play takes the intro preset and saves MinigamePlayed_<name>,
+    // MiniGame.Run -> THMinigame.Initialize; first play takes the intro preset and saves MinigamePlayed_<name>,
     // level time is frozen while it runs, running out of time closes it with no heart and raises the close events.
     [Fact]
     public void MiniGameRun_FirstPlayPresetThenLevelPreset_TimeoutClosesWithNoHeart()
@@ -50,7 +50,7 @@ public class MinigameTests : EngineTest
         Assert.Same(normal, THMinigameManager.CurrentMinigame.BasePreset);
     }
 
-    // J16 + J15 hearts: calligraphy strokes are ordered (the second ignores the pen until the first is done);
+    // Calligraphy strokes are ordered (the second ignores the pen until the first is done);
     // winning with time left gives one heart per heartsTimes entry below the time left.
     [Fact]
     public void Calligraphy_StrokesInOrder_WinCountsHeartsFromTimeLeft()
@@ -80,7 +80,7 @@ public class MinigameTests : EngineTest
         Assert.Equal(2, game.FinalScore);
     }
 
-    // J23: clear digsite has no timer; each tap clears the obstacle under it, the first clear saves MinigameTutDone_<name>,
+    // Clear digsite has no timer; each tap clears the obstacle under it, the first clear saves MinigameTutDone_<name>,
     // the game closes once every obstacle is cleared.
     [Fact]
     public void ClearDigsite_TapEveryObstacle_ClosesAndSavesTutorial()
@@ -105,7 +105,7 @@ public class MinigameTests : EngineTest
         Assert.True(mg.Won);
     }
 
-    // J31: tapping the mouse raises mouseFound once; later taps are ignored.
+    // Tapping the mouse raises mouseFound once; later taps are ignored.
     [Fact]
     public void FindTheMouse_FoundTwice_RaisesMouseFoundOnce()
     {
@@ -122,7 +122,7 @@ public class MinigameTests : EngineTest
         Assert.Equal(new[] { "mouse:Mouse" }, rec.Log);
     }
 
-    // J33: the marathon runs its games as challenges, never the same game twice in a row.
+    // The marathon runs its games as challenges, never the same game twice in a row.
     [Fact]
     public void ChallengeMinigames_RunsGamesAsChallenges_NeverSameTwiceInARow()
     {
@@ -158,7 +158,7 @@ public class MinigameTests : EngineTest
         Assert.NotSame(opened[1], opened[2]);
     }
 
-    // J34: a minigame clip pauses the director while its game runs and resumes it once the game is finished.
+    // A minigame clip pauses the director while its game runs and resumes it once the game is finished.
     [Fact]
     public void TimelineMinigameClip_PausesDirectorUntilGameFinished()
     {

@@ -2,7 +2,7 @@ using ELRENOR;
 using UnityEngine;
 using Xunit;
 
-// Tests of level objectives and challenges (J13).
+// Tests of level objectives and challenges.
 public class ObjectiveTests : EngineTest
 {
     readonly TB.Recorder rec = new TB.Recorder();
@@ -29,7 +29,7 @@ public class ObjectiveTests : EngineTest
         return objective;
     }
 
-    // J13: data objectives start with the shift; "reach 2 stars" succeeds once the score passes the second
+    // Data objectives start with the shift; "reach 2 stars" succeeds once the score passes the second
     // threshold (objectiveEnded once, scoreForObjective added, objective completed for the results) and then
     // stops tracking; an unfinished "reach 3 stars" set to fail at level end fails on levelFinished, with no score.
     [Fact]
@@ -64,7 +64,7 @@ public class ObjectiveTests : EngineTest
         Assert.Equal(130, score.GetScore());
     }
 
-    // J13: once the shift starts, the attention of a "request attention" objective (emptyTime 5000) drains
+    // Once the shift starts, the attention of a "request attention" objective (emptyTime 5000) drains
     // linearly on level time after its first second: its gauge reads about 0.5 halfway.
     [Fact]
     public void RequestAttention_DrainsLinearly()
@@ -98,7 +98,7 @@ public class ObjectiveTests : EngineTest
         Assert.InRange(fill.fillAmount, 0.45f, 0.55f);
     }
 
-    // J13: a delivery objective (one delivery, halfway through the shift) in the player's level: the mailbox
+    // A delivery objective (one delivery, halfway through the shift) in the player's level: the mailbox
     // cannot be clicked until the postman waits at it; then a click sends the hero (objectiveClicked), whose
     // work ends the delivery (deliverySuccess), and the mailbox is not clickable again.
     [Fact]

@@ -3,7 +3,7 @@ using SylaZo.Scripts.SRP;
 using UnityEngine;
 using Xunit;
 
-// The start's boot path (issue 7): splash, start scene, the first level played by the game's bot, the result saved,
+// The start's boot path: splash, start scene, the first level played by the game's bot, the result saved,
 // back on the world map, the walk achievement completed in the profile; then a second boot from that save.
 public class PlayerTests : MetaTestBase
 {
@@ -29,7 +29,7 @@ public class PlayerTests : MetaTestBase
         Assert.Null(Object.FindObjectOfType<LevelScheduler>());
     }
 
-    // Issue 13: each frame renders the enabled cameras through the game's pipeline, whose screenshot pass the results
+    // Each frame renders the enabled cameras through the game's pipeline, whose screenshot pass the results
     // popup's blur asks for.
     [Fact]
     public void Render_TheLevelGoesThroughTheGamesPasses_TheResultsBlurGetsItsScreenshot()

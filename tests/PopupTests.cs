@@ -1,4 +1,4 @@
-// Tests of J49 (popup and window infrastructure: PopupManager, PopupBaseWindow, BaseWindow, UI_Blocker), and
+// Tests of the popup and window infrastructure (PopupManager, PopupBaseWindow, BaseWindow, UI_Blocker), and
 // UiTest, the one shared setup of the Boot/Profile/Popup/Settings tests: log and event recording, a main canvas,
 // popup prefabs, the PopupList asset and a reflection helper for serialized fields.
 using System;

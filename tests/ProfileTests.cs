@@ -1,4 +1,4 @@
-// Tests of J42 (profiles: create, rename, delete and select through ProfileWindow/ProfileButton and the input and
+// Tests of the profiles (create, rename, delete and select through ProfileWindow/ProfileButton and the input and
 // confirmation dialogs; PlayerData keys belong to the current profile).
 using System;
 using System.Linq;
@@ -91,7 +91,7 @@ public class ProfileTests : UiTest
         Assert.True(window.ProfileChanged);
     }
 
-    // Issue 13: Enter ends the field's edit each time; the field selected again takes the typed name.
+    // Enter ends the field's edit each time; the field selected again takes the typed name.
     [Fact]
     public void EnterRefusesAnEmptyName_SelectedAgainTheFieldSubmitsTheTypedNameOnEnter()
     {

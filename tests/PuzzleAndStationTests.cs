@@ -4,7 +4,7 @@ using ELRENOR;
 using UnityEngine;
 using Xunit;
 
-// Tests of the artifact puzzle (J29) and of the plough and swing stations (J14).
+// Tests of the artifact puzzle and of the plough and swing stations.
 public class PuzzleAndStationTests : EngineTest
 {
     readonly TB.Recorder rec = new TB.Recorder();
@@ -28,7 +28,7 @@ public class PuzzleAndStationTests : EngineTest
         base.Dispose();
     }
 
-    // J29: only the front slot can be tapped; a tap on it spawns a piece that follows the held pointer;
+    // Only the front slot can be tapped; a tap on it spawns a piece that follows the held pointer;
     // let go away from its place the piece is dropped and the slot is tappable again; let go on its place
     // it settles and the next slot comes to the front. Once every piece is settled the puzzle saves
     // ArtifactPuzzleDone_<artifact> (and the artifact as found), closes and raises artifactPuzzleComplete.
@@ -36,7 +36,7 @@ public class PuzzleAndStationTests : EngineTest
     public void Puzzle_TapSlotDragPieceOntoPlace_AllSettledCompletes()
     {
         TB.Data();
-        TB.Params.AfterPuzzleRotationDuration = 60f; // the map's own turn afterwards (J6) is not part of this
+        TB.Params.AfterPuzzleRotationDuration = 60f; // the map's own turn afterwards is not part of this
         ArtifactSetup vase = AG.Artifact("Vase", ArtifactPuzzleComplexity.Complex, 2);
         Fields.Set(vase.Pieces[1], "_pieceRotation", 90f);
         ArtifactPuzzle puzzle = PS.Puzzle(vase);
@@ -87,7 +87,7 @@ public class PuzzleAndStationTests : EngineTest
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
-    // J14: the plough answers its own plough game's finished gesture only while an ox is seated: the ox takes
+    // The plough answers its own plough game's finished gesture only while an ox is seated: the ox takes
     // the plough (the lying prop hidden, the station not clickable), walks left on level time, turns, drops
     // and hides the plough, walks back right and ends at its anchor.
     [Fact]
@@ -143,7 +143,7 @@ public class PuzzleAndStationTests : EngineTest
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
-    // J14: the swing seats only the customer who reserved it, on the swing anchor; it swings (its animator's
+    // The swing seats only the customer who reserved it, on the swing anchor; it swings (its animator's
     // trigger) only for its own game's gesture, with a customer seated and the hero at the swing; freeing it
     // gives the customer its model back.
     [Fact]

@@ -5,7 +5,7 @@ using UI.ResultScreen;
 using UnityEngine;
 using Xunit;
 
-// Tests of checkout score and stars (J10), end-of-shift results (J11) and dig & find thresholds (J12).
+// Tests of checkout score and stars, end-of-shift results and dig & find thresholds.
 public class ScoreTests : EngineTest
 {
     readonly TB.Recorder rec = new TB.Recorder();
@@ -16,7 +16,7 @@ public class ScoreTests : EngineTest
         base.Dispose();
     }
 
-    // J10: a checkout heart flies to the score bar; the points arrive only when the tween ends (log "#score#",
+    // A checkout heart flies to the score bar; the points arrive only when the tween ends (log "#score#",
     // scoreChanged), and the stars follow the level's thresholds {20, 60, 100}.
     [Fact]
     public void CheckoutHeart_PointsArriveWhenTweenEnds_StarsFollowThresholds()
@@ -51,7 +51,7 @@ public class ScoreTests : EngineTest
         Assert.Equal(3, score.GetStarsReached());
     }
 
-    // J11: the present-day results popup, opened as the scheduler opens it, grades the shift from the artifact
+    // The present-day results popup, opened as the scheduler opens it, grades the shift from the artifact
     // pieces found, saves Digsite_Shift1_result (day count, finds, play count), recomputes TotalStars/TotalDiamonds
     // from every saved result; a second day adds to the saved result and keeps the best score.
     [Fact]
@@ -95,7 +95,7 @@ public class ScoreTests : EngineTest
         Assert.Equal(30, result.bestScore);
     }
 
-    // J11: the legacy results popup pays PlayerMoney for each new star (moneyForEachStarReached) and a diamond
+    // The legacy results popup pays PlayerMoney for each new star (moneyForEachStarReached) and a diamond
     // for a completed objective.
     [Fact]
     public void EndOfShiftPopup_PaysMoneyPerNewStar()
@@ -115,7 +115,7 @@ public class ScoreTests : EngineTest
         Assert.Equal(0, PlayerData.LoadInt("PlayerDiamonds", 0));
     }
 
-    // J12: score below the next find's threshold counts toward it; a gain that comes within MinScoreBetweenFinds
+    // Score below the next find's threshold counts toward it; a gain that comes within MinScoreBetweenFinds
     // while no special find customer is free is blocked (score bar hidden, find score locked below the threshold,
     // no unlock); the next dig object found shows the bar again and pays twice its currency into PlayerMoney.
     [Fact]
@@ -151,7 +151,7 @@ public class ScoreTests : EngineTest
         Assert.Equal(30, score.LevelCurrencyFound);
     }
 
-    // J12: progress carries over: a saved result restores the next find's index and score on level load, and
+    // Progress carries over: a saved result restores the next find's index and score on level load, and
     // a gain that ends past the last find only adds score.
     [Fact]
     public void DigFind_SavedProgressRestoredOnLevelLoad()

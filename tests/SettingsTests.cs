@@ -1,5 +1,5 @@
-// Tests of J41 (language selection: LanguageButton, LanguageWindow, LanguageSelectorButton, Localization) and J40
-// (pause menu and settings: pauseClicked through the shift timer, GameStart's background pause, PauseManager and
+// Tests of language selection (LanguageButton, LanguageWindow, LanguageSelectorButton, Localization) and of the
+// pause menu and settings (pauseClicked through the shift timer, GameStart's background pause, PauseManager and
 // TimeScale, AudioManager volumes in PlayerPrefs, the credits button).
 using System.Collections.Generic;
 using System.IO;

@@ -6,7 +6,7 @@ using ELRENOR;
 using UnityEngine;
 using Xunit;
 
-// Tests of playing a shift (J8), driven from the player's boot of the game (player/) with its level "Shift1"
+// Tests of playing a shift, driven from the player's boot of the game (player/) with its level "Shift1"
 // of the location "Digsite": two customers at 1000 and 4000 ms, served by the game's autoplay hands.
 public class ShiftTests : EngineTest
 {
@@ -23,7 +23,7 @@ public class ShiftTests : EngineTest
         return Path.GetDirectoryName(Path.GetDirectoryName(file));
     }
 
-    // J8: levelReady starts the scheduler: the customer list is picked (saved Shift1_lastCustomerListIndex), the
+    // levelReady starts the scheduler: the customer list is picked (saved Shift1_lastCustomerListIndex), the
     // shift starts, each customer spawns at its level time, and once the last one has left the shift ends, the
     // level finishes and the results popup opens.
     [Fact]
@@ -70,7 +70,7 @@ public class ShiftTests : EngineTest
         Assert.InRange(times[1] - times[0], 1.5f, 1.6f);
     }
 
-    // J14: the luggage conveyor runs only during the shift: from startOfShift it sends a luggage along its
+    // The luggage conveyor runs only during the shift: from startOfShift it sends a luggage along its
     // points every spawnDelay (1 s) at luggagesSpeed (1 unit/s), removing it at the last point; a station break
     // stops belt and spawns until the station is fixed; endOfShift stops the spawns.
     [Fact]
@@ -119,7 +119,7 @@ public class ShiftTests : EngineTest
         Assert.Empty(conveyor.GetMovingLuggages());
     }
 
-    // J8/J10: with the checkout's auto-checkout off (checked out by a click, no hero), both served customers
+    // With the checkout's auto-checkout off (checked out by a click, no hero), both served customers
     // queued (one at the counter, one waiting for a spot): a click checks out the first, then the next one in
     // turn once at the counter, and the second checkout in a row is announced (checkoutComboEvent 2).
     [Fact]

@@ -1,5 +1,5 @@
-// Tests of spending and store jobs: the shop and its upgrades (J35), IAP and gates (J43), the rewarded
-// ad and the analytics reports (J44), and the cheat menu (J47). Helpers: MetaTestBase (MetaTests.cs).
+// Tests of spending and the store: the shop and its upgrades, IAP and gates, the rewarded
+// ad and the analytics reports, and the cheat menu. Helpers: MetaTestBase (MetaTests.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +13,7 @@ using Xunit;
 
 public class StoreTests : MetaTestBase
 {
-    // ---------------------------------------------------------------- J35 shop
+    // ---------------------------------------------------------------- shop
 
     Shop shop;
     BuyableObject tent;
@@ -153,7 +153,7 @@ public class StoreTests : MetaTestBase
         Assert.Equal(1, finished[0]);
     }
 
-    // ---------------------------------------------------------------- J47 cheats
+    // ---------------------------------------------------------------- cheats
 
     [Fact]
     public void Cheat_GiveMoneyRunsAtOnce_ParameterCheatWaitsForItsArgument()
@@ -177,7 +177,7 @@ public class StoreTests : MetaTestBase
         Assert.True(Logged("No cheat named NoSuchCheat"));
     }
 
-    // Issue 13: F1 opens the IMGUI menu; a click on a cheat's button, then on a value under its parameter's label, runs it.
+    // F1 opens the IMGUI menu; a click on a cheat's button, then on a value under its parameter's label, runs it.
     [Fact]
     public void Cheat_MenuOpensOnItsKey_ClicksPickACheatAndItsValue()
     {
@@ -205,7 +205,7 @@ public class StoreTests : MetaTestBase
         EngineLoop.RunFrame();
     }
 
-    // ---------------------------------------------------------------- J43 IAP
+    // ---------------------------------------------------------------- IAP
 
     static readonly FieldInfo IapField = typeof(IAPManager).GetField("_iap", BindingFlags.Static | BindingFlags.NonPublic);
 
@@ -231,7 +231,7 @@ public class StoreTests : MetaTestBase
         Assert.True(closedWith);
     }
 
-    // ---------------------------------------------------------------- J44 ads and analytics
+    // ---------------------------------------------------------------- ads and analytics
 
     [Fact]
     public void Ads_RewardedVideoReportsThroughTheSdkCallback()
