@@ -572,19 +572,19 @@ public class Customer : CharacterBehaviour
     {
         // The hand reference is cleared even when nothing is held, so the return value may be
         // null.
-        var transform = luggageTransform;
+        var luggage = luggageTransform;
         luggageTransform = null;
-        if (transform != null)
+        if (luggage != null)
         {
-            transform.SetParent(newParent, false);
+            luggage.SetParent(newParent, false);
 
-            var handle = transform.GetComponent<RetractableHandle>();
+            var handle = luggage.GetComponent<RetractableHandle>();
             if (handle)
             {
                 handle.Retracted = true;
             }
         }
-        return transform;
+        return luggage;
     }
 
     public void PickupLuggage(Transform luggage)

@@ -185,19 +185,19 @@ public class Shop : ELRENORMono
 		upgradables.Clear();
 		while (list.Count > 0)
 		{
-			float num2 = float.MaxValue;
-			int num3 = 0;
-			for (int num4 = list.Count - 1; num4 >= 0; num4--)
+			float nearestZ = float.MaxValue;
+			int nearestIndex = 0;
+			for (int i = list.Count - 1; i >= 0; i--)
 			{
-				float z = list[num4].GetGameObject().transform.position.z;
-				if (z < num2)
+				float z = list[i].GetGameObject().transform.position.z;
+				if (z < nearestZ)
 				{
-					num2 = z;
-					num3 = num4;
+					nearestZ = z;
+					nearestIndex = i;
 				}
 			}
-			upgradables.Add(list[num3]);
-			list.RemoveAt(num3);
+			upgradables.Add(list[nearestIndex]);
+			list.RemoveAt(nearestIndex);
 		}
 	}
 
@@ -263,28 +263,28 @@ public class Shop : ELRENORMono
 		list.AddRange(FindObjectsOfType<GameButton>());
 		list.AddRange(FindObjectsOfType<BuyableObject>());
 		// Also collects inactive objects under this root, which FindObjectsOfType skips.
-		GameObject gameObject = GameObject.Find("_____LD");
-		if ((bool)gameObject)
+		GameObject levelRoot = GameObject.Find("_____LD");
+		if ((bool)levelRoot)
 		{
-			list.AddRange(gameObject.GetComponentsInChildren<GameButton>(includeInactive: true));
-			list.AddRange(gameObject.GetComponentsInChildren<BuyableObject>(includeInactive: true));
+			list.AddRange(levelRoot.GetComponentsInChildren<GameButton>(includeInactive: true));
+			list.AddRange(levelRoot.GetComponentsInChildren<BuyableObject>(includeInactive: true));
 		}
-		List<IUpgradable> list2 = new List<IUpgradable>();
+		List<IUpgradable> withUpgrades = new List<IUpgradable>();
 		for (int num = list.Count - 1; num >= 0; num--)
 		{
 			if (list[num].AvailableUpgrades != null && list[num].AvailableUpgrades.Count >= 1)
 			{
-				list2.Add(list[num]);
+				withUpgrades.Add(list[num]);
 			}
 		}
 		// Distinct removes objects found by both searches.
-		return list2.Distinct().ToList();
+		return withUpgrades.Distinct().ToList();
 	}
 
 	protected static List<IUpgradable> FindValidUpgradables()
 	{
 		List<IUpgradable> list = FindAllUpgradables();
-		List<IUpgradable> list2 = new List<IUpgradable>();
+		List<IUpgradable> valid = new List<IUpgradable>();
 		for (int num = list.Count - 1; num >= 0; num--)
 		{
 			if (!list[num].GetGameObject().activeInHierarchy || list[num].AvailableUpgrades == null || list[num].AvailableUpgrades.Count < 1)
@@ -295,29 +295,29 @@ public class Shop : ELRENORMono
 			// Kept unless a LevelVisibility hides it in the current level.
 			if (!component || !component.ShouldHide(LevelScheduler.Instance.CurrentLevel))
 			{
-				list2.Add(list[num]);
+				valid.Add(list[num]);
 			}
 		}
-		return list2;
+		return valid;
 	}
 
 	protected List<Purchase> GeneratePurchaseList()
 	{
 		List<IUpgradable> list = FindAllUpgradables();
-		List<Purchase> list2 = new List<Purchase>();
+		List<Purchase> purchases = new List<Purchase>();
 		for (int num = list.Count - 1; num >= 0; num--)
 		{
-			list2.Add(new Purchase(list[num]));
+			purchases.Add(new Purchase(list[num]));
 		}
 		// Keeps loaded entries for objects not in this scene so saving does not erase them.
 		foreach (Purchase loadedPurchase in _loadedPurchases)
 		{
-			if (list2.All((Purchase p) => p.upgradable_Identifier != loadedPurchase.upgradable_Identifier))
+			if (purchases.All((Purchase p) => p.upgradable_Identifier != loadedPurchase.upgradable_Identifier))
 			{
-				list2.Add(loadedPurchase);
+				purchases.Add(loadedPurchase);
 			}
 		}
-		return list2;
+		return purchases;
 	}
 
 	public static void LoadAndApplyLocationPurchases(string locationName)

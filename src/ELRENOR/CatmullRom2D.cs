@@ -88,13 +88,13 @@ namespace ELRENOR
         {
             Vector2 tangent = GetFirstDerivative(ref P0, ref P1, ref P2, ref P3, t);
 
-            // Despite its name, this holds the tangent's length, which is never negative, so the
-            // clamp keeps the divisor positive. The result is only a local approximation. Example:
-            // a length of 4 and a world distance of 1 give a t step of 0.25.
-            float sqrMagnitude = tangent.magnitude;
-            if (Mathf.Abs(sqrMagnitude) < float.Epsilon) sqrMagnitude = float.Epsilon * Mathf.Sign(sqrMagnitude);
+            // The tangent's length is never negative, so the clamp keeps the divisor positive. The
+            // result is only a local approximation. Example: a length of 4 and a world distance of 1
+            // give a t step of 0.25.
+            float tangentLength = tangent.magnitude;
+            if (Mathf.Abs(tangentLength) < float.Epsilon) tangentLength = float.Epsilon * Mathf.Sign(tangentLength);
 
-            return worldDistance / sqrMagnitude;
+            return worldDistance / tangentLength;
         }
 
         static float sqr(float v) { return v * v; }

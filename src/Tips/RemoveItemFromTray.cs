@@ -17,9 +17,7 @@ namespace Tips
         private void OnProductAdded(TrayItemUI trayItemUI)
         {
             var slot = trayItemUI.InventorySlot;
-            // Despite the name, the helper returns true only when no active customer wants the
-            // product.
-            if (!AnotherCustomerIsAskingFor(slot.product)) return;
+            if (!NoCustomerIsAskingFor(slot.product)) return;
             var r = trayItemUI.productImage.GetComponent<RectTransform>();
             var corners = new Vector3[4];
             r.GetWorldCorners(corners);
@@ -28,7 +26,7 @@ namespace Tips
             RequestOpen(corners);
         }
 
-        private static bool AnotherCustomerIsAskingFor(Product product)
+        private static bool NoCustomerIsAskingFor(Product product)
         {
             foreach (var customer in Singleton<CustomerSpawner>.Instance.activeCustomers)
             {

@@ -129,13 +129,13 @@ namespace SylaZo.Scripts.UI {
                 return;
             }
 
-            // Despite its name this holds progress from 0 to 1, not seconds.
-            float secondsPassed = LevelScheduler.Instance.GetLevelProgressPercentage();
-            _upperFill.fillAmount = 1f - secondsPassed;
-            _lowerFill.fillAmount = secondsPassed;
+            // Progress from 0 to 1.
+            float progress = LevelScheduler.Instance.GetLevelProgressPercentage();
+            _upperFill.fillAmount = 1f - progress;
+            _lowerFill.fillAmount = progress;
 
             // Blinking starts at the minimum percentage, 0.8 by default.
-            if (secondsPassed >= _minFrequencyAtPercentage) {
+            if (progress >= _minFrequencyAtPercentage) {
                 if (LevelScheduler.levelTime > _nextBlinkTime) {
                     // One blink runs over _blinkDuration; the colour follows the absolute sine of
                     // the curve value.
@@ -147,7 +147,7 @@ namespace SylaZo.Scripts.UI {
                         // Progress is mapped from the min..max range onto 0..1, e.g. 0.875 between
                         // 0.8 and 0.95 gives 0.5.
                         var frequencyTime = MiveRix.UnityUtils.Map(
-                            secondsPassed,
+                            progress,
                             _minFrequencyAtPercentage,
                             _maxFrequencyAtPercentage, 0f, 1f);
 
