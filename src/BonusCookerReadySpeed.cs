@@ -9,20 +9,20 @@ public class BonusCookerReadySpeed : BonusWithValue<float>
 	public override void ApplyToUpgradable(IUpgradable upgradable)
 	{
 		base.ApplyToUpgradable(upgradable);
-		SelfCookingItemButton[] array = Object.FindObjectsOfType<SelfCookingItemButton>();
-		if (array.Length == 0)
+		SelfCookingItemButton[] cookers = Object.FindObjectsOfType<SelfCookingItemButton>();
+		if (cookers.Length == 0)
 		{
 			return;
 		}
-		for (int num = array.Length - 1; num >= 0; num--)
+		for (int cookerIndex = cookers.Length - 1; cookerIndex >= 0; cookerIndex--)
 		{
-			for (int i = 0; i < array[num].cookingToLootItems.Length; i++)
+			for (int i = 0; i < cookers[cookerIndex].cookingToLootItems.Length; i++)
 			{
-				if (array[num].cookingToLootItems[i].cookingItem.product == product)
+				if (cookers[cookerIndex].cookingToLootItems[i].cookingItem.product == product)
 				{
 					// Integer truncation: 7 * 0.8 = 5.6 becomes 5. A value below 1 shortens, above
 					// 1 lengthens.
-					array[num].readyDuration = (int)((float)array[num].readyDuration * bonusValue);
+					cookers[cookerIndex].readyDuration = (int)((float)cookers[cookerIndex].readyDuration * bonusValue);
 				}
 			}
 		}

@@ -5,21 +5,21 @@ public class BonusGlobalTreatmentSpeed : BonusWithValue<float>
 	public override void ApplyToUpgradable(IUpgradable upgradable)
 	{
 		base.ApplyToUpgradable(upgradable);
-		Station[] array = Object.FindObjectsOfType<Station>();
-		for (int num = array.Length - 1; num >= 0; num--)
+		Station[] stations = Object.FindObjectsOfType<Station>();
+		for (int stationIndex = stations.Length - 1; stationIndex >= 0; stationIndex--)
 		{
-			InstantiateStationParameters(array[num]);
-			for (int num2 = array[num].parameters.services.Length - 1; num2 >= 0; num2--)
+			InstantiateStationParameters(stations[stationIndex]);
+			for (int serviceIndex = stations[stationIndex].parameters.services.Length - 1; serviceIndex >= 0; serviceIndex--)
 			{
-				HeroService heroService = array[num].parameters.services[num2] as HeroService;
+				HeroService heroService = stations[stationIndex].parameters.services[serviceIndex] as HeroService;
 				if ((bool)heroService)
 				{
 					// Each hero service is cloned before editing so the shared asset is untouched;
 					// the name is kept because instantiated clones get a changed name.
 					string name = heroService.name;
-					array[num].parameters.services[num2] = Object.Instantiate(heroService);
-					array[num].parameters.services[num2].name = name;
-					(array[num].parameters.services[num2] as HeroService).customerWorkAnimation.duration = (int)((float)heroService.customerWorkAnimation.duration * bonusValue);
+					stations[stationIndex].parameters.services[serviceIndex] = Object.Instantiate(heroService);
+					stations[stationIndex].parameters.services[serviceIndex].name = name;
+					(stations[stationIndex].parameters.services[serviceIndex] as HeroService).customerWorkAnimation.duration = (int)((float)heroService.customerWorkAnimation.duration * bonusValue);
 				}
 			}
 		}

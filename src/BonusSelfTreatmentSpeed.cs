@@ -11,17 +11,17 @@ public class BonusSelfTreatmentSpeed : BonusWithValue<float>
 			return;
 		}
 		InstantiateStationParameters(station);
-		for (int num = station.parameters.services.Length - 1; num >= 0; num--)
+		for (int serviceIndex = station.parameters.services.Length - 1; serviceIndex >= 0; serviceIndex--)
 		{
-			SelfTreatment selfTreatment = station.parameters.services[num] as SelfTreatment;
+			SelfTreatment selfTreatment = station.parameters.services[serviceIndex] as SelfTreatment;
 			if ((bool)selfTreatment)
 			{
 				string name = selfTreatment.name;
 				// Clone before editing so other stations using the same service asset are
 				// unaffected; name copied back from the original.
-				station.parameters.services[num] = Object.Instantiate(selfTreatment);
-				station.parameters.services[num].name = name;
-				(station.parameters.services[num] as SelfTreatment).customerWorkAnimation.duration = (int)((float)selfTreatment.customerWorkAnimation.duration * bonusValue);
+				station.parameters.services[serviceIndex] = Object.Instantiate(selfTreatment);
+				station.parameters.services[serviceIndex].name = name;
+				(station.parameters.services[serviceIndex] as SelfTreatment).customerWorkAnimation.duration = (int)((float)selfTreatment.customerWorkAnimation.duration * bonusValue);
 			}
 		}
 	}

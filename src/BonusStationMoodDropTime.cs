@@ -4,15 +4,15 @@ public class BonusStationMoodDropTime : BonusWithValue<float>
 	public override void ApplyToUpgradable(IUpgradable upgradable)
 	{
 		base.ApplyToUpgradable(upgradable);
-		Station[] array = UnityEngine.Object.FindObjectsOfType<Station>();
-		for (int num = array.Length - 1; num >= 0; num--)
+		Station[] stations = UnityEngine.Object.FindObjectsOfType<Station>();
+		for (int stationIndex = stations.Length - 1; stationIndex >= 0; stationIndex--)
 		{
 			// Matches by reference to the configured parameters asset, so it must run before any
 			// clone replaces it.
-			if (array[num].parameters == station)
+			if (stations[stationIndex].parameters == station)
 			{
-				InstantiateStationParameters(array[num]);
-				array[num].parameters.customerMoodDroppingDuration = (int)((float)array[num].parameters.customerMoodDroppingDuration * bonusValue);
+				InstantiateStationParameters(stations[stationIndex]);
+				stations[stationIndex].parameters.customerMoodDroppingDuration = (int)((float)stations[stationIndex].parameters.customerMoodDroppingDuration * bonusValue);
 			}
 		}
 	}

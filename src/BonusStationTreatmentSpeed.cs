@@ -10,14 +10,14 @@ internal class BonusStationTreatmentSpeed : BonusTreatmentSpeed
 		// This first call gets the shop's upgradable, which the base class skips unless it is a
 		// station.
 		base.ApplyToUpgradable(upgradable);
-		Station[] array = Object.FindObjectsOfType<Station>();
-		for (int num = array.Length - 1; num >= 0; num--)
+		Station[] stations = Object.FindObjectsOfType<Station>();
+		for (int stationIndex = stations.Length - 1; stationIndex >= 0; stationIndex--)
 		{
 			// Compares against the original asset; a station whose parameters were already cloned
 			// no longer matches.
-			if (array[num].parameters == station)
+			if (stations[stationIndex].parameters == station)
 			{
-				base.ApplyToUpgradable(array[num]);
+				base.ApplyToUpgradable(stations[stationIndex]);
 			}
 		}
 	}

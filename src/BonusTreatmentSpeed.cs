@@ -19,21 +19,21 @@ public class BonusTreatmentSpeed : BonusWithValue<float>
             return;
         }
         InstantiateStationParameters(station);
-        for (int num = station.parameters.services.Length - 1; num >= 0; num--)
+        for (int serviceIndex = station.parameters.services.Length - 1; serviceIndex >= 0; serviceIndex--)
         {
-            Service service = station.parameters.services[num];
+            Service service = station.parameters.services[serviceIndex];
             if ((bool)service)
             {
                 // Every service is cloned, then its duration scaled from the original's value.
-                station.parameters.services[num] = Object.Instantiate(service);
-                station.parameters.services[num].name = service.name;
+                station.parameters.services[serviceIndex] = Object.Instantiate(service);
+                station.parameters.services[serviceIndex].name = service.name;
                 if (treatmentDuration == TreatmentSpeedType.customerWorkDuration)
                 {
-                    station.parameters.services[num].customerWorkAnimation.duration = (int)((float)service.customerWorkAnimation.duration * bonusValue);
+                    station.parameters.services[serviceIndex].customerWorkAnimation.duration = (int)((float)service.customerWorkAnimation.duration * bonusValue);
                 }
                 else if (treatmentDuration == TreatmentSpeedType.heroWorkDuration)
                 {
-                    HeroService heroService = station.parameters.services[num] as HeroService;
+                    HeroService heroService = station.parameters.services[serviceIndex] as HeroService;
                     // Only hero services have a hero animation; other services are cloned but left
                     // unchanged.
                     if (heroService != null)

@@ -52,13 +52,13 @@ public class GameLog : ELRENORMono
 			bool ok = false;
 			// Only persistent listeners are counted, so listeners added in code, such as those in
 			// Awake, are never seen here.
-			int num = eventBase.GetPersistentEventCount();
+			int listenerCount = eventBase.GetPersistentEventCount();
 			string tempString = field.Name + " is listened by ";
-			if (num==0)
+			if (listenerCount==0)
 			{
 				tempString += " no one";
 			}
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < listenerCount; j++)
 			{
 				// Stops at the first target equal to this object, so the listener list printed for
 				// that event may be partial.
