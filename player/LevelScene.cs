@@ -140,8 +140,7 @@ public static class LevelScene
             var particles = StartScenes.Child(go, "Particles");
             particles.AddComponent<ParticleSystem>();
             particles.AddComponent<ParticleSystemRenderer>();
-            var heart = Parts.Fill(go.AddComponent<SpinningHeart_UI>());
-            return heart;
+            return Parts.Fill(go.AddComponent<SpinningHeart_UI>());
         });
     }
 
@@ -160,8 +159,7 @@ public static class LevelScene
                 particles.AddComponent<ParticleSystem>();
                 particles.AddComponent<ParticleSystemRenderer>();
             }
-            T component = Parts.Fill(go.AddComponent<T>());
-            return component;
+            return Parts.Fill(go.AddComponent<T>());
         });
     }
 

@@ -100,7 +100,7 @@ public class Anchor : MonoBehaviour
     }
     public static Anchor Create(string fieldName, AnchorReference anchorReference, MonoBehaviour owner)
     {
-        var anchor = owner.gameObject.AddComponent<Anchor>() as Anchor;
+        var anchor = owner.gameObject.AddComponent<Anchor>();
         anchor.ownerField = fieldName;
         anchor.reference = anchorReference;
         anchor.owner = owner;

@@ -652,11 +652,11 @@ public class Character : ELRENORMono
                     // reuses the existing state.
                     if (!cineSimpleAnimation.GetStates().Any(state => state.name == aClip.name))
                     {
-                        cineSimpleAnimation.AddClip(aClip, (aClip).name);
-                        cineSimpleAnimation.GetState(((UnityEngine.Object)aClip).name).weight = 0.0f;
-                        cineSimpleAnimation.GetState(((UnityEngine.Object)aClip).name).normalizedTime = 0.0f;
+                        cineSimpleAnimation.AddClip(aClip, aClip.name);
+                        cineSimpleAnimation.GetState(aClip.name).weight = 0.0f;
+                        cineSimpleAnimation.GetState(aClip.name).normalizedTime = 0.0f;
                     }
-                    cineSimpleAnimation.GetState(((UnityEngine.Object)aClip).name).speed = animSpeed;
+                    cineSimpleAnimation.GetState(aClip.name).speed = animSpeed;
                     // After the loop this holds the last clip in the list, which OnDialogSkipped
                     // loops.
                     lastPauseClip = aClip;
@@ -666,9 +666,9 @@ public class Character : ELRENORMono
                 {
                     var currentClip = clips[animationIndex];
                     var curveFadeDuration = Mathf.Min(BLEND_DURATION, currentClip.length * 0.4f); //as max 0.3 sec or 40% of the animation length;
-                    if (!TryToCrossfadeTo(((UnityEngine.Object)currentClip).name, curveFadeDuration))
+                    if (!TryToCrossfadeTo(currentClip.name, curveFadeDuration))
                     {
-                        Debug.Log("TryToCrossfadeTo " + ((UnityEngine.Object)currentClip).name + " failed on " + name);
+                        Debug.Log("TryToCrossfadeTo " + currentClip.name + " failed on " + name);
                     }
 
                     var nextFadeDuration = 0f;
@@ -698,7 +698,7 @@ public class Character : ELRENORMono
         if (crossfade)
         {
             var curveFadeDuration = Mathf.Min(BLEND_DURATION, aClip.length * 0.4f); //as max 0.3 sec or 40% of the animation length;
-            TryToCrossfadeTo(((UnityEngine.Object)aClip).name, curveFadeDuration);
+            TryToCrossfadeTo(aClip.name, curveFadeDuration);
             yield return new WaitForSeconds(aClip.length);
         }
 

@@ -336,8 +336,7 @@ public class LevelBalancing : ScriptableObject
                 // With no artifact entry lastIndex is -1, Take(0) sums nothing, and the result is
                 // 0.
                 var lastIndex = DigFindRelativeScores.FindLastIndex(o => o.Type == DigFindType.Artifact);
-                var result = DigFindRelativeScores.Take(lastIndex + 1).Sum(o => o.ScoreNeeded);
-                return result;
+                return DigFindRelativeScores.Take(lastIndex + 1).Sum(o => o.ScoreNeeded);
             }
         }
 

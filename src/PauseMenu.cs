@@ -228,7 +228,7 @@ public class PauseMenu : PopupBaseWindow {
 
 	public void OnGotoMapButtonClicked() {
 		currentTab = CurrentTab.None;
-		dialog = (PopupManager.PopWindow<TMPPopupDialog>(PopupManager.popupList.dialogPopup, false,null) as TMPPopupDialog);
+		dialog = PopupManager.PopWindow<TMPPopupDialog>(PopupManager.popupList.dialogPopup, false,null);
 		dialog.Init(OnGotoMapAnswer, "GUI_BackToMap_Title", "GUI_BackToMap_Content", new string[] {noKey,yesKey});
 	}
 
@@ -243,14 +243,14 @@ public class PauseMenu : PopupBaseWindow {
 	public void OnTryAgainButtonClicked() {
 		IsOpen = false;
 		currentTab = CurrentTab.None;
-		dialog = (PopupManager.PopWindow<TMPPopupDialog>(PopupManager.popupList.dialogPopup, false, null) as TMPPopupDialog);
+		dialog = PopupManager.PopWindow<TMPPopupDialog>(PopupManager.popupList.dialogPopup, false, null);
 		dialog.Init(OnTryAgainDialogAnswer, "GUI_TryAgain_Title", "GUI_TryAgain_Content", new string[] { noKey, yesKey });
 	}
 
 	public void OnQuitApplicationClicked() {
 		IsOpen = false;
 		currentTab = CurrentTab.None;
-		dialog = PopupManager.PopWindow<TMPPopupDialog>(PopupManager.popupList.dialogPopup, false, null) as TMPPopupDialog;
+		dialog = PopupManager.PopWindow<TMPPopupDialog>(PopupManager.popupList.dialogPopup, false, null);
 		dialog.Init(OnQuitDialogAnswer, "GUI_Quit_Title","GUI_Quit_Content",new string[]{noKey,yesKey} );
 	}
 

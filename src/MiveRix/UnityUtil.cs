@@ -102,7 +102,7 @@ namespace MiveRix
                 }
             }
 
-            return (T) comp;
+            return comp;
         }
 
         public static Transform FindRootParent(GameObject go)

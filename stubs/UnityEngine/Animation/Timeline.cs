@@ -255,7 +255,7 @@ namespace UnityEngine.Timeline
         {
             var attr = (TrackClipTypeAttribute)GetType().GetCustomAttributes(typeof(TrackClipTypeAttribute), true).FirstOrDefault();
             if (attr == null || attr.inspectedType == null) throw new InvalidOperationException("No clip type declared for track " + GetType().Name);
-            return AddClip((ScriptableObject)ScriptableObject.CreateInstance(attr.inspectedType));
+            return AddClip(ScriptableObject.CreateInstance(attr.inspectedType));
         }
 
         public TimelineClip CreateClip<T>() where T : ScriptableObject, IPlayableAsset
