@@ -50,10 +50,10 @@ public class BuyableObject : ELRENORMono, IUpgradable
 	}
 
 	/// <summary>
-	/// Turns the anchor's world direction into a yaw in degrees; 57.29578 converts radians. A +z
+	/// Turns the anchor's world direction into a yaw in degrees; Rad2Deg converts radians. A +z
 	/// direction gives 180.
 	/// </summary>
-	public float ShopPriceTagRotation => 180f - Mathf.Atan2(shopPriceTagPosition.WorldDirection.x, shopPriceTagPosition.WorldDirection.z) * 57.29578f;
+	public float ShopPriceTagRotation => 180f - Mathf.Atan2(shopPriceTagPosition.WorldDirection.x, shopPriceTagPosition.WorldDirection.z) * Mathf.Rad2Deg;
 
 	public GameObject GetGameObject()
 	{

@@ -85,8 +85,7 @@ public class CutRiceMinigame : THMinigame<CutRiceMinigamePreset>
         {
             var positionRow = Vector3.right * i * _distanceBetweenRows;
 
-            // This bound has to match RicePlantCount, since the array is sized with that constant.
-            for (var j = 0; j < 3; j++)
+            for (var j = 0; j < RicePlantCount; j++)
             {
                 // Each plant's height drifts from the previous one by at most MaxHeightOffset
                 // either way, e.g. 0.2 plus or minus 0.1, then it is clamped to

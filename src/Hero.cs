@@ -547,7 +547,7 @@ public class Hero : CharacterBehaviour
 		}
 		else
 		{
-			if(NavMesh.SamplePosition(PlaneProj.Instance.WorldToNavmesh(transformCached.position), out NavMeshHit hit, 0.1f, -1))
+			if(NavMesh.SamplePosition(PlaneProj.Instance.WorldToNavmesh(transformCached.position), out NavMeshHit hit, 0.1f, NavMesh.AllAreas))
 			{
 				this.transformCached.position = PlaneProj.Instance.NavmeshToWorld(hit.position);
 			}

@@ -189,7 +189,7 @@ public abstract class ItemButton : ServiceButton
 		}
 		sr.color = color;
 		sr.sprite = GetSprite();
-		sr.sortingOrder = 600;
+		sr.sortingOrder = PlaneProjHelper.MOVING_SPRITE_SORTING_ORDER;
 		AutoSingleton<MoveTransformWithCMR>.Instance.MoveTransform(restockGhost.transform, restock.parentButton.transform.position,
 			transform.position, transitionDuration, 1.0f, () => OnRestockGhostArrivedOnButton(restockGhost, restock.quantity));
 	}

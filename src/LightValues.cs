@@ -17,7 +17,7 @@ public struct LightValues
 
     public static LightValues Neutral => new LightValues(Color.white, new Vector2(0f, 1f));
 
-    public static LightValues Zero => new LightValues(new Color(0f, 0f, 0f, 0f), Vector2.zero);
+    public static LightValues Zero => new LightValues(Color.clear, Vector2.zero);
 
     // Adds the setting evaluated at the current level time, scaled by weight.
     public void Add(LightSettingAsset setting, float weight)

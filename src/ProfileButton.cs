@@ -183,7 +183,7 @@ internal class ProfileButton : ELRENORMono
         }
         nameProfileDialog = PopupManager.PopWindow<TMPInputDialog>(PopupManager.popupList.inputPopup);
         // Names are limited to 10 characters; the dialog is cleared only by OnCreateProfileDialog.
-        nameProfileDialog.Init(OnCreateProfileDialog, createTitle, enterName, 10,
+        nameProfileDialog.Init(OnCreateProfileDialog, createTitle, enterName, PlayerData.MaxNameLength,
             nameProfileDialog.ok, nameProfileDialog.cancel);
         nameProfileDialog.SetValidation(ValidateName);
         nameProfileDialog.SetPlaceHolderText(enterName);
@@ -218,7 +218,7 @@ internal class ProfileButton : ELRENORMono
         nameProfileDialog = PopupManager.PopWindow<TMPInputDialog>(PopupManager.popupList.inputPopup);
         // The current name is filled in before Init so the rename starts from it.
         nameProfileDialog.Text = PlayerData.GetProfileName(myProfileIndex);
-        nameProfileDialog.Init(OnEditProfileDialog, renameTitle, enterName, 10,
+        nameProfileDialog.Init(OnEditProfileDialog, renameTitle, enterName, PlayerData.MaxNameLength,
             nameProfileDialog.ok, nameProfileDialog.cancel);
         nameProfileDialog.SetValidation(ValidateName);
         nameProfileDialog.SetPlaceHolderText(enterName);

@@ -56,8 +56,8 @@ public abstract class THMinigame<T> : MonoBehaviour, ITHMinigame where T : MiniG
 		Camera.depth = 80 + 0;
 		Camera.enabled = false;
 
-		// Pointer input for slot 8 stays blocked until CloseMinigame unblocks it.
-		ELRENOR.Singleton<PointerManager>.Instance.BlockFor(8);
+		// Pointer input stays blocked for the minigame until CloseMinigame unblocks it.
+		ELRENOR.Singleton<PointerManager>.Instance.BlockFor((int)PointerManager.eBlockedBy.Minigame_Blocker);
 		_blurTransitionHandler = gameObject.AddComponent<BlurTransitionHandler>();
 	    _blurTransitionHandler.DoBlur(Camera, true, true, 1, null);
 		
@@ -247,7 +247,7 @@ public abstract class THMinigame<T> : MonoBehaviour, ITHMinigame where T : MiniG
 
 	private void CloseMinigame()
 	{
-		ELRENOR.Singleton<PointerManager>.Instance.UnblockFor(8);
+		ELRENOR.Singleton<PointerManager>.Instance.UnblockFor((int)PointerManager.eBlockedBy.Minigame_Blocker);
 		StopAllCoroutines();
 		HandleScore();
 		THMinigameManager.CurrentMinigame = null;

@@ -100,7 +100,7 @@ namespace UnityEngine
             object v = Get(id);
             if (v is Color c) return c;
             if (v is Vector4 vec) return new Color(vec.x, vec.y, vec.z, vec.w);
-            return new Color(0f, 0f, 0f, 0f);
+            return Color.clear;
         }
     }
 
