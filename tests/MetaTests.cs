@@ -1,5 +1,5 @@
 // Tests of the meta game around the levels: past rank, achievements, trophy room,
-// tips queue, external links. MetaTestBase is the one helper class of the td test files
+// tips queue, external links. MetaTestBase is the one helper class of these test files
 // (MetaTests, MapTests, CinematicTests, StoreTests): data assets, private fields, event and log capture.
 using System;
 using System.Collections.Generic;
