@@ -111,7 +111,7 @@ public class AutoPlayManager : MiveRix.Autoplay.AutoPlayManagerBase<AutoPlayMana
                 }
 
                 // The bot walks the customer only when the order names another station.
-                if (currentOrder.station != customer.currentStation)
+                if (customer.currentStation == null || currentOrder.station != customer.currentStation.parameters)
                 {
                     yield return WalkCustomerToStation(customer, currentOrder.station);
                 }

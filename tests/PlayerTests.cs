@@ -1,3 +1,4 @@
+using System.Linq;
 using ELRENOR;
 using SylaZo.Scripts.SRP;
 using UnityEngine;
@@ -27,6 +28,19 @@ public class PlayerTests : MetaTestBase
         Assert.Equal(1, PlayerData.ProfilesCount);
         Assert.Equal(result.bestScore, ScoreSystem.GetLevelResult(GameData.Shift).bestScore);
         Assert.Null(Object.FindObjectOfType<LevelScheduler>());
+    }
+
+    // A second order at the station where the customer already sits is served there: the bot walks each customer
+    // to the dig station once and sends the hero there once an order (two customers of two digs: 2 + 4 moves).
+    [Fact]
+    public void Autoplay_SecondOrderAtTheSameStation_OnlyTheHeroIsSentAgain()
+    {
+        PlayerRun.Setup(PlayerRun.FindRepoRoot(), dataPath);
+        foreach (CustomerParameters customer in GameData.Customers)
+            customer.orderList.Add(new CustomerParameters.Order(GameData.DigStation, GameData.Dig));
+
+        Assert.True(PlayerRun.RunUntil(PlayerRun.BackOnWorldMap, 30 * 60 * 10));
+        Assert.Equal(6, logs.Count(l => l.StartsWith("Init move to DigStation ")));
     }
 
     // Each frame renders the enabled cameras through the game's pipeline, whose screenshot pass the results
