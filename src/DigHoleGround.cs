@@ -44,7 +44,7 @@ public class DigHoleGround : MonoBehaviour
                 // Objects are reparented in play mode only, so they sink along with the ground.
                 o.transform.SetParent(this.transform);
 
-                foreach (Pointable pointable in o.GetComponentsInParent<Pointable>())
+                foreach (Pointable pointable in o.GetComponentsInChildren<Pointable>())
                 {
                     _pointables.Add(pointable);
                 }

@@ -169,6 +169,33 @@ public class ScoreTests : EngineTest
         Assert.DoesNotContain(rec.Lines, l => l.StartsWith("#Score#") || l.StartsWith("#Dig#"));
     }
 
+    // The dig hole's ground sinks on level load by the pieces found (1 of 3: half of its depth), and the hitboxes of
+    // the clickable children of its objects sink with it.
+    [Fact]
+    public void DigHoleGround_SinksWithSavedFinds_ChildHitboxesFollow()
+    {
+        TB.Data();
+        for (int i = 0; i < 3; i++)
+            TB.Level.digFindConfig.DigFindRelativeScores.Add(new LevelBalancing.DigFindHolder { Type = LevelBalancing.DigFindType.Artifact, ScoreNeeded = 100 });
+        ScoreSystem.SaveLevelResult(TB.Level, new ScoreSystem.LevelResult { artifactPiecesFound = 1 });
+        Pointable tool = null;
+        EngineLoop.Build(() =>
+        {
+            var bucket = new GameObject("Bucket");
+            tool = TB.Child(bucket, "Handle").AddComponent<Pointable>();
+            Fields.Set(tool, "hitboxes", new List<Rect> { new Rect(-0.5f, -0.5f, 1f, 1f) });
+            var ground = new GameObject("Ground").AddComponent<DigHoleGround>();
+            Fields.Set(ground, "_maxDepth", 4f);
+            Fields.Set(ground, "_objects", new List<GameObject> { bucket });
+        });
+        EngineLoop.RunFrame();
+
+        GameEventSystem.Events.levelLoaded.Invoke(TB.Compo);
+        Assert.Equal(-2f, tool.transform.position.y);
+        Assert.True(tool.HitboxesContainPoint(new Vector2(0f, -2f)));
+        Assert.False(tool.HitboxesContainPoint(Vector2.zero));
+    }
+
     // A level without a saved result, loaded after one with progress and a completed objective, starts afresh.
     [Fact]
     public void DigFind_NextLevelWithoutResultStartsAfresh()
