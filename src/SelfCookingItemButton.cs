@@ -153,8 +153,9 @@ public class SelfCookingItemButton : ItemButtonWithResult
     protected override void OnEnable()
     {
         // Reset every enable so a cooker disabled mid-cook does not come back stuck in a cooking,
-        // ready or decayed state.
+        // ready or decayed state, or holding its old process.
         isCooking = isDecayed = isReady = false;
+        currentCookingProcess = null;
         using (GameEventSystem.Context(this))
         {
             GameEventSystem.Events.cookingItemReady.AddListener(OnCookingItemReady);
@@ -401,7 +402,6 @@ public class SelfCookingItemButton : ItemButtonWithResult
         if (!CanCook())
         {
             GameEventSystem.Events.heroMistake.Invoke(this);
-            currentCookingProcess = null;
             return;
         }
 

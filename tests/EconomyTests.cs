@@ -103,6 +103,59 @@ public class EconomyTests : EngineTest
         Assert.DoesNotContain(rec.Lines, l => l.Contains("Collection was modified"));
     }
 
+    // A cooker that turns raw rice into cooked rice (0.3 s). Rice arriving while it cooks is a hero mistake and
+    // leaves the cooking rice in place: once ready, the hero takes it into the tray. A cooker switched off while
+    // cooking comes back empty and takes the next rice.
+    [Fact]
+    public void SelfCooker_RiceArrivingWhileBusyIsAMistake_ReenabledCookerCooksAgain()
+    {
+        var events = GameEventSystem.Events;
+        TB.BootLevel();
+        Assert.True(EngineLoop.RunUntil(() => rec.Lines.Contains("#LS# Waiting for customer 1000"), 30 * 60));
+        Product cooked = TB.Asset<Product>("CookedRice");
+        var rice = new CookingItem { product = TB.Asset<Product>("Rice") };
+        SelfCookingItemButton cooker = null;
+        EngineLoop.Build(() =>
+        {
+            var go = new GameObject("RiceCooker");
+            go.transform.position = new Vector3(2f, 1.5f, 0f);
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<Animator>();
+            var material = go.AddComponent<SimpleInstancedMaterialControl>();
+            cooker = go.AddComponent<SelfCookingItemButton>();
+            Fields.Set(cooker, "materialControler", material);
+            cooker.pointable = go.AddComponent<Pointable>();
+            cooker.heroPoints = TB.Anchor(cooker, "heroPoints", new Vector2(0f, -0.8f));
+            cooker.workAnimation = new TimedAnimation { duration = 500 };
+            cooker.selfCookingDuration = 300;
+            cooker.maxQuantity = 1;
+            cooker.cookingToLootItems = new[] { new SelfCookingItemButton.CookingToLoot { cookingItem = rice, loot = new LootObject(cooked) } };
+            cooker.cookingToRestockItems = new SelfCookingItemButton.CookingToRestock[0];
+        });
+        rice.parentButton = cooker;
+        EngineLoop.RunFrame();
+        rec.On(events.selfCookingStarted, "cooking", b => b.name);
+        rec.On(events.heroMistake, "mistake", b => b.name);
+        rec.On(events.loot, "loot", l => l.product.name);
+
+        rice.Execute();
+        Assert.True(EngineLoop.RunUntil(() => rec.Log.Count == 1, 30));
+        rice.Execute();
+        EngineLoop.RunFrames(30);
+        cooker.OnClicked();
+        Assert.True(EngineLoop.RunUntil(() => rec.Log.Count == 3, 30 * 10));
+        Assert.Equal(new[] { "cooking:RiceCooker", "mistake:RiceCooker", "loot:CookedRice" }, rec.Log);
+        Assert.True(Hero.Instance.Inventory.ContainsProduct(cooked));
+
+        rice.Execute();
+        Assert.True(EngineLoop.RunUntil(() => rec.Log.Count == 4, 30));
+        cooker.gameObject.SetActive(false);
+        cooker.gameObject.SetActive(true);
+        rice.Execute();
+        Assert.True(EngineLoop.RunUntil(() => rec.Log.Count == 5, 30));
+        Assert.Equal("cooking:RiceCooker", rec.Log[4]);
+    }
+
     // A generator that runs empty applies its penalty (customer work slowed x2 at the Kiln it names), and
     // its refill reverts it, each time it runs out: the Kiln's work goes 1300 -> 2600 -> 1300 -> 2600 -> 1300 ms.
     [Fact]
