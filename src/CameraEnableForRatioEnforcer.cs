@@ -12,11 +12,11 @@ public class CameraEnableForRatioEnforcer : RatioEnforcer
     {
         lastEnforce = enforce;
         var cam = GetComponent<Camera>();
-        // Turning enforcement off disables the camera; the check below then keeps it disabled
-        // unless a correction is needed.
+        // Turning enforcement off disables the camera.
         if (!enforce)
         {
             cam.enabled = false;
+            return;
         }
 
         if (NoCorrectionNeeded(out float _))

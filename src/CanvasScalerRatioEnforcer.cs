@@ -15,11 +15,11 @@ public class CanvasScalerRatioEnforcer : RatioEnforcer
     {
         lastEnforce = enforce;
         var canvasScaler = GetComponent<CanvasScaler>();
-        // freeWidthOrHeight applies when enforcement is off; when a correction is needed it is
-        // still replaced below.
+        // freeWidthOrHeight applies when enforcement is off.
         if (!enforce)
         {
             canvasScaler.matchWidthOrHeight = freeWidthOrHeight;
+            return;
         }
 
         if (NoCorrectionNeeded(out float _))

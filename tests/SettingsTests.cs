@@ -235,4 +235,34 @@ public class SettingsTests : UiTest
         Assert.Single(Object.FindObjectsOfType<CreditsWindow>());
         Assert.Empty(Errors);
     }
+
+    // A location that locks the screen ratio enables the ratio camera and the enforced canvas match on a screen wider
+    // than the maximum; the next location, free, turns both back off.
+    [Fact]
+    public void ScreenRatioLockedByOneLocationIsFreedByTheNext()
+    {
+        var application = ScriptableObject.CreateInstance<ApplicationParameters>();
+        application.maxRatio = 1.5f;
+        Resources.Register("Parameters/ApplicationParameters", application);
+        Camera camera = null;
+        CanvasScaler scaler = null;
+        EngineLoop.Build(() =>
+        {
+            camera = new GameObject("RatioCamera").AddComponent<Camera>();
+            camera.gameObject.AddComponent<CameraEnableForRatioEnforcer>();
+            scaler = new GameObject("Canvas", typeof(RectTransform)).AddComponent<CanvasScaler>();
+            Set(scaler.gameObject.AddComponent<CanvasScalerRatioEnforcer>(), "enforcedWidthOrHeight", 0.5f);
+        });
+        EngineLoop.RunFrame();
+        Location locked = ScriptableObject.CreateInstance<Location>(), free = ScriptableObject.CreateInstance<Location>();
+        free.enforceScreenRatio = false;
+
+        GameEventSystem.Events.startingLocationLoad.Invoke(locked);
+        Assert.True(camera.enabled);
+        Assert.Equal(0.5f, scaler.matchWidthOrHeight);
+
+        GameEventSystem.Events.startingLocationLoad.Invoke(free);
+        Assert.False(camera.enabled);
+        Assert.Equal(1f, scaler.matchWidthOrHeight);
+    }
 }
