@@ -54,7 +54,7 @@ public class ArtifactMap : MonoBehaviour
         if (nextButtonIndex >= 0)
         {
             ArtifactMapManager.Instance.FocusOnButton(ArtifactMapButtons[nextButtonIndex],
-                true, GameParameters.Instance.ArtifactMapRotationCurve, null);
+                true, GameParameters.Instance.ArtifactMapRotationCurve, () => PopupBaseWindow.BlockInput = false);
         }
     }
 

@@ -15,12 +15,6 @@ public class MuseumOptionalArtifactsScreen : MuseumSubScreen<MuseumOptionalArtif
         base.Awake();
         _buttons = GetComponentsInChildren<MuseumOptionalArtifactButton>();
 
-        // Needs at least as many child buttons as optionals, or indexing throws.
-        for (int i = 0; i < OptionalsSetup.Instance.Optionals.Count; i++)
-        {
-            _buttons[i].Setup(OptionalsSetup.Instance.Optionals[i]);
-        }
-        
         // Marks each optional dug up in present-period levels, up to each level's nextFindIndex,
         // as found in saved data.
         var presentLocs = LevelsManifest.Instance.GetLocations(l => l.timePeriod == LevelTimePeriod.Present);
@@ -42,6 +36,12 @@ public class MuseumOptionalArtifactsScreen : MuseumSubScreen<MuseumOptionalArtif
                     }
                 }
             }
+        }
+
+        // Needs at least as many child buttons as optionals, or indexing throws.
+        for (int i = 0; i < OptionalsSetup.Instance.Optionals.Count; i++)
+        {
+            _buttons[i].Setup(OptionalsSetup.Instance.Optionals[i]);
         }
     }
 

@@ -387,6 +387,8 @@ public class MenuTests : MenuTestBase
         MuseumOptionalArtifactButton first = page.GetComponentsInChildren<MuseumOptionalArtifactButton>()[0];
         Assert.True(Visible(page));
         Assert.True(first.GetComponent<Button>().enabled);
+        // The optional dug up in the level shows as found on the page that saved it.
+        Assert.True(page.GetComponentsInChildren<MuseumOptionalArtifactButton>()[1].GetComponent<Button>().enabled);
         GameObject highlight = ObjectField(first, "_newHighlight");
         Assert.True(highlight.activeSelf);
         Assert.Equal(1, PlayerData.LoadInt("NewOptionalFound"));
@@ -400,6 +402,9 @@ public class MenuTests : MenuTestBase
 
         ButtonField(detail, "_backButton").onClick.Invoke();
         Assert.True(Visible(page));
+        Assert.Equal(1, PlayerData.LoadInt("NewOptionalFound"));
+        page.GetComponentsInChildren<MuseumOptionalArtifactButton>()[1].GetComponent<Button>().onClick.Invoke();
+        ButtonField(detail, "_backButton").onClick.Invoke();
         Assert.Equal(0, PlayerData.LoadInt("NewOptionalFound"));
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
@@ -700,6 +705,10 @@ public class MenuTests : MenuTestBase
         EngineLoop.RunFrames(5);
         Assert.Equal(new THMapButtonBase[] { levelButtons[1] }, newlyUnlocked);
         Assert.True(levelButtons[0].GetComponent<Button>().interactable);
+        Assert.False(PopupBaseWindow.BlockInput);
+        // A level unlocked once the map has settled turns the map to it and gives the input back.
+        GameEventSystem.Events.newLevelUnlocked.Invoke(levelButtons[1]);
+        EngineLoop.RunFrames(5);
         Assert.False(PopupBaseWindow.BlockInput);
 
         levelButtons[0].GetComponent<Button>().onClick.Invoke();
