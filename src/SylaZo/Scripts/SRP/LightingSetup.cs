@@ -17,11 +17,6 @@ namespace SylaZo.Scripts.SRP
 
         protected override void DoRender(ScriptableRenderContext context, Camera camera, CullingResults cullResults, CameraSettings settings, List<SpecialRenderPassObject> specialObjects, SylaZoPipelineAsset asset, CommandBuffer cmd)
         {
-            // Unlit cameras return here, so they leave the previous globals and keyword state
-            // untouched.
-            if (settings.LightMode == RenderingFeatureRichness.NoLighting)
-                return;
-
             LightValues light;
             switch (settings.LightMode)
             {
