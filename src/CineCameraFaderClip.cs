@@ -23,8 +23,8 @@ public class CineCameraFaderClip : PlayableAsset, ITimelineClipAsset
     public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
     {
         var playable = ScriptPlayable<CineCameraFaderBehaviour>.Create(graph, template);
-        // Every fader clip's playable lasts half a second, whatever length the clip has on the
-        // timeline.
+        // Half a second until the timeline plays the clip; it then gives the playable the clip's
+        // own length, which the mixer divides by.
         playable.SetDuration(0.5f);
         return playable;
     }
