@@ -385,10 +385,11 @@ public class MenuTests : MenuTestBase
         ButtonField(museum, "_optionalArtifactsButton").onClick.Invoke();
         MuseumOptionalArtifactsScreen page = MuseumOptionalArtifactsScreen.Instance;
         MuseumOptionalArtifactButton first = page.GetComponentsInChildren<MuseumOptionalArtifactButton>()[0];
+        MuseumOptionalArtifactButton dugUp = page.GetComponentsInChildren<MuseumOptionalArtifactButton>()[1];
         Assert.True(Visible(page));
         Assert.True(first.GetComponent<Button>().enabled);
         // The optional dug up in the level shows as found on the page that saved it.
-        Assert.True(page.GetComponentsInChildren<MuseumOptionalArtifactButton>()[1].GetComponent<Button>().enabled);
+        Assert.True(dugUp.GetComponent<Button>().enabled);
         GameObject highlight = ObjectField(first, "_newHighlight");
         Assert.True(highlight.activeSelf);
         Assert.Equal(1, PlayerData.LoadInt("NewOptionalFound"));
@@ -403,7 +404,7 @@ public class MenuTests : MenuTestBase
         ButtonField(detail, "_backButton").onClick.Invoke();
         Assert.True(Visible(page));
         Assert.Equal(1, PlayerData.LoadInt("NewOptionalFound"));
-        page.GetComponentsInChildren<MuseumOptionalArtifactButton>()[1].GetComponent<Button>().onClick.Invoke();
+        dugUp.GetComponent<Button>().onClick.Invoke();
         ButtonField(detail, "_backButton").onClick.Invoke();
         Assert.Equal(0, PlayerData.LoadInt("NewOptionalFound"));
         Assert.True(errors.Count == 0, string.Join("\n", errors));
